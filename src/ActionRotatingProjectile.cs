@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds only settings for leaf count, duration and delay.
+/// </summary>
+public class ActionRotatingProjectile : MonoBehaviour
+{
+    public int LeafCount = 50;
+    public float Duration = 1.5f;
+    public float Delay = 0.5f;
+}

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Draws an outline with four offset copies of the monster sprite, tinted and placed behind it by
+/// zOffset.
+/// </summary>
+public class MonsterOutline : MonoBehaviour
+{
+    private const int SpritesCount = 4;
+
+    private List<tk2dSprite> sprites;
+
+    private Monster monster;
+
+    public void Init(Color color, float thickness, float zOffset = 0.1f, bool diagonal = false)
+    {
+        // Sprites are created once; later calls reactivate them instead of adding more.
+        if (sprites == null)
+        {
+            monster = GetComponent<Monster>();
+
+            sprites = new List<tk2dSprite>(SpritesCount);
+            for (int i = 0; i < SpritesCount; ++i)
+            {
+                GameObject spriteObject = new GameObject("outline" + i);
+                tk2dSprite sprite = spriteObject.AddComponent<tk2dSprite>();
+                tk2dSpriteAnimator animator = spriteObject.AddComponent<tk2dSpriteAnimator>();
+
+                sprites.Add(sprite);
+                sprite.transform.SetParent(transform, false);
+            }
+        }
+        else
+        {
+            foreach (tk2dSprite sprite in sprites)
+            {
+                sprite.gameObject.SetActive(true);
+            }
+        }
+
+        UpdateSprites();
+        UpdateSpriteOffsets(thickness, zOffset, diagonal);
+        UpdateColor(color);
+    }
+
+    private void UpdateSprites()
+    {
+        monster = GetComponent<Monster>();
+
+        foreach (tk2dSprite sprite in sprites)
+        {
+            sprite.SetSprite(monster.Sprite.Collection, monster.Sprite.spriteId);
+            tk2dSpriteAnimator animator = sprite.gameObject.GetComponent<tk2dSpriteAnimator>();
+            animator.Library = monster.Animator.Library;
+            animator.PlayFromFrame(monster.Animator.CurrentClip, monster.Animator.CurrentFrame);
+            animator.Pause();
+        }
+    }
+
+    public void Shutdown()
+    {
+        foreach (tk2dSprite sprite in sprites)
+        {
+            sprite.gameObject.SetActive(false);
+        }
+    }
+
+    public void UpdateColor(Color color)
+    {
+        for (int i = 0; i < SpritesCount; ++i)
+        {
+            sprites[i].color = color;
+        }
+    }
+
+    public void UpdateSpriteOffsets(float thickness, float zOffset = 0.1f, bool diagonal = false)
+    {
+        for (int i = 0; i < SpritesCount; ++i)
+        {
+            Vector3 offsetVector = Vector3.zero;
+            if (diagonal)
+            {
+                // Diagonal places the copies at the four corners; otherwise at left, up, right and
+                // down.
+                switch (i)
+                {
+                    case 0:
+                        offsetVector = new Vector3(-thickness, -thickness, zOffset);
+                        break;
+                    case 1:
+                        offsetVector = new Vector3(-thickness, thickness, zOffset);
+                        break;
+                    case 2:
+                        offsetVector = new Vector3(thickness, -thickness, zOffset);
+                        break;
+                    case 3:
+                        offsetVector = new Vector3(thickness, thickness, zOffset);
+                        break;
+                }
+            }
+            else
+            {
+                switch (i)
+                {
+                    case 0:
+                        offsetVector = new Vector3(-thickness, 0, zOffset);
+                        break;
+                    case 1:
+                        offsetVector = new Vector3(0, thickness, zOffset);
+                        break;
+                    case 2:
+                        offsetVector = new Vector3(thickness, 0, zOffset);
+                        break;
+                    case 3:
+                        offsetVector = new Vector3(0, -thickness, zOffset);
+                        break;
+                }
+            }
+
+            sprites[i].transform.localPosition = offsetVector;
+        }
+    }
+
+    private void Update()
+    {
+        // Copies the monster's current frame each frame and pauses, so outlines follow its
+        // animation without running their own.
+        UpdateSprites();
+    }
+}

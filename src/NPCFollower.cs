@@ -1,0 +1,288 @@
+using UnityEngine;
+
+public class NPCFollower : MonoBehaviour
+{
+	public enum FollowerState
+	{
+		Idle,
+		Following
+	}
+
+	public GameObject Monster;
+
+	public FloatRange TargetDistanceRange = new FloatRange(32f, 80f);
+
+	public FloatRange SpeedDistanceScaling = new FloatRange(100f, 170f);
+
+	public float Acceleration = 750f;
+
+	protected Vector3 lastPosition;
+
+	protected float currentSpeed;
+
+	protected float targetSpeed;
+
+	protected float dTimeAcc;
+
+	protected float notFollowingTime;
+
+	protected bool isVisible;
+
+	protected MonsterVisuals visuals;
+
+	protected FamiliarNPC FamiliarNPC;
+
+	public FollowerState State { get; protected set; }
+
+	public GameObject FollowingTarget { get; set; }
+
+	public int Direction { get; protected set; }
+
+	public tk2dBaseSprite Sprite { get; protected set; }
+
+	public tk2dSpriteAnimator Animator { get; protected set; }
+
+	private void Awake()
+	{
+		visuals = GetComponent<MonsterVisuals>();
+		Sprite = GetComponent<tk2dBaseSprite>();
+		Animator = GetComponent<tk2dSpriteAnimator>();
+		FamiliarNPC = GetComponent<FamiliarNPC>();
+	}
+
+	private void Update()
+	{
+		if (FollowingTarget == null || !FollowingTarget.activeSelf)
+		{
+			base.gameObject.SetActive(false);
+			return;
+		}
+		if (GameStateManager.Instance.IsCombat() && CombatController.Instance.CurrentEncounter.Trainer == FollowingTarget.GetComponent<NPC>())
+		{
+			base.gameObject.SetActive(false);
+			return;
+		}
+		dTimeAcc += Time.deltaTime;
+		float num = Vector3.Distance(lastPosition, FollowingTarget.transform.position);
+		if (State == FollowerState.Following)
+		{
+			// Speed scales linearly with the gap from lastPosition: at 32 units it is 100, at 80
+			// it is 170, at 56 it is 135; above 80 it keeps rising, and below 32 it drops toward
+			// zero but never goes negative.
+			targetSpeed = Mathf.Max(0f, SpeedDistanceScaling.Min + (SpeedDistanceScaling.Max - SpeedDistanceScaling.Min) * (num - TargetDistanceRange.Min) / (TargetDistanceRange.Max - TargetDistanceRange.Min));
+			// Moves currentSpeed toward targetSpeed by at most Acceleration per second without
+			// overshooting, e.g. at 750 and 0.02s a step is at most 15.
+			currentSpeed += Mathf.Sign(targetSpeed - currentSpeed) * Mathf.Min(Mathf.Abs(targetSpeed - currentSpeed), Acceleration * Time.deltaTime);
+			ProgressGroundMovement();
+			if (num < TargetDistanceRange.Min)
+			{
+				State = FollowerState.Idle;
+				PlayAnimation("idle");
+			}
+		}
+		else if (GetComponent<PositionTween>() != null && GetComponent<PositionTween>().isActiveAndEnabled)
+		{
+			// While a PositionTween drives the object, only x is synced back, so the tween is not
+			// overridden by SetPosition.
+			lastPosition.x = base.transform.localPosition.x;
+		}
+		else
+		{
+			// Re-applies the position each frame so the flying wave offset and sprite height stay
+			// current while idle.
+			SetPosition(lastPosition);
+			if (num > TargetDistanceRange.Min + 30f)
+			{
+				notFollowingTime += Time.deltaTime;
+			}
+			else
+			{
+				notFollowingTime = 0f;
+			}
+			// Starts following when far beyond the range, or after 0.5s lingering more than 30
+			// units past the minimum.
+			if (num > TargetDistanceRange.Max || notFollowingTime > 0.5f)
+			{
+				StartFollowing();
+				currentSpeed = 0f;
+				notFollowingTime = 0f;
+			}
+		}
+	}
+
+	public void SetVisible(bool isVisible, bool fadeout = false)
+	{
+		if (this.isVisible == isVisible)
+		{
+			return;
+		}
+		if (isVisible)
+		{
+			Clear();
+			Vector3 vector = FollowingTarget.transform.position + Vector3.down * (float)Mathf.RoundToInt(FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2f);
+			// Tries to spawn 32 units behind the target's facing, using that ground point only if
+			// it is within 10 units of the target's feet height.
+			Vector3 vector2 = vector + Vector3.left * FollowingTarget.transform.localScale.x * 32f;
+			RaycastHit2D raycastHit2D = Utils.CheckForGround(vector2);
+			if ((bool)raycastHit2D && Mathf.Abs(raycastHit2D.point.y - vector.y) < 10f)
+			{
+				SetPosition(new Vector3(raycastHit2D.point.x, raycastHit2D.point.y, vector2.z));
+			}
+			else
+			{
+				SetPosition(vector);
+			}
+			SetDirection(Mathf.Sign(vector.x - base.transform.position.x));
+			PlayAnimation("idle");
+			ColorTween.StartTween(base.gameObject, GameDefines.GrayZeroA, GameDefines.Gray, 0.2f);
+			if (visuals != null)
+			{
+				ParticleSystem[] particleEffects = visuals.ParticleEffects;
+				foreach (ParticleSystem particleSystem in particleEffects)
+				{
+					particleSystem.Play();
+				}
+			}
+			this.isVisible = true;
+			return;
+		}
+		if (fadeout)
+		{
+			ColorTween.StartTween(base.gameObject, GameDefines.Gray, GameDefines.GrayZeroA, 0.2f);
+			// isVisible stays true until the 0.2s fade ends, so a SetVisible(true) during the fade
+			// returns early.
+			Timer.StartTimer(base.gameObject, 0.2f, FinishFadeout);
+		}
+		else
+		{
+			ColorTween.EndTween(base.gameObject);
+			Sprite.color = GameDefines.GrayZeroA;
+			this.isVisible = false;
+		}
+		if (visuals != null)
+		{
+			ParticleSystem[] particleEffects2 = visuals.ParticleEffects;
+			foreach (ParticleSystem particleSystem2 in particleEffects2)
+			{
+				particleSystem2.Stop();
+				if (!fadeout)
+				{
+					// An instant hide also clears live particles; a fade lets them die out.
+					particleSystem2.Clear();
+				}
+			}
+		}
+		dTimeAcc = 0f;
+	}
+
+	private void FinishFadeout()
+	{
+		isVisible = false;
+	}
+
+	public void Clear(bool clearForcePosition = false)
+	{
+		dTimeAcc = 0f;
+		notFollowingTime = 0f;
+		State = FollowerState.Idle;
+		currentSpeed = 0f;
+		SetDirection(1f);
+	}
+
+	private void StartFollowing()
+	{
+		State = FollowerState.Following;
+		PlayAnimation("startWalk");
+	}
+
+	private void ProgressGroundMovement()
+	{
+		Vector3 vector = FollowingTarget.transform.position + Vector3.down * (float)Mathf.RoundToInt(FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2f);
+		float b = Mathf.Sign(vector.x - base.transform.position.x);
+		float num2 = currentSpeed * Time.deltaTime;
+		Vector3 vector2 = lastPosition + Vector3.right * num2 * b;
+		RaycastHit2D raycastHit2D = Utils.CheckForGround(vector2 + Vector3.right * FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.x / 2f);
+		RaycastHit2D raycastHit2D2 = Utils.CheckForGround(vector2 - Vector3.right * FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.x / 2f);
+		float y = vector2.y;
+		// Both ground probes hitting takes the higher point; one hit takes that point; none keeps
+		// the current height.
+		y = ((!raycastHit2D || !raycastHit2D2) ? ((!raycastHit2D) ? ((!raycastHit2D2) ? vector2.y : raycastHit2D2.point.y) : raycastHit2D.point.y) : Mathf.Max(raycastHit2D.point.y, raycastHit2D2.point.y));
+		float num3 = y - vector2.y;
+		// Vertical correction is capped at SpeedDistanceScaling.Max per second, so steps and drops
+		// are eased rather than snapped.
+		vector2.y += Mathf.Sign(num3) * Mathf.Min(Mathf.Abs(num3), SpeedDistanceScaling.Max * Time.deltaTime);
+		float num4 = Mathf.Sign(vector2.x - lastPosition.x);
+		SetDirection(num4);
+		SetPosition(vector2);
+	}
+
+	public void SetPosition(Vector3 position, float jumpOffset = 0f)
+	{
+		// lastPosition keeps the unrounded ground position; only the rendered transform is snapped
+		// to whole pixels and raised by sprite half-height and flying offset.
+		lastPosition = position;
+		position.x = Mathf.RoundToInt(position.x);
+		position.y = Mathf.RoundToInt(position.y + (float)GetFlyingOffset() + Sprite.GetUntrimmedBounds().size.y / 2f + jumpOffset);
+		// Sits slightly behind the target in z.
+		position.z = FollowingTarget.transform.localPosition.z + 0.05f;
+		base.transform.position = position;
+	}
+
+	public Monster GetMonster()
+	{
+		Monster monster = ((Monster != null) ? Monster.GetComponent<Monster>() : null);
+		// A FamiliarNPC's monster takes precedence over the Monster object.
+		if (FamiliarNPC != null)
+		{
+			monster = FamiliarNPC.Monster;
+		}
+		return monster;
+	}
+
+	public int GetFlyingOffset()
+	{
+		Monster monster = GetMonster();
+		if (monster.FlyingOffset > 0f)
+		{
+			// Bobs between 0 and 14 units above FlyingOffset.
+			float num = ((!monster.FlyingWaveMovement) ? 0f : (Mathf.Sin(dTimeAcc * 2f) * 7f + 7f));
+			return Mathf.RoundToInt((float)monster.FlyingOffset + num);
+		}
+		return 0;
+	}
+
+	public void SetDirection(float direction)
+	{
+		// Zero is ignored so a stationary frame keeps the last facing.
+		if (direction != 0f)
+		{
+			Direction = (int)direction;
+			base.transform.localScale = new Vector3(direction, 1f, 1f);
+		}
+	}
+
+	public void PlayAnimation(string animationName)
+	{
+		if (Animator.GetClipByName(animationName) != null)
+		{
+			Animator.Play(animationName);
+			return;
+		}
+		// Missing clips fall back: attackFast to attack, startWalk to walk, walk to idle; any
+		// other missing clip plays nothing.
+		if (animationName == "attackFast")
+		{
+			PlayAnimation("attack");
+			return;
+		}
+		if (animationName == "startWalk")
+		{
+			PlayAnimation("walk");
+			return;
+		}
+		if (animationName == "walk")
+		{
+			PlayAnimation("idle");
+		}
+	}
+}

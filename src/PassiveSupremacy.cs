@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class PassiveSupremacy : PassiveSkill
+{
+    public int ChargeStacks = 2;
+
+    public override SpecialBuff GetOverlaySpecialBuff(BuffManager buffManager)
+    {
+        return BuffManager.CreateSpecialBuff(BuffManager.ESpecialBuff.Charge);
+    }
+
+    public override void OnAllyApplyDebuffToEnemy(Monster applier, BaseAction action, Monster target, BuffManager.DebuffType debuffType)
+    {
+        if (action == null || !IsPreview(action))
+        {
+            // Each debuff an ally applies gives that ally two Charge stacks by default.
+            applier.BuffManager.AddSpecialBuff(BuffManager.ESpecialBuff.Charge, ChargeStacks, true);
+        }
+    }
+}

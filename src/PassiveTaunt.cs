@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class PassiveTaunt : PassiveSkill
+{
+    public float Chance = 0.25f;
+
+    public override float GetRedirectAttackChance(Monster monster, Monster redirectTo, Monster target, Monster attacker)
+    {
+        // Only adds a redirect chance when the redirect candidate is this passive's owner.
+        if (redirectTo == monster) return Chance;
+        return 0f;
+    }
+}

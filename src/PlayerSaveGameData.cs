@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+[System.Serializable]
+public class PlayerSaveGameData
+{
+    public Vector3 Position;
+    public int Direction;
+    public int IsInWater;
+    public int Gold;
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class ShowControlsAction : ScriptAction
+{
+   public ButtonPopup.PopupType type;
+
+   public override void StartNode(ScriptImpulse impulse)
+   {
+      // The popup's close callback lets the script continue.
+      UIController.Instance.ButtonPopup.Open(type, PopupClosed);
+   }
+
+   private void PopupClosed()
+   {
+      Finish();
+   }
+
+   public override void FinishNode(ScriptImpulse impulse)
+   {
+      EndCinematic();
+   }
+}

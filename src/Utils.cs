@@ -50,17 +50,17 @@ public static class Utils
         return input;
     }
 
-    public static Vector3 VectorChangeX(Vector3 vec, float newX)
+    public static Vector3 VectorChangeX(this Vector3 vec, float newX)
     {
         vec.x = newX;
         return vec;
     }
-    public static Vector3 VectorChangeY(Vector3 vec, float newY)
+    public static Vector3 VectorChangeY(this Vector3 vec, float newY)
     {
         vec.y = newY;
         return vec;
     }
-    public static Vector3 VectorChangeZ(Vector3 vec, float newZ)
+    public static Vector3 VectorChangeZ(this Vector3 vec, float newZ)
     {
         vec.z = newZ;
         return vec;

@@ -46,7 +46,7 @@ public class ActionDamage : ActionModifier
     public EElement TypeElement
     {
         // The enum member is used under its own spelling.
-        get { return Type == EDamageType.PhysicalAttack ? EElement.Pyhsical : EElement.Magical; }
+        get { return Type == EDamageType.Physical ? EElement.Pyhsical : EElement.Magical; }
     }
     public float BaseAttackMultiplier
     {
@@ -167,7 +167,7 @@ public class ActionDamage : ActionModifier
 
     public float GetAttackStatValue()
     {
-        if (Type == EDamageType.PhysicalAttack)
+        if (Type == EDamageType.Physical)
         {
             return Action.Caster.CurrentStats.attack;
         }
@@ -420,7 +420,7 @@ public class ActionDamage : ActionModifier
 
     public string GetDamageTypeAsString()
     {
-        if (Type == EDamageType.PhysicalAttack)
+        if (Type == EDamageType.Physical)
         {
             return Utils.LOCA("physical", ELoca.UI);
         }

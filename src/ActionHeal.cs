@@ -233,7 +233,7 @@ public class ActionHeal : ActionModifier
             GameController.Instance.Combat.ComboMeter.TriggerHit();
         }
 
-        monster.Heal(action.Caster, Mathf.RoundToInt(healAmount * action.Caster.CurrentStats.GetHealMultiplicator(action.Caster)), showHealDialog: true, isCriticalHit: isCrit);
+        monster.Heal(action.Caster, Mathf.RoundToInt(healAmount * action.Caster.CurrentStats.GetHealMultiplicator(action.Caster)), playSFX: true, isCritical: isCrit);
     }
 
     /// <summary>

@@ -77,7 +77,7 @@ public class AnimElement : MonoBehaviour
 		}
 	}
 
-	public static AnimElement PlayAnimElement(GameObject animElementGO, Vector3 targetPos, bool flipHorizontal, bool flipVertical)
+	public static AnimElement PlayAnimElement(GameObject animElementGO, Vector3 targetPos, bool flipHorizontal = false, bool flipVertical = false)
 	{
 		GameObject gObj = Utils.InstantiateInLevel(animElementGO);
 

@@ -17,6 +17,6 @@ class BlobMonument : Interactable
 
     public override void Interact()
     {
-        DialogueView.Instance.Open(null, Utils.LOCA("An odd-looking Blob monument. There seems to be a key hole, but none of your keys fit.", ELoca.UI), Utils.LOCA("Blob Monument", ELoca.UI));
+        DialogueView.Instance.Open(null, Utils.LOCA("An odd-looking Blob monument. There seems to be a key hole, but none of your keys fit.", ELoca.UI), Utils.LOCA("Blob Monument", ELoca.UI), null);
     }
 }

@@ -116,7 +116,7 @@ public class CameraController : MonoBehaviour
                 Vector3 targetPos = GetTargetPos();
                 
                 if (GameStateManager.Instance.State.IsState(GameStateManager.GameStates.Combat) 
-                    && (int)GameController.Instance.Combat.State.CurrentState.ID < (int)CombatState.CombatStateID.Win)
+                    && (int)GameController.Instance.Combat.State.CurrentState.ID < (int)CombatController.CombatStates.VictoryScreen)
                 {
                     // Combat framing waits 0.5 s, then eases in over one second with a squared
                     // curve: 1.0 s after StartCombat gives 0.5 squared, 0.25 of the way.
@@ -172,7 +172,7 @@ public class CameraController : MonoBehaviour
         if (GameStateManager.Instance.State.IsState(GameStateManager.GameStates.Combat)
             || GameStateManager.Instance.IsCombatPopupOpen())
         {
-            if ((int)GameController.Instance.Combat.State.CurrentState.ID < (int)CombatState.CombatStateID.Win)
+            if ((int)GameController.Instance.Combat.State.CurrentState.ID < (int)CombatController.CombatStates.VictoryScreen)
             {
                 // During a fight the camera frames the midpoint of player and enemy, lifted 64
                 // units.

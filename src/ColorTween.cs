@@ -242,7 +242,7 @@ public class ColorTween : MonoBehaviour
 		StartTween(gameObject, startColor, endColor, duration, type, delay, recursive, priority, true);
 	}
 
-	public static void StartTween(GameObject gameObject, Color startColor, Color endColor, float duration, Type type = Type.Linear, float delay = 0, bool recursive = false, int priority = 0, bool queued = false) 
+	public static void StartTween(GameObject gameObject, Color startColor, Color endColor, float duration = 0.2f, Type type = Type.Linear, float delay = 0, bool recursive = false, int priority = 0, bool queued = false) 
 	{
 		if (gameObject == null) {
 			return;
@@ -294,7 +294,7 @@ public class ColorTween : MonoBehaviour
 		}
 	}
 
-	public static void FadeOut(GameObject gameObject, float duration, bool recursive)
+	public static void FadeOut(GameObject gameObject, float duration, bool recursive = false)
 	{
 		Color origColor = new Color();
 		Color targColor;
@@ -320,7 +320,7 @@ public class ColorTween : MonoBehaviour
 		}
 	}
 
-	public static void Fadein(GameObject gameObject, float duration, bool recursive)
+	public static void Fadein(GameObject gameObject, float duration, bool recursive = false)
 	{
 		Color origColor = new Color();
 		Color targColor;

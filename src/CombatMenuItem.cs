@@ -27,7 +27,7 @@ public class CombatMenuItem : MonoBehaviour
 				ElementIcon.SetSprite(GameDefines.GetElementIconString(damage.Element));
 
 			TypeIcon.gameObject.SetActive(true);
-			TypeIcon.SetSprite(damage.Type == EType.Physical ? "ElementPhysical" : "ElementMagical");
+			TypeIcon.SetSprite(damage.Type == EDamageType.Physical ? "ElementPhysical" : "ElementMagical");
 
 			// place the icons correctly
 			menuItem.Text.GetComponent<TextFontAdjuster>().UpdateFont();

@@ -116,7 +116,7 @@ public class CombatResult
             enemyLevel += cont.Enemies[i].Level;
 
             int difficulty = cont.Enemies[i].DifficultyRating;
-            if(cont.Enemies[i].Shift != EAffinity.Neutral)
+            if(cont.Enemies[i].Shift != EShift.Normal)
             {
                 difficulty += 1;
             }

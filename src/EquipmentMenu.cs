@@ -96,8 +96,8 @@ public class EquipmentMenu : MonoBehaviour
 		AccessoriesRoot.transform.localPosition = hasTwoWeapons ? new Vector3(0,-18,0) : Vector3.zero;
 
 		bool hasAllAccesories = monster.Equipment.GetAccessorieSlotCount() > 3;
-		InventoryItems[(int)EquipmentManager.EquipmentSlot.Accessory3].IsSelectable = hasAllAccesories;
-		InventoryItems[(int)EquipmentManager.EquipmentSlot.Accessory3].gameObject.SetActive(hasAllAccesories);
+		InventoryItems[(int)EquipmentManager.EquipmentSlot.Accessorie4].IsSelectable = hasAllAccesories;
+		InventoryItems[(int)EquipmentManager.EquipmentSlot.Accessorie4].gameObject.SetActive(hasAllAccesories);
 		// Without the third accessory slot, the unequip button moves up 18 units to fill the
 		// space.
 		UnequipButton.transform.localPosition = hasAllAccesories ? originalUnequipPos : originalUnequipPos + new Vector3(0, 18);
@@ -126,7 +126,7 @@ public class EquipmentMenu : MonoBehaviour
 			// Skips hidden slots so they are not filled in.
 			if (i == (int)EquipmentManager.EquipmentSlot.Weapon2 && !hasTwoWeapons)
 				continue;
-			else if (i == (int)EquipmentManager.EquipmentSlot.Accessory3 && !hasAllAccesories)
+			else if (i == (int)EquipmentManager.EquipmentSlot.Accessorie4 && !hasAllAccesories)
 				continue;
 			
 			InventoryItems[i].SetDisplayable(monster.Equipment.Equipment[i]);
@@ -314,7 +314,7 @@ public class EquipmentMenu : MonoBehaviour
 			InventoryItem item = inventory.Equipment[i];
 			if (GetCurrentSlot() == EquipmentManager.EquipmentSlot.Weapon || GetCurrentSlot() == EquipmentManager.EquipmentSlot.Weapon2)
 			{
-				if (item.Equipment.Type == EquipmentManager.EquipmentType.Weapon)
+				if (item.Equipment.Type == Equipment.EquipmentType.Weapon)
 				{
 					MenuListItem menuListItem = InventoryEquipment.AddDisplayable(item);
 					Utils.AdjustInventoryText(menuListItem, item);
@@ -324,7 +324,7 @@ public class EquipmentMenu : MonoBehaviour
 			}
 			else
 			{
-				if (item.Equipment.Type != EquipmentManager.EquipmentType.Weapon)
+				if (item.Equipment.Type != Equipment.EquipmentType.Weapon)
 				{
 					MenuListItem menuListItem = InventoryEquipment.AddDisplayable(item);
 					Utils.AdjustInventoryText(menuListItem, item);

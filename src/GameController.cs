@@ -263,7 +263,7 @@ public class GameController : MonoBehaviour
     /// Only stores where to go. ChangeScene runs later, when the PreparingChangeScene state times
     /// out after timer seconds.
     /// </summary>
-    public void StartSceneChange(string targetScene, Vector2 originPosition, SceneChangeType changeType, float timer, string taggedObject = "", bool activatePlayerAfterTeleport = false)
+    public void StartSceneChange(string targetScene, Vector2 originPosition, SceneChangeType changeType, float timer = 0f, string taggedObject = "", bool activatePlayerAfterTeleport = false)
     {
         this.activatePlayerAfterTeleport = activatePlayerAfterTeleport;
         this.taggedObject = taggedObject;

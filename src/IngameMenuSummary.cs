@@ -67,7 +67,7 @@ public class IngameMenuSummary : MonoBehaviour
 		Root.transform.localPosition = new Vector3(0, rows / 2, 0);
 		for (int i = PlayerController.Instance.Monsters.Inactive.Count; i < monsterButtons.Count; i++)
 		{
-			monsterButtons[i].SetMonster(null);
+			monsterButtons[i].SetMonster(null, 1);
 		}
 		UpdateMonsterTooltip();
 	}

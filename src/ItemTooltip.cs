@@ -58,7 +58,7 @@ public class ItemTooltip : MonoBehaviour {
         }
         // Weapons show attack and magic values with their own description field; every other item
         // uses the plain description.
-        if (item is Equipment && ((Equipment) item).Type == EquipmentType.Weapon) {
+        if (item is Equipment && ((Equipment) item).Type == Equipment.EquipmentType.Weapon) {
             Equipment e = (Equipment) item;
             AttackIcon.gameObject.SetActive(true);
             MagicIcon.gameObject.SetActive(true);

@@ -374,7 +374,7 @@ public class KeeperMonsterAI : MonoBehaviour
         float modifier = 1f;
         // Fury and Sorcery count only a quarter when the monster is weak in that damage type
         // (below 0.7).
-        if (buffType == BuffManager.BuffType.Fury && monster.GetTypeStatRelativeToOpposite(EDamageType.Physical) < 0.7f)
+        if (buffType == BuffManager.BuffType.Might && monster.GetTypeStatRelativeToOpposite(EDamageType.Physical) < 0.7f)
         {
             modifier = 0.25f;
         }

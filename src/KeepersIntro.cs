@@ -87,7 +87,7 @@ public class KeepersIntro : MonoBehaviour
 		{
 			// Re-set the player at the current position with the extra -2 argument only while the
 			// choice is still pending.
-			PlayerController.Instance.Physics.SetPlayerPosition(PlayerController.Instance.transform.position, keepMomentum: true, -2f);
+			PlayerController.Instance.Physics.SetPlayerPosition(PlayerController.Instance.transform.position, false, -2f);
 		}
 	}
 
@@ -101,7 +101,7 @@ public class KeepersIntro : MonoBehaviour
 		// the flag stays set.
 		if (ProgressManager.Instance.GetBool("StartFamiliarChoice") && !ProgressManager.Instance.GetBool("FamiliarChoiceCompleted") && !SelectFamiliarMenu.IsOpen)
 		{
-			SelectFamiliarMenu.Open(setPaused: true);
+			SelectFamiliarMenu.Open();
 			FamiliarInfoRoot.SetActive(true);
 			ScaleTween.StartTween(FamiliarInfoRoot, new Vector2(1f, 0f), Vector2.one, 0.1f, ScaleTween.Type.Linear, 0f);
 			PositionTween.StartTween(FamiliarInfoRoot, FamiliarInfoRoot.transform.localPosition + Vector3.right * 30f, FamiliarInfoRoot.transform.localPosition, 0.1f);
@@ -144,7 +144,7 @@ public class KeepersIntro : MonoBehaviour
 					HideOtherKeepers(triggerTweens: false);
 				}
 				ColorTween.StartTween(ProtagonistBig, GameDefines.Gray, GameDefines.GrayZeroA);
-				if (PlayerController.Instance.Monsters.Familiar.GetComponent<MonsterFamiliar>().FamiliarType == EFamiliarType.Fae)
+				if (PlayerController.Instance.Monsters.Familiar.GetComponent<MonsterFamiliar>().FamiliarType == EFamiliar.Fae)
 				{
 					ColorTween.StartTween(FamiliarBig, GameDefines.Gray, GameDefines.GrayZeroA);
 				}
@@ -222,7 +222,7 @@ public class KeepersIntro : MonoBehaviour
 		if (triggerTweens)
 		{
 			PositionTween.StartTween(ProtagonistBig, ProtagonistBig.transform.localPosition, ProtagonistBig.transform.localPosition + Vector3.left * 200f, 0.5f, PositionTween.Type.Decelerated, 1f);
-			if (PlayerController.Instance.Monsters.Familiar.GetComponent<MonsterFamiliar>().FamiliarType == EFamiliarType.Fae)
+			if (PlayerController.Instance.Monsters.Familiar.GetComponent<MonsterFamiliar>().FamiliarType == EFamiliar.Fae)
 			{
 				FamiliarBig.SetActive(true);
 				PositionTween.StartTween(FamiliarBig, FamiliarBig.transform.localPosition, FamiliarBig.transform.localPosition + Vector3.left * 200f, 0.5f, PositionTween.Type.Decelerated, 1.2f);

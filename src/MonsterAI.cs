@@ -140,7 +140,7 @@ public class MonsterAI : MonoBehaviour
         HitsCount = 0;
         if (damageAction != null)
         {
-            float damage = damageAction.Type == EActionType.Physical ? monster.BaseStats.attack : monster.BaseStats.magic;
+            float damage = damageAction.Type == EDamageType.Physical ? monster.BaseStats.attack : monster.BaseStats.magic;
             // Example: multiplicator 1.5, 3 hit timings, attack 20 gives a damage score of 90 for
             // ordering.
             DamageScore = damageAction.DamageMultiplicator * damageAction.HitTimings.Count * damage;

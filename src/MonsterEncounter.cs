@@ -131,7 +131,7 @@ public class MonsterEncounter : Interactable
 		}
 	}
 
-	public void StartCombat(bool isNormalEncounter, Monster contactedMonster = null)
+	public void StartCombat(bool isNormalEncounter = false, Monster contactedMonster = null)
 	{
 		PlayerController.Instance.Follower.CancelExploreAction();
 		CombatController.Instance.Direction = GetDirection(contactedMonster);
@@ -231,7 +231,7 @@ public class MonsterEncounter : Interactable
 		}
 		if (Trainer != null && Trainer.GetComponent<NPC>() != null && Trainer.GetComponent<NPC>().FollowerInstance != null)
 		{
-			Trainer.GetComponent<NPC>().FollowerInstance.SetVisible(visible: true, animate: false);
+			Trainer.GetComponent<NPC>().FollowerInstance.SetVisible(true);
 		}
 	}
 

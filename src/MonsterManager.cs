@@ -96,7 +96,7 @@ public class MonsterManager : MonoBehaviour
     /// replacement of evolveFromMonster. The new object is left inactive and is reported to
     /// ProgressManager as hatched.
     /// </summary>
-    public Monster AddMonsterByPrefab(GameObject monsterPrefab, EShift shift, bool loadingSaveGame = false, Monster evolveFromMonster = null)
+    public Monster AddMonsterByPrefab(GameObject monsterPrefab, EShift shift = EShift.Normal, bool loadingSaveGame = false, Monster evolveFromMonster = null)
     {
         GameObject monsterGo = Instantiate(monsterPrefab);
         Monster monster = monsterGo.GetComponent<Monster>();

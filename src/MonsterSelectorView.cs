@@ -38,7 +38,7 @@ public class MonsterSelectorView : MonoBehaviour
             // flying offset, rounded to whole units; e.g. height 48 and FlyingOffset 6 gives 24 -
             // 16 + 2 = 10.
             MonsterSprite.transform.localPosition = Utils.VectorChangeY(MonsterSprite.transform.localPosition, Mathf.Round(MonsterSprite.GetUntrimmedBounds().size.y / 2.0f - 16f + (monster.FlyingOffset / 3f)));
-            MonsterVisual.Init(monster, Animator, isOverworldEntity: true);
+            MonsterVisual.Init(monster, Animator);
         }
         else
         {

@@ -67,7 +67,7 @@ public class MonsterShiftMenu : MonoBehaviour
     {
         this.monster = monster;
         stoneType = shiftStone.StoneType;
-        if (shiftStone.StoneType == ShiftStone.EStoneType.Dual)
+        if (shiftStone.StoneType == ShiftStone.EStoneType.ShiftStone)
         {
             Caption.text = Utils.LOCA("Select Shift", ELoca.UI);
 
@@ -100,7 +100,7 @@ public class MonsterShiftMenu : MonoBehaviour
             monster.Shift = EShift.Normal;
             monster.CalculateBaseStats();
 
-            MenuList.Open(animate: true);
+            MenuList.Open();
         }
         else
         {
@@ -136,7 +136,7 @@ public class MonsterShiftMenu : MonoBehaviour
             monster.Shift = oldShift;
             monster.CalculateBaseStats();
 
-            MenuList.Open(animate: true);
+            MenuList.Open();
             // The list is opened on the opposite shift, index 1 when Light, so the default choice
             // is the one that actually changes something.
             MenuList.SelectList(monster.Shift == EShift.Light ? 1 : 0);
@@ -201,7 +201,7 @@ public class MonsterShiftMenu : MonoBehaviour
         LightArrow.gameObject.SetActive(false);
         DarkArrow.gameObject.SetActive(false);
 
-        if (stoneType == ShiftStone.EStoneType.Dual) // fuse shift stone
+        if (stoneType == ShiftStone.EStoneType.ShiftStone) // fuse shift stone
         {
             NormalView.SetVisible(false, false);
             LightView.SetVisible(false, true);
@@ -242,7 +242,7 @@ public class MonsterShiftMenu : MonoBehaviour
     void StartAnimElement()
     {
         GameObject animation = shiftType == EShift.Light ? LightShiftAnim : DarkShiftAnim;
-        AnimElement.PlayAnimElement(animation, animSprite.transform.position, loopEffect: false, forceAlways: false);
+        AnimElement.PlayAnimElement(animation, animSprite.transform.position);
     }
 
     void ChangeShift()
@@ -313,7 +313,7 @@ public class MonsterShiftMenu : MonoBehaviour
         }
 
         // In dual mode only the arrow of the hovered side stays visible.
-        if (stoneType == ShiftStone.EStoneType.Dual)
+        if (stoneType == ShiftStone.EStoneType.ShiftStone)
         {
             // arrows
             LightArrow.gameObject.SetActive(menuItem == LightView.MenuItem);

@@ -37,7 +37,7 @@ public class MonsterShiftView : MonoBehaviour
         // raised by 16.
         monsterPos.y = originalMonsterPos.y + Mathf.RoundToInt(MonsterSprite.GetUntrimmedBounds().size.y / 2f - 16f);
         MonsterSprite.transform.localPosition = monsterPos;
-        MonsterVisuals.Init(monster, Animator, isOverworldEntity: true);
+        MonsterVisuals.Init(monster, Animator);
 
         PassiveSkill skill = monster.SkillManager.GetShiftPassive();
         // With no shift passive, the icon and name from an earlier monster stay in place.

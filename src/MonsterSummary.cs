@@ -87,7 +87,7 @@ public class MonsterSummary : MonsterMenuItem
             // height minus 16, rounded.
             pos.y = Mathf.RoundToInt(MonsterSprite.GetUntrimmedBounds().size.y / 2f - 16f);
             MonsterSprite.transform.localPosition = pos;
-            MonsterVisuals.Init(monster, MonsterAnimator, isOverworldEntity: true);
+            MonsterVisuals.Init(monster, MonsterAnimator);
         }
 
         SwitchSign.gameObject.SetActive(false);

@@ -137,7 +137,7 @@ public class NPCFollower : MonoBehaviour
 			ColorTween.StartTween(base.gameObject, GameDefines.GrayZeroA, GameDefines.Gray, 0.2f);
 			if (visuals != null)
 			{
-				ParticleSystem[] particleEffects = visuals.ParticleEffects;
+				System.Collections.Generic.List<ParticleSystem> particleEffects = visuals.ParticleEffects;
 				foreach (ParticleSystem particleSystem in particleEffects)
 				{
 					particleSystem.Play();
@@ -161,7 +161,7 @@ public class NPCFollower : MonoBehaviour
 		}
 		if (visuals != null)
 		{
-			ParticleSystem[] particleEffects2 = visuals.ParticleEffects;
+			System.Collections.Generic.List<ParticleSystem> particleEffects2 = visuals.ParticleEffects;
 			foreach (ParticleSystem particleSystem2 in particleEffects2)
 			{
 				particleSystem2.Stop();

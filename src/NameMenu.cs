@@ -69,7 +69,7 @@ public class NameMenu : MonoBehaviour
 
         // Column 7 is one of the confirm key columns.
         MenuList.DefaultListIndex = 7;
-        MenuList.Open(animate: true);
+        MenuList.Open();
         MenuList.SelectByIndex(3);
 
         PlayerSprite.SetActive(isPlayerName);

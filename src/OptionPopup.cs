@@ -40,10 +40,10 @@ public class OptionPopup : MonoBehaviour
             MenuList.AddTextItem(item);
         }
 
-        MenuList.Open(animate: true);
+        MenuList.Open();
         // The flat start index is split into page and row; with 5 items per list, index 12 is list
         // 2, row 2.
-        MenuList.SelectList(startIndex / MenuList.MaxItemsPerList, force: false, index: startIndex % MenuList.MaxItemsPerList);
+        MenuList.SelectList(startIndex / MenuList.MaxItemsPerList, false, startIndex % MenuList.MaxItemsPerList);
 
         Utils.AdjustSizeToMenu(MenuList, Background, Header);
 

@@ -139,7 +139,7 @@ public class PopupController : MonoBehaviour {
         this.Open();
     }
 
-    public void ShowReceiveItem(BaseItem item, int quantity, bool isChest, PopupController.PopupDelegate confirmDelegate = null) {
+    public void ShowReceiveItem(BaseItem item, int quantity, bool isChest = false, PopupController.PopupDelegate confirmDelegate = null) {
         string message = string.Empty;
         this.Header.text = Utils.LOCA("Treasure", ELoca.UI);
         string quantity_string = string.Empty;

@@ -200,7 +200,7 @@ public class PositionTween : MonoBehaviour
 	/// Returns the component so that callers can set JumpOffset after Init has created the tween
 	/// data.
 	/// </summary>
-	public static PositionTween StartTween(GameObject gameObject, Vector3 startPosition, Vector3 endPosition, float duration, Type type = Type.Linear, float delay = 0)
+	public static PositionTween StartTween(GameObject gameObject, Vector3 startPosition, Vector3 endPosition, float duration = 0.1f, Type type = Type.Linear, float delay = 0)
 	{
 		PositionTween tween = gameObject.GetComponent<PositionTween>();
 		if (tween == null) {

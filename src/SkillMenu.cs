@@ -288,7 +288,7 @@ public class SkillMenu : MonoBehaviour
 	{
 		SkillTreeIcon skillTreeIcon = (SkillTreeIcon)CurrentSelected;
 		monster.SkillManager.LearnSkill(skillTreeIcon.Skill);
-		skillTreeIcon.SetSkill(skillTreeIcon.SkillTreeView, skillTreeIcon.Skill, skillTreeIcon.SkillTreeView.Tier, skillTreeIcon.HasLowerConnector, liveUpdate: true);
+		skillTreeIcon.SetSkill(skillTreeIcon.SkillTreeView, skillTreeIcon.Skill, skillTreeIcon.SkillTreeView.Tier, skillTreeIcon.HasLowerConnector, true);
 		// Learning a skill can change what the neighbouring tiers show, so the tier above and the
 		// tier below are re-initialised. Tier 0 has no tier above it, and tier 4 has none below.
 		if (skillTreeIcon.SkillTreeView.Tier > 0)
@@ -371,7 +371,7 @@ public class SkillMenu : MonoBehaviour
 		}
 		SetupPositions(num);
 		SetupBaseSkills();
-		monsterVisuals.Init(monster, Animator, isPlayerVersion: true);
+		monsterVisuals.Init(monster, Animator);
 		Name.text = monster.GetName();
 		Level.text = Utils.LOCA("Level") + " " + monster.Level;
 		UpdateSkillpoints();

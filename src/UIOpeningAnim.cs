@@ -154,7 +154,7 @@ public class UIOpeningAnim : MonoBehaviour {
         }
     }
 
-    public virtual void AnimateElement(GameObject element, float delay)
+    public virtual void AnimateElement(GameObject element, float delay = 0f)
     {
         Vector2 scaleSquashed = new Vector2(1, 0);
         element.transform.localScale = scaleSquashed;

@@ -191,7 +191,7 @@ public static class Utils
         return null;
     }
     
-    public static RaycastHit2D CheckForGround(Vector3 position, float upOffset, float distance = 256f)
+    public static RaycastHit2D CheckForGround(Vector3 position, float upOffset = 0f, float distance = 256f)
     {
         // The ray starts upOffset above the position, so a point already slightly inside the
         // ground still hits its surface on the way down.

@@ -1,0 +1,9 @@
+public enum EEncounterType
+{
+	Normal,
+	Champion,
+	ChampionChallenge,
+	GuaranteedEggDrop,
+	InfinityArena,
+	KeeperBattle
+}

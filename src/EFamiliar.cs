@@ -1,0 +1,6 @@
+public enum EFamiliar
+{
+	None = 0,
+	Wolf = 1,
+	Fae = 2
+}

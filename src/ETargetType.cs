@@ -1,0 +1,10 @@
+public enum ETargetType
+{
+	SingleEnemy,
+	AllEnemies,
+	SingleAlly,
+	Self,
+	AllAllies,
+	DeadAlly,
+	SingleRandomEnemy
+}

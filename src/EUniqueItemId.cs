@@ -1,0 +1,5 @@
+public enum EUniqueItemId
+{
+	WarmUnderwear = 0,
+	DoubleJumpBoots = 1
+}

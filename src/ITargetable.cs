@@ -1,0 +1,6 @@
+/// <summary>
+/// Target of an action: a single Monster or a MonsterList.
+/// </summary>
+public interface ITargetable
+{
+}

@@ -1,0 +1,4 @@
+public enum InteractableType
+{
+	None = 0
+}

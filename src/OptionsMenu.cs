@@ -190,7 +190,7 @@ public class OptionsMenu : MonoBehaviour {
     private void Close() {
         // check if we miss any input mapping, prohibit closing if so
         for (int i = 0; i < Enum.GetValues(typeof(EInputType)).Length; i++) {
-            if (ControllerMap.GetFirstElementMapWithAction(InputController.GetActionMapping((EInputType)i)) == null) {
+            if (InputController.GetActionMapping((EInputType)i) != string.Empty && ControllerMap.GetFirstElementMapWithAction(InputController.GetActionMapping((EInputType)i)) == null) {
                 PopupController.Instance.ShowMessage(Utils.LOCA("Input Issue"), Utils.LOCA("No key assigned to one of the input types."), ConfirmInputIssue);
                 // The list the player came from is locked until ConfirmInputIssue unlocks it.
                 if (CategoryMenu.IsSelecting) CategoryMenu.SetLocked(true);

@@ -11,6 +11,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+			InitSerialized(so);
 			EnginePlayer.Call(so, EnginePlayer.Awake);
 			EnginePlayer.Call(so, EnginePlayer.OnEnable);
 			return so;

@@ -34,6 +34,7 @@ namespace UnityEngine
 				if (c.on && c.started && !c.destroyed) Call(c, Update);
 			foreach (Component c in components.ToArray())
 				if (c.on && c.started && !c.destroyed) Call(c, LateUpdate);
+			tk2dTextMesh.Render();
 			ProcessDestroys();
 			SceneManager.ProcessPending();
 			ProcessDestroys();

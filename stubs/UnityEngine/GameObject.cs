@@ -79,6 +79,7 @@ namespace UnityEngine
 				foreach (Type need in r.types)
 					if (GetComponent(need) == null) AddComponent(need);
 			Component c = (Component)Activator.CreateInstance(type, true);
+			InitSerialized(c);
 			Attach(c);
 			if (activeInHierarchy) EnginePlayer.Wake(c);
 			return c;

@@ -177,6 +177,25 @@ namespace UnityEngine
 			}
 		}
 
+		// The engine's deserialization leaves no serialized string, list, array or serializable class null: a new component or asset
+		// starts with empty ones (nested classes up to the engine's depth limit).
+		internal static void InitSerialized(object o, int depth = 0)
+		{
+			if (depth > 7) return;
+			for (Type t = o.GetType(); t != null && t.Assembly != typeof(Object).Assembly && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					Type ft = f.FieldType;
+					if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || !Serialized(ft)
+						|| typeof(Object).IsAssignableFrom(ft) || ft.IsValueType || f.GetValue(o) != null) continue;
+					object v = ft == typeof(string) ? string.Empty : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
+						: ft.IsAbstract || ft.IsInterface ? null : Activator.CreateInstance(ft, true);
+					if (v == null) continue;
+					f.SetValue(o, v);
+					if (!ft.IsArray && ft != typeof(string) && !ft.IsGenericType) InitSerialized(v, depth + 1);
+				}
+		}
+
 		static bool Serialized(Type t)
 		{
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;

@@ -1,5 +1,6 @@
 // Stand-in for 2D Toolkit's text (tk2dTextMesh, tk2dFontData). The text mesh is the screen: when its text changes while it is shown
-// (enabled, its object active in the hierarchy) it prints the text as one console line, and it prints its text when it is shown.
+// (enabled, its object active in the hierarchy) it prints the text as one console line, and it prints its text when it is shown;
+// a frame draws it once, after the frame's updates, so what a frame hides again before it is drawn is not printed.
 // Sizes are estimated from the font's fixed character advance and line height; inline colour codes (^CRRGGBBAA) take no room.
 using System;
 using System.Text;
@@ -31,14 +32,25 @@ public class tk2dTextMesh : MonoBehaviour
 			if (value == null) value = string.Empty;
 			if (_text == value) return;
 			_text = value;
-			if (shown && gameObject.activeInHierarchy) Print();
+			if (shown && gameObject.activeInHierarchy) changed.Add(this);
 		}
 	}
 
 	void OnEnable()
 	{
 		shown = true;
-		if (!string.IsNullOrEmpty(_text)) Print();
+		if (!string.IsNullOrEmpty(_text)) changed.Add(this);
+	}
+
+	static readonly System.Collections.Generic.List<tk2dTextMesh> changed = new System.Collections.Generic.List<tk2dTextMesh>();
+
+	// Drawing the frame: each text that changed or came into view during the frame and is still shown is printed once.
+	internal static void Render()
+	{
+		System.Collections.Generic.HashSet<tk2dTextMesh> done = new System.Collections.Generic.HashSet<tk2dTextMesh>();
+		foreach (tk2dTextMesh mesh in changed.ToArray())
+			if (mesh != null && done.Add(mesh) && mesh.shown && mesh.gameObject.activeInHierarchy && mesh._text.Length > 0) mesh.Print();
+		changed.Clear();
 	}
 
 	// The screen shows the text with its colour codes applied, so the printed line leaves them out.

@@ -10,9 +10,13 @@ public static partial class Assets
 	public static GameObject Follower;
 	public static TextAsset CreditsText;
 
+	// Each part of the game adds its prefabs in a file of its own (Assets.<Part>.cs).
 	static partial void CreateWorld();
-	static partial void CreateCombat();
+	static partial void CreateStory();
+	static partial void CreateMonsters();
 	static partial void CreateItems();
+	static partial void CreateScript();
+	static partial void CreateServices();
 
 	public static void Create()
 	{
@@ -32,8 +36,11 @@ public static partial class Assets
 
 		CreditsText = Build.Text("Credits", "*Credits\nA monster-taming adventure\nMade by its developers\n*Thanks\nTo everyone who played it\n");
 		CreateWorld();
-		CreateCombat();
+		CreateStory();
+		CreateMonsters();
 		CreateItems();
+		CreateScript();
+		CreateServices();
 		Build.Finish();
 	}
 }

@@ -12,14 +12,27 @@ public static partial class Scenes
 	{
 		SceneManager.RegisterScene("MainScene", MainScene);
 		SceneManager.RegisterScene("MainMenu", MainMenu);
-		RegisterMaps();
+		RegisterWorldMaps();
+		RegisterStoryMaps();
+		RegisterScriptMaps();
+		RegisterCombatMaps();
+		RegisterServiceMaps();
 	}
 
-	static partial void RegisterMaps();
+	// Each part of the game adds its maps and its share of MainScene in a file of its own (Scenes.<Part>.cs).
+	static partial void RegisterWorldMaps();
+	static partial void RegisterStoryMaps();
+	static partial void RegisterScriptMaps();
+	static partial void RegisterCombatMaps();
+	static partial void RegisterServiceMaps();
 	static partial void BuildWorld(GameController game);
+	static partial void BuildStory(GameController game);
+	static partial void BuildMonsters(GameController game);
+	static partial void BuildScriptUI(UIController ui);
 	static partial void BuildCombatUI(UIController ui);
 	static partial void BuildMenus(UIController ui);
 	static partial void BuildServices(UIController ui);
+	static partial void BuildOptions(UIController ui);
 
 	static void MainScene()
 	{
@@ -82,9 +95,13 @@ public static partial class Scenes
 		ui.IngameMenu.Summary = Build.Add<IngameMenuSummary>("Summary", ui.IngameMenu.transform);
 		ui.IngameMenu.Summary.Summaries = Build.Many<MonsterSummary>(6, "Summary", ui.IngameMenu.Summary.transform);
 		BuildWorld(game);
+		BuildStory(game);
+		BuildMonsters(game);
+		BuildScriptUI(ui);
 		BuildCombatUI(ui);
 		BuildMenus(ui);
 		BuildServices(ui);
+		BuildOptions(ui);
 		Build.Finish();
 	}
 

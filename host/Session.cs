@@ -11,14 +11,16 @@ public static class Session
 {
 	public const float Step = 1f / 60f;
 
-	public static void Boot()
+	// The player starts at the first scene, MainMenu; a developer may play another scene directly (MainScene then starts the game's
+	// own test setup in its test map, a map scene boots MainScene and comes back to it), as the code provides for.
+	public static void Boot(string firstScene = "MainMenu")
 	{
 		// The game keeps its saves and settings in the user's documents folder.
 		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents"));
 		EnginePlayer.Reset();
 		Assets.Create();
 		Scenes.Register();
-		SceneManager.LoadScene("MainMenu");
+		SceneManager.LoadScene(firstScene);
 		EnginePlayer.Frame(Step);
 	}
 

@@ -12,14 +12,14 @@ public sealed class Harness : IDisposable
 	readonly TextWriter console = Console.Out;
 	public readonly string Home = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
-	public Harness(string home = null)
+	public Harness(string home = null, string firstScene = "MainMenu")
 	{
 		if (home != null)
 			Home = home;
 		Directory.CreateDirectory(Home);
 		Environment.SetEnvironmentVariable("HOME", Home);
 		Console.SetOut(screen);
-		Session.Boot();
+		Session.Boot(firstScene);
 	}
 
 	public void Run(string commands)

@@ -36,6 +36,18 @@ public static partial class Scenes
 
 	static void MainScene()
 	{
+		// The player starts before the game controller, whose test setup uses the follower that the player's Start creates.
+		PlayerController player = Build.Add<PlayerController>("Player");
+		Build.Add<tk2dSprite>(player);
+		Build.Add<tk2dSpriteAnimator>(player);
+		Build.Add<MonsterManager>(player);
+		Build.Add<PlayerStateManager>(player);
+		player.Inventory = Build.Add<InventoryManager>(player);
+		player.Minimap = Build.Add<MinimapManager>(player);
+		player.Physics = Build.Add<PlayerPhysics>(player);
+		player.Rank = Build.Add<KeeperRank>(player);
+		player.FollowerClass = Assets.Follower;
+
 		GameObject controllerObject = Build.Obj("GameController");
 		GameController game = Game = controllerObject.AddComponent<GameController>();
 		controllerObject.AddComponent<CombatController>();
@@ -55,17 +67,6 @@ public static partial class Scenes
 		Build.Add<PixelCamera2D>(game.Camera);
 		Build.Add<CameraBlurTween>(game.Camera);
 		game.SaveGameManager.EncounterData = Build.Text("EncounterData", "");
-
-		PlayerController player = Build.Add<PlayerController>("Player");
-		Build.Add<tk2dSprite>(player);
-		Build.Add<tk2dSpriteAnimator>(player);
-		Build.Add<MonsterManager>(player);
-		Build.Add<PlayerStateManager>(player);
-		player.Inventory = Build.Add<InventoryManager>(player);
-		player.Minimap = Build.Add<MinimapManager>(player);
-		player.Physics = Build.Add<PlayerPhysics>(player);
-		player.Rank = Build.Add<KeeperRank>(player);
-		player.FollowerClass = Assets.Follower;
 
 		UIController ui = UI = Build.Add<UIController>("UI");
 		ui.Overlay = Build.Add<OverlayController>("Overlay", ui.transform);

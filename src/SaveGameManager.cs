@@ -330,6 +330,7 @@ public class SaveGameManager : MonoBehaviour
         surrogateSelector.AddSurrogate(typeof(ShiftStone), new StreamingContext(StreamingContextStates.All), reference);
         surrogateSelector.AddSurrogate(typeof(MonsterBell), new StreamingContext(StreamingContextStates.All), reference);
         surrogateSelector.AddSurrogate(typeof(Monster), new StreamingContext(StreamingContextStates.All), reference);
+        surrogateSelector.AddSurrogate(typeof(BaseItem), new StreamingContext(StreamingContextStates.All), reference);
         surrogateSelector.AddSurrogate(typeof(MapData), new StreamingContext(StreamingContextStates.All), mapData);
 
         bf.SurrogateSelector = surrogateSelector;

@@ -30,10 +30,8 @@ public class SetDirectionAction : ScriptAction {
       }
       else
       {
-         // This branch uses the Target field rather than the resolved object, so it needs Target
-         // set.
-         Target.transform.localScale = Utils.VectorChangeX(Target.transform.localScale, dir);
-         NPC npc = Target.GetComponent<NPC>();
+         o.transform.localScale = Utils.VectorChangeX(o.transform.localScale, dir);
+         NPC npc = o.GetComponent<NPC>();
          // An NPC's follower is turned along with it.
          if (npc != null && npc.FollowerInstance != null)
          {

@@ -33,6 +33,7 @@ public static partial class Scenes
 	static partial void BuildMenus(UIController ui);
 	static partial void BuildServices(UIController ui);
 	static partial void BuildOptions(UIController ui);
+	static partial void BuildTitle(MainMenu menu);
 
 	static void MainScene()
 	{
@@ -127,6 +128,7 @@ public static partial class Scenes
 		menu.Credits.MainMenu = menu;
 		menu.Credits.CreditsText = Assets.CreditsText;
 		menu.Credits.Content = Build.Many<tk2dTextMesh>(2, "Content", menu.Credits.transform);
+		BuildTitle(menu);
 		Build.Finish();
 	}
 }

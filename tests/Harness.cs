@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -19,7 +22,10 @@ public sealed class Harness : IDisposable
 		Directory.CreateDirectory(Home);
 		Environment.SetEnvironmentVariable("HOME", Home);
 		Console.SetOut(screen);
+		FreshProcess();
 		Session.Boot(firstScene);
+		// A few frames: the first scene boots MainScene, which comes up with its managers.
+		Session.Wait(0.1f);
 	}
 
 	public void Run(string commands)
@@ -41,6 +47,37 @@ public sealed class Harness : IDisposable
 	public void ToMainMenu()
 	{
 		Run("wait 2.5\npress Confirm\nwait 0.5");
+	}
+
+	static Dictionary<FieldInfo, object> firstValues;
+
+	// Each test plays a new run of the game, as a new process would: the game's and the host's static fields go back to the
+	// values they had before the first run (lists and dictionaries empty).
+	static void FreshProcess()
+	{
+		List<FieldInfo> fields = new List<FieldInfo>();
+		foreach (Assembly assembly in new[] { typeof(GameController).Assembly, typeof(Session).Assembly })
+			foreach (Type type in assembly.GetTypes())
+				if (!type.ContainsGenericParameters)
+					foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!field.IsLiteral && !field.IsInitOnly)
+							fields.Add(field);
+		if (firstValues == null)
+		{
+			firstValues = new Dictionary<FieldInfo, object>();
+			foreach (FieldInfo field in fields)
+				firstValues[field] = field.GetValue(null);
+			return;
+		}
+		foreach (FieldInfo field in fields)
+		{
+			object value = firstValues[field];
+			if (value is IList && !(value is Array))
+				((IList)value).Clear();
+			if (value is IDictionary)
+				((IDictionary)value).Clear();
+			field.SetValue(null, value);
+		}
 	}
 
 	public void Dispose()

@@ -24,6 +24,9 @@ namespace UnityEngine
 
 		// One frame: input and time advance; Start for components not yet started; Update; LateUpdate; then the due Destroy
 		// calls, then the scene loads and unloads asked for, in call order.
+		// A development build (Debug.isDebugBuild), as the player is built for testing; kept across Reset.
+		public static bool DevelopmentBuild;
+
 		public static void Frame(float step)
 		{
 			Input.NextFrame();

@@ -37,7 +37,7 @@ public static class Build
 	}
 
 	// Gives every field that the scene left empty a part of its kind, as a scene's objects would have: art (text, sprites, animators,
-	// plain objects) and the game's views and menus as children, each filled the same way; a field whose kind sits on the object or
+	// plain objects; a prefab field stays empty) and the game's views and menus as children, each filled the same way; a field whose kind sits on the object or
 	// above it points there. Things the world holds (monsters, items, skills, NPCs, interactables, singletons) stay as the scene set
 	// them. Runs at the end of each build, before anything wakes.
 	public static void Finish()
@@ -73,7 +73,7 @@ public static class Build
 	static object Part(Type type, string name, Transform parent)
 	{
 		if (type == typeof(GameObject))
-			return Obj(name, parent);
+			return name.Contains("Prefab") ? null : Obj(name, parent);
 		if (type == typeof(Transform))
 			return Obj(name, parent).transform;
 		if (type == typeof(AudioClip))

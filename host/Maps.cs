@@ -22,6 +22,7 @@ public static class Maps
 	static readonly Dictionary<string, GameObject> areas = new Dictionary<string, GameObject>();
 	static readonly List<MapData> maps = new List<MapData>();
 	static readonly Dictionary<string, List<Action>> extras = new Dictionary<string, List<Action>>();
+	static readonly List<KeyValuePair<Component, string>> unset = new List<KeyValuePair<Component, string>>();
 	static tk2dSpriteCollectionData tiles;
 
 	// The map being built.
@@ -85,6 +86,9 @@ public static class Maps
 				foreach (Action add in more)
 					add();
 			Build.Finish();
+			foreach (KeyValuePair<Component, string> field in unset)
+				field.Key.GetType().GetField(field.Value).SetValue(field.Key, null);
+			unset.Clear();
 			Settings = null;
 			TileMap = null;
 		});
@@ -98,6 +102,13 @@ public static class Maps
 		if (!extras.TryGetValue(sceneName, out more))
 			extras[sceneName] = more = new List<Action>();
 		more.Add(build);
+	}
+
+	// A field of a thing in the map that stays empty (the finish of the build gives every empty field a blank part): an optional
+	// item, prefab or object that the thing's code tests for null.
+	public static void Unset(Component thing, string field)
+	{
+		unset.Add(new KeyValuePair<Component, string>(thing, field));
 	}
 
 	public static MapData Data(string sceneName)

@@ -37,7 +37,10 @@ public static partial class Scenes
 
 	static void MainScene()
 	{
-		// The player starts before the game controller, whose test setup uses the follower that the player's Start creates.
+		// The input controller updates first, as the code asks of it; the player starts before the game controller, whose test setup
+		// uses the follower that the player's Start creates.
+		GameObject controllerObject = Build.Obj("GameController");
+		controllerObject.AddComponent<InputController>();
 		PlayerController player = Build.Add<PlayerController>("Player");
 		Build.Add<tk2dSprite>(player);
 		Build.Add<tk2dSpriteAnimator>(player);
@@ -49,11 +52,9 @@ public static partial class Scenes
 		player.Rank = Build.Add<KeeperRank>(player);
 		player.FollowerClass = Assets.Follower;
 
-		GameObject controllerObject = Build.Obj("GameController");
 		GameController game = Game = controllerObject.AddComponent<GameController>();
 		controllerObject.AddComponent<CombatController>();
 		controllerObject.AddComponent<GameStateManager>();
-		controllerObject.AddComponent<InputController>();
 		controllerObject.AddComponent<TargetSelector>();
 		game.ProgressManager = Build.Add<ProgressManager>("ProgressManager");
 		game.SaveGameManager = Build.Add<SaveGameManager>("SaveGameManager");

@@ -56,8 +56,13 @@ public class AndCondition : ScriptCondition
 
    public override bool Evaluate()
    {
-      // The counters are never reset here, so after the first pass this stays true.
       return inputsReceived >= inputCount;
+   }
+
+   public override void FinishNode(ScriptImpulse impulse)
+   {
+      // Passing on starts a new round, so the next pass again waits for every input.
+      inputsReceived = 0;
    }
 
    public override bool IsFinished()

@@ -72,6 +72,12 @@ public class InventoryMenu : MonoBehaviour
 	}
 	protected void OnItemHovered(MenuListItem item)
 	{
+		// Using up the last item leaves nothing selected: the tooltip just closes.
+		if (item == null)
+		{
+			ItemTooltip.Close();
+			return;
+		}
 		ItemTooltip.Open(((InventoryItem)item.Displayable).Item, ((InventoryItem)item.Displayable).Variation);
 	}
 	protected void OnItemSelected(MenuListItem item)

@@ -158,15 +158,11 @@ public class MonsterManager : MonoBehaviour
             monster.Equipment.Equip(evolveFromMonster.Equipment.GetEquipment(EquipmentManager.EquipmentSlot.Accessorie3), EquipmentManager.EquipmentSlot.Accessorie3);
             monster.Equipment.Equip(evolveFromMonster.Equipment.GetEquipment(EquipmentManager.EquipmentSlot.Accessorie4), EquipmentManager.EquipmentSlot.Accessorie4);
 
-            // Meals are fed from last to first and then appended in their original order, so
-            // RecentMeals ends up in the same order as on the old form.
+            // Meals are fed from last to first (Feed puts each in front), so RecentMeals ends up in
+            // the same order as on the old form.
             for (int i = evolveFromMonster.RecentMeals.Count - 1; i >= 0; i--)
             {
                 monster.Feed(evolveFromMonster.RecentMeals[i]);
-            }
-            foreach (Food meal in evolveFromMonster.RecentMeals)
-            {
-                monster.RecentMeals.Add(meal);
             }
 
             if (PlayerController.Instance.Follower.Monster == evolveFromMonster)

@@ -83,7 +83,7 @@ public class SaveGameMenu : MonoBehaviour {
 
         this.HeaderText.text = newGame ? Utils.LOCA("Select save slot", ELoca.UI) : Utils.LOCA("Load Game", ELoca.UI);
         this.MenuList.Open(true);
-        this.MenuList.SelectList((first_selectable + 1) / 3, false, -1);
+        this.MenuList.SelectList(first_selectable / 3, false, -1);
         this.MenuList.SelectByIndex(first_selectable % 3, false);
     }
 

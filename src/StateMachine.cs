@@ -97,25 +97,27 @@ public class StateMachine<T> where T : struct, Enum
 		int change = changeCount;
 
 		State state = CurrentState;
-		if (state.UpdateFunction != null)
+		try
 		{
-			state.UpdateFunction();
-			if (change != changeCount)
+			if (state.UpdateFunction != null)
 			{
-				return;
+				state.UpdateFunction();
 			}
 		}
-
-		if (duration > 0f && !timedOut && timePassed >= duration)
+		finally
 		{
-			timedOut = true;
-			if (state.TimeoutFunction != null)
+			// The time runs out even when the update function fails, so the machine never hangs in a state.
+			if (change == changeCount && duration > 0f && !timedOut && timePassed >= duration)
 			{
-				state.TimeoutFunction();
-			}
-			if (change == changeCount && state.FollowUpState.HasValue)
-			{
-				SetState(state.FollowUpState.Value);
+				timedOut = true;
+				if (state.TimeoutFunction != null)
+				{
+					state.TimeoutFunction();
+				}
+				if (change == changeCount && state.FollowUpState.HasValue)
+				{
+					SetState(state.FollowUpState.Value);
+				}
 			}
 		}
 	}

@@ -80,6 +80,8 @@ public static class Build
 			return AudioClip.Create(name, 44100, 1, 44100, false);
 		if (type.Assembly == typeof(GameObject).Assembly && typeof(UnityEngine.Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(GameObject))
 			return typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : Activator.CreateInstance(type, true);
+		if (type == typeof(tk2dBaseSprite))
+			type = typeof(tk2dSprite);
 		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
 			return null;
 		for (Transform t = parent; t != null; t = t.parent)
@@ -88,8 +90,6 @@ public static class Build
 			if (above != null)
 				return above;
 		}
-		if (type == typeof(tk2dBaseSprite))
-			type = typeof(tk2dSprite);
 		if (type == typeof(tk2dSpriteAnimator))
 		{
 			GameObject go = Obj(name, parent);

@@ -176,8 +176,8 @@ public static partial class Scenes
 			Chest(6, 2, 1, Assets.MonsterBell, 1, 0);
 			if (Assets.Monsters != null)
 			{
-				Encounter(1, 24, 2, 1, Assets.Blob);
-				Encounter(2, 44, 4, 5, Assets.Ninki, Assets.Pebblet);
+				Encounter(1, 20, 2, 1, Assets.Blob);
+				Encounter(2, 50, 4, 5, Assets.Ninki, Assets.Pebblet);
 			}
 		});
 	}

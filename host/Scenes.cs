@@ -123,8 +123,10 @@ public static partial class Scenes
 		Build.Add<tk2dTextMesh>("Notice", menu.EAIntro.transform).text = "Early Access";
 		menu.SaveGameMenu = Build.Add<SaveGameMenu>("SaveGameMenu", menu.transform);
 		menu.SaveGameMenu.MainMenu = menu;
-		menu.SaveGameMenu.MenuList = Build.List("MenuList", menu.SaveGameMenu.transform, 3);
+		// The browser opens and hides itself through its menu list, which shows and hides its own object.
+		menu.SaveGameMenu.MenuList = Build.Add<MenuList>(menu.SaveGameMenu);
 		menu.SaveGameMenu.MenuList.MenuItemPrefab = Assets.SaveSlot;
+		menu.SaveGameMenu.MenuList.MaxItemsPerList = 3;
 		menu.Credits = Build.Add<Credits>("Credits", menu.transform);
 		menu.Credits.MainMenu = menu;
 		menu.Credits.CreditsText = Assets.CreditsText;

@@ -48,7 +48,7 @@ public class tk2dTextMesh : MonoBehaviour
 	internal static void Render()
 	{
 		System.Collections.Generic.HashSet<tk2dTextMesh> done = new System.Collections.Generic.HashSet<tk2dTextMesh>();
-		foreach (tk2dTextMesh mesh in changed.ToArray())
+		foreach (tk2dTextMesh mesh in changed)
 			if (mesh != null && done.Add(mesh) && mesh.shown && mesh.gameObject.activeInHierarchy && mesh._text.Length > 0) mesh.Print();
 		changed.Clear();
 	}

@@ -95,6 +95,7 @@ public static partial class Assets
 		Tree(Koi, L(WaterJet), L(WaterJet2, Focus), L(Gust, Relentless), L(KeenEye));
 		Tree(Koi, L(Mend), L(Mend2, Vitality), L(Hex), L(Recuperate));
 		AI(Koi, L(Mend), L(Hex));
+		Explore(Koi, SwimExplore());
 
 		Ninki = MakeMonster("Ninki", 22, true, 4, 4, 3, 3, 4, 3, 2, "A shadowy flyer. A catalyst can make it grow.");
 		Skills(Ninki, DoubleStrike, WaterWeakness, EarthResistance);
@@ -107,6 +108,7 @@ public static partial class Assets
 		Tree(Emberling, L(Ember), L(Fireball, Focus), L(Fireball2, Relentless), L(KeenEye));
 		Tree(Emberling, L(WarCry), L(Charge, Vitality), L(Hex), L(Recuperate));
 		AI(Emberling, L(Fireball), L(WarCry));
+		Explore(Emberling, LightExplore("Glow", "Lights up dark places around the keeper."));
 
 		Galecat = MakeMonster("Galecat", 24, false, 6, 3, 3, 4, 3, 4, 2, "A cat that runs with the wind.");
 		Skills(Galecat, Slash, EarthWeakness, WindResistance);
@@ -140,7 +142,7 @@ public static partial class Assets
 		Tree(NinkiNanka, L(Hex), L(Fireball, Focus), L(Fireball2, Charge), L(Relentless));
 		AI(NinkiNanka, L(Fireball, Hex), L(Rend));
 
-		Monsters = L(WolfFamiliar, FaeFamiliar, Blob, Koi, Ninki, Emberling, Galecat, Pebblet, Minitaur, Monk, NinkiNanka);
+		Monsters = L(WolfFamiliar, FaeFamiliar, Blob, Pebblet, Ninki, Emberling, Galecat, Koi, Minitaur, Monk, NinkiNanka);
 		MinitaurChampion.GetComponent<PassiveChampion>().EncounterMonsters = L(Minitaur, Pebblet);
 		MonkChampion.GetComponent<PassiveChampion>().EncounterMonsters = L(Monk);
 	}
@@ -452,6 +454,16 @@ public static partial class Assets
 		light.Name = name;
 		light.Description = description;
 		return light.gameObject;
+	}
+
+	static GameObject SwimExplore()
+	{
+		SwimAbility swim = Blank("Swim", typeof(SwimAbility)).GetComponent<SwimAbility>();
+		swim.Name = "Swim";
+		swim.Description = "Lets the keeper swim in deep water.";
+		swim.UsableInWater = true;
+		swim.UsableOutsideWater = false;
+		return swim.gameObject;
 	}
 
 	static void Explore(GameObject monster, GameObject ability)

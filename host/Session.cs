@@ -16,7 +16,7 @@ public static class Session
 	public static void Boot(string firstScene = "MainMenu")
 	{
 		// The game keeps its saves and settings in the user's documents folder.
-		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents"));
+		System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile, Environment.SpecialFolderOption.DoNotVerify), "Documents"));
 		EnginePlayer.Reset();
 		Assets.Create();
 		Scenes.Register();

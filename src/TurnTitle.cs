@@ -9,6 +9,7 @@ public class TurnTitle : MonoBehaviour
 		base.gameObject.SetActive(true);
 		this.isVisible = true;
 		this.TextName.text = text;
+		this.TextName.transform.localScale = Vector3.one;
 		ColorTween.StartTween(this.Background.gameObject, GameDefines.BlackZeroA, GameDefines.BlackAlpha(0.85f), 0.3f, ColorTween.Type.Linear, 0f, false, 0, false);
 		ScaleTween.StartTween(this.Background.gameObject, new Vector2(1.2f, 2f), Vector2.one, 0.3f, ScaleTween.Type.Linear, 0f);
 		ColorTween.StartTween(this.TextName.gameObject, GameDefines.GrayZeroA, GameDefines.Gray, 0.4f, ColorTween.Type.Linear, 0f, false, 0, false);
@@ -50,7 +51,7 @@ public class TurnTitle : MonoBehaviour
 			ScaleTween.StartTween(this.Copies[i].gameObject, Vector2.one, new Vector2(2f, 0f), 0.2f, ScaleTween.Type.Accelerated, 0f);
 			ScaleTween.StartTween(this.Copies[i + this.Copies.Count / 2].gameObject, Vector2.one, new Vector2(2f, 0f), 0.2f, ScaleTween.Type.Accelerated, 0f);
 		}
-		// The title collapses vertically and is not deactivated; Show turns it back on and resets
+		// The title collapses vertically and is not deactivated; Show restores its scale and resets
 		// its tweens.
 		ScaleTween.StartTween(this.TextName.gameObject, Vector2.one, new Vector2(1f, 0f), 0.2f, ScaleTween.Type.Accelerated, 0f);
 		ColorTween.StartTween(this.Background.gameObject, GameDefines.BlackAlpha(0.85f), GameDefines.BlackZeroA, 0.2f, ColorTween.Type.Linear, 0f, false, 0, false);

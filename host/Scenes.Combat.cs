@@ -133,7 +133,7 @@ public static partial class Scenes
 		cui.MonsterInfo = Build.Add<MonsterInfo>("MonsterInfo", root);
 		cui.MonsterInfo.Weaknesses = Build.Many<ResistView>(3, "Weakness", cui.MonsterInfo.transform);
 		cui.MonsterInfo.Resistances = Build.Many<ResistView>(3, "Resistance", cui.MonsterInfo.transform);
-		cui.MonsterInfo.Stats = CombatAssets.StatsView(cui.MonsterInfo.transform);
+		cui.MonsterInfo.Stats = StatsView(cui.MonsterInfo.transform);
 
 		// A banner that reads "Victory!" while the fighters jump.
 		cui.VictoryScreen = Build.Add<VictoryScreen>("VictoryScreen", root);
@@ -216,24 +216,6 @@ public static class CombatAssets
 		MenuList list = Build.List(name, parent, 4);
 		list.MenuItemPrefab = ActionItem;
 		return list;
-	}
-
-	public static BaseStatsView StatsView(Transform parent)
-	{
-		BaseStatsView view = Build.Add<BaseStatsView>("Stats", parent);
-		view.IconAttack = StatIcon("Attack", view.transform);
-		view.IconMagic = StatIcon("Magic", view.transform);
-		view.IconDefense = StatIcon("Defense", view.transform);
-		view.IconHealth = StatIcon("Health", view.transform);
-		view.IconMana = StatIcon("Mana", view.transform);
-		return view;
-	}
-
-	static BaseStatIcon StatIcon(string name, Transform parent)
-	{
-		BaseStatIcon icon = Build.Add<BaseStatIcon>(name, parent);
-		icon.bars = Build.Many<tk2dTiledSprite>(10, "Bar", icon.transform);
-		return icon;
 	}
 
 	public static BackupMonsterList BackupList(string name, Transform parent)

@@ -23,6 +23,8 @@ public sealed class Harness : IDisposable
 		Environment.SetEnvironmentVariable("HOME", Home);
 		Console.SetOut(screen);
 		FreshProcess();
+		// The same dice in every run, whatever ran before.
+		UnityEngine.Random.InitState(1);
 		Session.Boot(firstScene);
 		// A few frames: the first scene boots MainScene, which comes up with its managers.
 		Session.Wait(0.1f);

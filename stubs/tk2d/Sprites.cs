@@ -137,8 +137,8 @@ public class tk2dSprite : tk2dBaseSprite
 {
 }
 
-// A nine-sliced box of any size: dimensions are its width and height in units.
-public class tk2dSlicedSprite : tk2dBaseSprite
+// A sprite drawn over an area of any size: dimensions are its width and height in units.
+public abstract class tk2dAreaSprite : tk2dBaseSprite
 {
 	[SerializeField] Vector2 _dimensions = new Vector2(50f, 50f);
 	[SerializeField] Anchor _anchor = Anchor.LowerLeft;
@@ -160,27 +160,14 @@ public class tk2dSlicedSprite : tk2dBaseSprite
 	public override Bounds GetUntrimmedBounds() { return GetBounds(); }
 }
 
-// A sprite repeated over an area of any size: dimensions are its width and height in units.
-public class tk2dTiledSprite : tk2dBaseSprite
+// A nine-sliced box.
+public class tk2dSlicedSprite : tk2dAreaSprite
 {
-	[SerializeField] Vector2 _dimensions = new Vector2(50f, 50f);
-	[SerializeField] Anchor _anchor = Anchor.LowerLeft;
+}
 
-	public Vector2 dimensions
-	{
-		get { return _dimensions; }
-		set { _dimensions = value; }
-	}
-
-	public Anchor anchor
-	{
-		get { return _anchor; }
-		set { _anchor = value; }
-	}
-
-	public override Bounds GetBounds() { return Scaled(Anchored(_dimensions, _anchor)); }
-
-	public override Bounds GetUntrimmedBounds() { return GetBounds(); }
+// A sprite repeated over its area.
+public class tk2dTiledSprite : tk2dAreaSprite
+{
 }
 
 // A sprite showing only part of itself: the region from clipBottomLeft to clipTopRight, in fractions of the sprite (0..1).

@@ -121,6 +121,17 @@ public static class Session
 
 	static MenuListItem cursor;
 
+	// An item's own text, or else the first text shown on it (a save slot shows its hero's name, a monster button its name).
+	static string Label(MenuListItem item)
+	{
+		if (item.Text != null && item.Text.text.Length > 0)
+			return item.Text.text;
+		foreach (tk2dTextMesh text in item.GetComponentsInChildren<tk2dTextMesh>())
+			if (text.text.Length > 0)
+				return text.text;
+		return string.Empty;
+	}
+
 	// The selection arrows are drawn, not written: the item they point at is printed as "> text" when it changes.
 	public static void ShowCursor()
 	{
@@ -128,8 +139,8 @@ public static class Session
 		foreach (MenuList list in UnityEngine.Object.FindObjectsOfType<MenuList>())
 			if (list.IsSelecting && !list.IsLocked && list.CurrentSelected != null)
 				selected = list.CurrentSelected;
-		if (selected != null && selected != cursor && selected.Text != null)
-			Console.WriteLine("> " + selected.Text.text);
+		if (selected != null && selected != cursor)
+			Console.WriteLine("> " + Label(selected));
 		cursor = selected;
 	}
 }

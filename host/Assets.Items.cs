@@ -6,26 +6,25 @@ using UnityEngine;
 // catalyst and rewards they are.
 public static partial class Assets
 {
-	// Every item prefab (the cheat menu's list), and by kind.
-	public static List<GameObject> Items, Foods, Consumables, CombatItems, Equipments, Materials, Eggs, Uniques;
+	// Every item prefab (the cheat menu's list).
+	public static List<GameObject> Items;
 
 	// Consumables used on a monster (Food, LevelBadge, SkillPotion, SkillResetter, ShiftStone) and without one (LootBox, CrystalShard,
 	// MonsterBell).
-	public static GameObject Apple, Meat, Berry, LevelBadge, SkillPotion, SkillResetter, ShiftStone, SwitchStone, ClearStone, LootBox,
-		CrystalShard, MonsterBell;
+	public static GameObject Apple, Meat, Berry, LevelBadge, SkillPotion, ShiftStone, ClearStone, LootBox, CrystalShard, MonsterBell;
 
 	// Combat consumables (CombatConsumable with its EffectAction); the smoke bomb retreats.
-	public static GameObject Potion, Antidote, SmokeBomb;
+	public static GameObject Potion, SmokeBomb;
 
 	// Equipment: the start weapon every new monster wears (MonsterManager.DefaultWeapon), two weapons (the sword upgrades to
 	// WoodenSword2 with IronOre), accessories; and the craft materials.
-	public static GameObject TrainingClaws, WoodenSword, WoodenSword2, OakStaff, IronRing, GuardCharm, LuckyCharm;
+	public static GameObject TrainingClaws, WoodenSword, WoodenSword2, OakStaff, IronRing;
 	public static GameObject IronOre, FaeDust;
 
 	// Eggs by monster (Egg.Monster), the catalyst that evolves Ninki into Ninki Nanka, a key and its area (the world's "Keeper
 	// Stronghold" area: the doors of its maps open with it), the unique items.
 	public static Dictionary<GameObject, GameObject> EggOf;
-	public static GameObject ShadowCatalyst, StrongholdKey, KeyArea, DoubleJumpBoots, WarmUnderwear;
+	public static GameObject ShadowCatalyst, StrongholdKey, KeyArea, DoubleJumpBoots;
 
 	static partial void CreateItems()
 	{
@@ -34,15 +33,14 @@ public static partial class Assets
 		Apple = MakeFood("Apple", 10, EStat.Health, 30f, 1);
 		Meat = MakeFood("Meat", 15, EStat.Attack, 4f, 1);
 		Berry = MakeFood("Berry", 15, EStat.Magic, 4f, 1);
-		Foods = L(Apple, Meat, Berry);
 
 		global::LevelBadge badge = Consumable<global::LevelBadge>("Level Badge", 100, "Raises a monster below level 15 by one level");
 		badge.MaxLevel = 15;
 		LevelBadge = badge.gameObject;
 		SkillPotion = Consumable<global::SkillPotion>("Skill Potion", 200, "Gives a monster one more skill point (once per monster)").gameObject;
-		SkillResetter = Consumable<global::SkillResetter>("Forget-Me-Not", 150, "Gives back all the skill points a monster spent").gameObject;
+		Consumable<global::SkillResetter>("Forget-Me-Not", 150, "Gives back all the skill points a monster spent");
 		ShiftStone = Stone("Shift Stone", global::ShiftStone.EStoneType.ShiftStone, "Shifts a monster to light or dark");
-		SwitchStone = Stone("Switch Stone", global::ShiftStone.EStoneType.SwitchStone, "Switches a shifted monster to the other shift");
+		Stone("Switch Stone", global::ShiftStone.EStoneType.SwitchStone, "Switches a shifted monster to the other shift");
 		ClearStone = Stone("Clear Stone", global::ShiftStone.EStoneType.ClearStone, "Takes the shift from a shifted monster");
 		global::LootBox loot = Consumable<global::LootBox>("Loot Box", 50, "Holds a random item");
 		loot.SFXGetReward = AudioClip.Create("GetReward", 22050, 1, 44100, false);
@@ -54,7 +52,6 @@ public static partial class Assets
 		global::MonsterBell bell = Consumable<global::MonsterBell>("Monster Bell", 60, "Brings back the monsters of every beaten encounter around");
 		bell.SFXBell = AudioClip.Create("Bell", 22050, 1, 44100, false);
 		MonsterBell = bell.gameObject;
-		Consumables = L(LevelBadge, SkillPotion, SkillResetter, ShiftStone, SwitchStone, ClearStone, LootBox, CrystalShard, MonsterBell);
 
 		GameObject potionEffect = Action("Potion", "icon_potion", ETargetType.SingleAlly, 0, 1f);
 		Heal(potionEffect, 150f, 0f, 0.3f).IsPotion = true;
@@ -63,13 +60,11 @@ public static partial class Assets
 		ActionRemoveDebuff cleanse = antidoteEffect.AddComponent<ActionRemoveDebuff>();
 		cleanse.Count = 3;
 		cleanse.Delay = 0.2f;
-		Antidote = CombatItem("Antidote", 20, antidoteEffect, string.Empty, false);
+		CombatItem("Antidote", 20, antidoteEffect, string.Empty, false);
 		SmokeBomb = CombatItem("Smoke Bomb", 30, null, "Retreat from a fight with wild monsters", true);
-		CombatItems = L(Potion, Antidote, SmokeBomb);
 
 		IronOre = Material("Iron Ore", 20, "Smiths use it to upgrade equipment");
 		FaeDust = Material("Fae Dust", 40, "Glittering dust, used to upgrade equipment");
-		Materials = L(IronOre, FaeDust);
 
 		TrainingClaws = Weapon<Equipment>("Training Claws", 0, "icon_weapon", e => e.Attack = 2);
 		WoodenSword2 = Weapon<Equipment>("Wooden Sword", 160, "icon_sword", e => { e.Attack = 10; e.CritChance = 0.05f; });
@@ -81,22 +76,19 @@ public static partial class Assets
 		});
 		OakStaff = Weapon<Equipment>("Oak Staff", 80, "icon_staff", e => { e.Magic = 6; e.HealBonus = 0.1f; });
 		IronRing = Accessory<Equipment>("Iron Ring", 60, Equipment.EquipmentType.Ring, e => { e.Defense = 4; e.Health = 20; });
-		GuardCharm = Accessory<EquipmentShield>("Guard Charm", 90, Equipment.EquipmentType.Necklace, e =>
+		Accessory<EquipmentShield>("Guard Charm", 90, Equipment.EquipmentType.Necklace, e =>
 		{
 			e.ShieldAmount = 30;
 			e.ShieldType = EquipmentShield.EShieldType.OnStartCombat;
 		});
-		LuckyCharm = Accessory<EquipmentAddBuff>("Lucky Charm", 90, Equipment.EquipmentType.Misc, e => e.CritChance = 0.03f);
-		Equipments = L(TrainingClaws, WoodenSword, WoodenSword2, OakStaff, IronRing, GuardCharm, LuckyCharm);
+		Accessory<EquipmentAddBuff>("Lucky Charm", 90, Equipment.EquipmentType.Misc, e => e.CritChance = 0.03f);
 
-		Eggs = new List<GameObject>();
 		EggOf = new Dictionary<GameObject, GameObject>();
 		foreach (GameObject monster in Monsters)
 		{
 			Egg egg = Item<Egg>(monster.GetComponent<Monster>().Name + " Egg", 100 + 50 * monster.GetComponent<Monster>().DifficultyRating);
 			egg.Monster = monster;
 			EggOf[monster] = egg.gameObject;
-			Eggs.Add(egg.gameObject);
 		}
 
 		Catalyst catalyst = Item<Catalyst>("Shadow Catalyst", 300);
@@ -111,8 +103,7 @@ public static partial class Assets
 		StrongholdKey = key.gameObject;
 
 		DoubleJumpBoots = Unique("Double Jump Boots", EUniqueItemId.DoubleJumpBoots, "icon_boots", "Jump once more in the air");
-		WarmUnderwear = Unique("Warm Underwear", EUniqueItemId.WarmUnderwear, "icon_underwear", "Keeps the cold water from hurting");
-		Uniques = L(DoubleJumpBoots, WarmUnderwear);
+		Unique("Warm Underwear", EUniqueItemId.WarmUnderwear, "icon_underwear", "Keeps the cold water from hurting");
 
 		loot.Loot = L(Apple, Potion, IronOre, IronRing, SkillPotion);
 

@@ -111,11 +111,6 @@ public static class Maps
 		unset.Add(new KeyValuePair<Component, string>(thing, field));
 	}
 
-	public static MapData Data(string sceneName)
-	{
-		return maps.Find(m => m.SceneName == sceneName);
-	}
-
 	static void Begin(MapData data)
 	{
 		GameObject settings = Build.Obj("MapSettings");

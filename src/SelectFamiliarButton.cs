@@ -9,12 +9,4 @@ public class SelectFamiliarButton : MonoBehaviour
 	public MenuListItem MenuItem;
 	public GameObject FamiliarPrefab;
 	public GameObject FamiliarSprite;
-
-	private void Awake()
-	{
-		if (MenuItem == null)
-		{
-			MenuItem = GetComponent<MenuListItem>();
-		}
-	}
 }

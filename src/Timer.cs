@@ -16,7 +16,6 @@ public class Timer : MonoBehaviour
 		public TimeoutFunction Function;
 		public TimeoutFunctionMonster MonsterFunction;
 		public Monster Monster;
-		public bool Flag;
 
 		public void Execute()
 		{
@@ -47,16 +46,16 @@ public class Timer : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The flag is kept with the timer; only BreakablePlatform sets it, and nothing reads it.
+	/// Only BreakablePlatform passes the flag, and nothing reads it, so it is not kept.
 	/// </summary>
 	public static void StartTimer(GameObject owner, float delay, TimeoutFunction function, bool flag = false)
 	{
-		AddTimer(owner, new TimerEntry { TimeLeft = delay, Function = function, Flag = flag });
+		AddTimer(owner, new TimerEntry { TimeLeft = delay, Function = function });
 	}
 
 	public static void StartTimer(GameObject owner, float delay, TimeoutFunctionMonster function, Monster monster, bool flag = false)
 	{
-		AddTimer(owner, new TimerEntry { TimeLeft = delay, MonsterFunction = function, Monster = monster, Flag = flag });
+		AddTimer(owner, new TimerEntry { TimeLeft = delay, MonsterFunction = function, Monster = monster });
 	}
 
 	/// <summary>

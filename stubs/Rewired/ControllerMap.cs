@@ -11,7 +11,6 @@ namespace Rewired
 	public enum ControllerType
 	{
 		Keyboard,
-		Mouse,
 		Joystick
 	}
 
@@ -84,16 +83,14 @@ namespace Rewired
 	public sealed class ControllerMap
 	{
 		internal readonly ControllerType controllerType;
-		internal readonly int controllerId;
 		internal readonly string categoryName;
 		internal readonly string layoutName;
 		internal bool enabled = true;
 		readonly List<ActionElementMap> elements = new List<ActionElementMap>();
 
-		internal ControllerMap(ControllerType controllerType, int controllerId, string categoryName, string layoutName)
+		internal ControllerMap(ControllerType controllerType, string categoryName, string layoutName)
 		{
 			this.controllerType = controllerType;
-			this.controllerId = controllerId;
 			this.categoryName = categoryName;
 			this.layoutName = layoutName;
 		}
@@ -154,11 +151,11 @@ namespace Rewired
 		}
 
 		// The map that ToXmlString wrote, for that controller; bindings of unknown actions or keys are left out.
-		internal static ControllerMap FromXml(string xml, ControllerType controllerType, int controllerId)
+		internal static ControllerMap FromXml(string xml, ControllerType controllerType)
 		{
 			XElement root = XElement.Parse(xml);
 			if (root.Name.LocalName != controllerType + "Map") throw new FormatException("Not a " + controllerType + " map: " + root.Name.LocalName);
-			ControllerMap map = new ControllerMap(controllerType, controllerId, (string)root.Attribute("categoryName") ?? "Default", (string)root.Attribute("layoutName") ?? "Default");
+			ControllerMap map = new ControllerMap(controllerType, (string)root.Attribute("categoryName") ?? "Default", (string)root.Attribute("layoutName") ?? "Default");
 			foreach (XElement e in root.Elements("ActionElementMap"))
 			{
 				InputAction action = ReInput.GetAction((string)e.Attribute("actionName"));

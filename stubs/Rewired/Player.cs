@@ -56,7 +56,7 @@ namespace Rewired
 					{
 						try
 						{
-							ControllerMap map = ControllerMap.FromXml(xml, controllerType, controllerId);
+							ControllerMap map = ControllerMap.FromXml(xml, controllerType);
 							keyboardMaps.RemoveAll(m => m.categoryName == map.categoryName && m.layoutName == map.layoutName);
 							keyboardMaps.Add(map);
 							added++;

@@ -71,7 +71,7 @@ namespace Rewired
 		// The default keyboard map: category "Default", layout "Default".
 		internal static ControllerMap DefaultKeyboardMap()
 		{
-			ControllerMap map = new ControllerMap(ControllerType.Keyboard, 0, "Default", "Default");
+			ControllerMap map = new ControllerMap(ControllerType.Keyboard, "Default", "Default");
 			map.Add(RewiredConsts.Action.Confirm, KeyCode.Return, Pole.Positive);
 			map.Add(RewiredConsts.Action.Cancel, KeyCode.Escape, Pole.Positive);
 			map.Add(RewiredConsts.Action.Cancel, KeyCode.Backspace, Pole.Positive);

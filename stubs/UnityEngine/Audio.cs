@@ -6,11 +6,9 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
-		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
 
-		AudioClip() { channels = 1; frequency = 44100; }
+		AudioClip() { frequency = 44100; }
 
 		// A clip of lengthSamples samples; 0 samples makes a clip without an end.
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
@@ -18,7 +16,6 @@ namespace UnityEngine
 			AudioClip clip = new AudioClip();
 			clip.name = name;
 			clip.samples = lengthSamples;
-			clip.channels = channels;
 			clip.frequency = frequency;
 			return clip;
 		}

@@ -23,7 +23,6 @@ namespace UnityEngine
 	{
 		ExclusiveFullScreen,
 		FullScreenWindow,
-		MaximizedWindow,
 		Windowed
 	}
 

@@ -112,13 +112,6 @@ namespace UnityEngine
 			return l.ToArray();
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = ownTransform; t != null; t = t.parentTransform)
-				if (t.go.ActiveChain) { T c = t.go.GetComponent<T>(); if (c != null) return c; }
-			return default(T);
-		}
-
 		static void Collect<T>(GameObject go, List<T> l, bool includeInactive, bool selfOnly)
 		{
 			foreach (Component c in go.components) if (c is T t) l.Add(t);

@@ -94,18 +94,10 @@ namespace UnityEngine
 		//
 		// Instantiate
 		//
-		public static Object Instantiate(Object original) { return Clone(original, null, false, Vector3.zero, Quaternion.identity, true); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, Vector3.zero, Quaternion.identity, false); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, false, Vector3.zero, Quaternion.identity, instantiateInWorldSpace); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, true, position, rotation, true); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, true, position, rotation, true); }
+		public static Object Instantiate(Object original) { return Clone(original); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
 
-		static Object Clone(Object original, Transform parent, bool hasPose, Vector3 position, Quaternion rotation, bool worldSpace)
+		static Object Clone(Object original)
 		{
 			if (!Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -128,10 +120,9 @@ namespace UnityEngine
 				if (c is Behaviour b) ((Behaviour)copy).enabledFlag = b.enabledFlag;
 			}
 			Transform t = root.transform;
-			if (parent != null) t.Link(parent);
-			else root.sceneData = SceneManager.Placement;
-			if (hasPose) { t.position = position; t.rotation = rotation; }
-			else if (worldSpace) { t.position = source.transform.position; t.rotation = source.transform.rotation; }
+			root.sceneData = SceneManager.Placement;
+			t.position = source.transform.position;
+			t.rotation = source.transform.rotation;
 			if (root.activeInHierarchy) EnginePlayer.WakeTree(root);
 			return (Object)map[original];
 		}

@@ -21,17 +21,10 @@ namespace UnityEngine
 				get { return system.loop; }
 				set { system.loop = value; }
 			}
-
-			public bool playOnAwake
-			{
-				get { return system.playOnAwake; }
-				set { system.playOnAwake = value; }
-			}
 		}
 
 		float duration = 5f;
 		bool loop = true;
-		bool playOnAwake = true;
 		bool playing;
 		bool paused;
 		float elapsed;
@@ -49,14 +42,9 @@ namespace UnityEngine
 			return loop || Elapsed() < duration;
 		}
 
-		public bool isPlaying { get { return playing && !paused && Running(); } }
-
 		void Awake()
 		{
-			if (playOnAwake)
-			{
-				Play();
-			}
+			Play();
 		}
 
 		public void Play()

@@ -8,11 +8,7 @@ public class tk2dCamera : MonoBehaviour
 	[SerializeField] float zoomFactor = 1f;
 
 	// Above 1 zooms in.
-	public float ZoomFactor
-	{
-		get { return zoomFactor; }
-		set { zoomFactor = value; }
-	}
+	public float ZoomFactor { get { return zoomFactor; } }
 
 	// The shown area at zoom 1, centred on the camera.
 	public Rect ScreenExtents

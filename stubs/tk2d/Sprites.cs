@@ -25,11 +25,7 @@ public abstract class tk2dBaseSprite : MonoBehaviour
 	[SerializeField] Vector3 _scale = Vector3.one;
 	[SerializeField] EShift shift;
 
-	public tk2dSpriteCollectionData Collection
-	{
-		get { return collection; }
-		set { collection = value; }
-	}
+	public tk2dSpriteCollectionData Collection { get { return collection; } }
 
 	public int spriteId
 	{
@@ -175,12 +171,6 @@ public class tk2dClippedSprite : tk2dBaseSprite
 {
 	[SerializeField] Vector2 _clipBottomLeft = Vector2.zero;
 	[SerializeField] Vector2 _clipTopRight = Vector2.one;
-
-	public Vector2 clipBottomLeft
-	{
-		get { return _clipBottomLeft; }
-		set { _clipBottomLeft = value; }
-	}
 
 	public Vector2 clipTopRight
 	{

@@ -3,7 +3,6 @@
 // a frame draws it once, after the frame's updates, so what a frame hides again before it is drawn is not printed.
 // Sizes are estimated from the font's fixed character advance and line height; inline colour codes (^CRRGGBBAA) take no room.
 using System;
-using System.Text;
 using UnityEngine;
 
 // A font as data (an asset): every character advances charWidth, every line takes lineHeight.
@@ -20,7 +19,6 @@ public class tk2dTextMesh : MonoBehaviour
 	[SerializeField] TextAnchor _anchor = TextAnchor.LowerLeft;
 	[SerializeField] tk2dFontData _font;
 	[SerializeField] float lineSpacing;
-	[SerializeField] int _wordWrapWidth;
 	// Between OnEnable and OnDisable: while a scene is still being built, its objects are not shown yet.
 	[NonSerialized] bool shown;
 
@@ -89,53 +87,17 @@ public class tk2dTextMesh : MonoBehaviour
 		set { lineSpacing = value; }
 	}
 
-	// Lines wider than this (in units) are wrapped at spaces; 0 means no wrapping.
-	public int wordWrapWidth
-	{
-		get { return _wordWrapWidth; }
-		set { _wordWrapWidth = value; }
-	}
-
 	float CharWidth { get { return _font != null ? _font.charWidth : 6f; } }
 
 	float LineHeight { get { return _font != null ? _font.lineHeight : 12f; } }
 
-	// The text as the mesh lays it out: wrapped at word boundaries to wordWrapWidth.
+	// The text as the mesh lays it out (no wrapping: the text breaks where its line breaks are).
 	public string FormatText(string source)
 	{
-		if (source == null) return string.Empty;
-		if (_wordWrapWidth <= 0) return source;
-		StringBuilder result = new StringBuilder();
-		string[] lines = source.Split('\n');
-		for (int l = 0; l < lines.Length; l++)
-		{
-			if (l > 0) result.Append('\n');
-			string[] words = lines[l].Split(' ');
-			float width = 0f;
-			for (int w = 0; w < words.Length; w++)
-			{
-				float wordWidth = VisibleLength(words[w]) * CharWidth;
-				if (w > 0)
-				{
-					if (width + CharWidth + wordWidth > _wordWrapWidth && width > 0f)
-					{
-						result.Append('\n');
-						width = 0f;
-					}
-					else
-					{
-						result.Append(' ');
-						width += CharWidth;
-					}
-				}
-				result.Append(words[w]);
-				width += wordWidth;
-			}
-		}
-		return result.ToString();
+		return source ?? string.Empty;
 	}
 
-	// Local bounds the string would take in this mesh (font, line spacing, wrapping and anchor as set).
+	// Local bounds the string would take in this mesh (font, line spacing and anchor as set).
 	public Bounds GetEstimatedMeshBoundsForString(string str)
 	{
 		string[] lines = FormatText(str).Split('\n');

@@ -27,6 +27,7 @@ public static partial class Assets
 		SaveGameSlot slot = SaveSlot.GetComponent<SaveGameSlot>();
 		slot.MenuListItem = SaveSlot.GetComponent<MenuListItem>();
 		slot.MenuListItem.DisplayWhenEmpty = true;
+		slot.PlayerName = Build.Add<tk2dTextMesh>("PlayerName", SaveSlot.transform);
 		slot.Monsters = Build.Many<SaveGameMonster>(6, "Monster", SaveSlot.transform);
 
 		Follower = Build.Prefab("Follower", typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(PlayerFollower), typeof(NPC));

@@ -77,6 +77,11 @@ public static partial class Scenes
 		ui.OptionsMenu.BaseOptions = Build.List("BaseOptions", ui.OptionsMenu.transform, 7);
 		ui.NameMenu = Build.Add<NameMenu>("NameMenu", ui.transform);
 		ui.PopupController = Build.Add<PopupController>("Popups", ui.transform);
+		// The monster shown evolving has its animator on its own sprite; the request's buttons say Ok and Cancel.
+		ui.PopupController.FromMonster = Build.Add<tk2dSprite>("FromMonster", ui.PopupController.transform);
+		ui.PopupController.FromMonsterAnimator = ui.PopupController.FromMonster.gameObject.AddComponent<tk2dSpriteAnimator>();
+		ui.PopupController.ConfirmButton = Localized(Build.Item("ConfirmButton", ui.PopupController.transform, "Ok"));
+		ui.PopupController.CancelButton = Localized(Build.Item("CancelButton", ui.PopupController.transform, "Cancel"));
 		ui.Dialogue = Build.Add<DialogueView>("Dialogue", ui.transform);
 		ui.MultiChoicePopup = Build.Add<MultiChoicePopup>("MultiChoicePopup", ui.transform);
 		ui.ButtonPopup = Build.Add<ButtonPopup>("ButtonPopup", ui.transform);

@@ -342,6 +342,11 @@ public class SelectionView : MonoBehaviour {
 
     protected void StateMoving()
     {
+        if (target == null || oldTarget == null)
+        {
+            return;
+        }
+
         for (int i = 0; i < SELECTION_ARROW_COUNT; i++)
         {
             // Both ends are recomputed each frame, so moving targets are followed during the

@@ -37,8 +37,8 @@ public static class Build
 	}
 
 	// Gives every field that the scene left empty a part of its kind, as a scene's objects would have: art (text, sprites, animators,
-	// plain objects; a prefab field stays empty) and the game's views and menus as children, each filled the same way; a field whose kind sits on the object or
-	// above it points there. Things the world holds (monsters, items, skills, NPCs, interactables, singletons) stay as the scene set
+	// plain objects; a prefab field stays empty) and the game's views and menus as children, each filled the same way; a field whose kind (a view of the
+	// game's) sits on the object or above it points there. Things the world holds (monsters, items, skills, NPCs, interactables, singletons) stay as the scene set
 	// them. Runs at the end of each build, before anything wakes.
 	public static void Finish()
 	{
@@ -84,7 +84,7 @@ public static class Build
 			type = typeof(tk2dSprite);
 		if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
 			return null;
-		for (Transform t = parent; t != null; t = t.parent)
+		for (Transform t = type.Assembly == typeof(GameObject).Assembly ? null : parent; t != null; t = t.parent)
 		{
 			Component above = t.gameObject.GetComponent(type);
 			if (above != null)

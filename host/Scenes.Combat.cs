@@ -141,8 +141,6 @@ public static partial class Scenes
 
 		cui.ResultScreen = Build.Add<ResultScreen>("ResultScreen", root);
 		Build.Add<tk2dSprite>(cui.ResultScreen);
-		CombatAssets.Set(cui.ResultScreen, "UpperBG", Build.Add<tk2dSprite>("UpperBG", cui.ResultScreen.transform));
-		CombatAssets.Set(cui.ResultScreen, "MiddleBG", Build.Add<tk2dSprite>("MiddleBG", cui.ResultScreen.transform));
 		CombatAssets.Set(cui.ResultScreen, "Stars", Build.Many<tk2dSprite>(5, "Star", cui.ResultScreen.transform).ToArray());
 		CombatAssets.Caption(cui.ResultScreen, "TextDifficulty", "Enemy difficulty:");
 		CombatAssets.Caption(cui.ResultScreen, "TextTurnsCaption", "Turns:");

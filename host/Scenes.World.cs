@@ -31,7 +31,7 @@ public static partial class Scenes
 		player.GetComponent<tk2dSpriteAnimator>().Library = Assets.HeroClips.GetComponent<tk2dSpriteAnimation>();
 		player.LandingParticleEffect = Assets.LandingDust;
 		player.LandingHeavyParticleEffect = Assets.LandingDust;
-		// The interact hint's button has art of its own (left empty it would take the hero's sprite above it, and hide the hero).
+		// The interact hint holds its button and text, so hiding the hint hides them.
 		player.InteractHint = Build.Obj("InteractHint", player.transform);
 		player.InteractButtonView = Build.Add<ButtonView>("Button", player.InteractHint.transform);
 		player.InteractButtonView.Button = Build.Add<tk2dSprite>("Button", player.InteractButtonView.transform);

@@ -129,10 +129,10 @@ public static class Maps
 		TileMap.SpriteCollectionInst = tiles;
 	}
 
-	// Where the player appears on a test start and after a fall or a hazard: above tile (x, y), set on the ground below.
+	// Where the player appears on a test start and after a fall or a hazard: standing (24 units high) on the ground at tile (x, y).
 	public static void Start(int x, int y)
 	{
-		Settings.transform.position = new Vector3(x * Tile + Tile / 2, y * Tile + Tile / 2, 0f);
+		Settings.transform.position = new Vector3(x * Tile + Tile / 2, y * Tile + 12f, 0f);
 	}
 
 	// The world position of the centre of a w x h tile area whose lower left tile is (x, y).
@@ -185,7 +185,7 @@ public static class Maps
 		switch (side)
 		{
 			case EDirection.Left:
-				edge = Thing<Transition>("Edge Left", 0, from, 1, length);
+				edge = Thing<Transition>("Edge Left", -1, from, 1, length);
 				break;
 			case EDirection.Right:
 				edge = Thing<Transition>("Edge Right", right, from, 1, length);
@@ -194,9 +194,10 @@ public static class Maps
 				edge = Thing<Transition>("Edge Bottom", from, 0, length, 1);
 				break;
 			default:
-				edge = Thing<Transition>("Edge Top", from, top, length, 1);
+				edge = Thing<Transition>("Edge Top", from, top + 1, length, 1);
 				break;
 		}
+		// The player arrives 16 units in from a side edge and on a top edge's tile, so a left or top edge's box lies beyond the border.
 		// GetDoorDirection reads the edge from the tile the transform stands on, so the transform stands on the edge tile itself.
 		BoxCollider2D box = edge.GetComponent<BoxCollider2D>();
 		Vector3 centre = edge.transform.position;
@@ -205,7 +206,7 @@ public static class Maps
 		edge.transform.position = onEdge;
 		box.offset = new Vector2(centre.x - onEdge.x, centre.y - onEdge.y);
 		// The minimap draws a door stub on the cell's side.
-		Vector2 cell = new Vector2((int)(centre.x / (CellTilesX * Tile)), (int)(centre.y / (CellTilesY * Tile)));
+		Vector2 cell = new Vector2((int)(onEdge.x / (CellTilesX * Tile)), (int)(onEdge.y / (CellTilesY * Tile)));
 		if (!Settings.MapData.Doors.Exists(d => d.Position == cell && d.Direction == side))
 			Settings.MapData.Doors.Add(new DoorEntry { Position = cell, Direction = side });
 		return edge;

@@ -138,6 +138,9 @@ public static partial class Scenes
 			Maps.Ground(48, 10, 4, 1);
 			Maps.Ground(53, 13, 4, 1);
 			Maps.Ground(48, 16, 4, 1);
+			// The well's shaft walls, up past the top edge's box, so the hero reaches the edge inside the shaft.
+			Maps.Ground(40, 17, 4, 5);
+			Maps.Ground(47, 17, 1, 5);
 			Block(4, 2);
 			Orb(10, 3, "RuinsOrb1");
 			Orb(14, 3, "RuinsOrb2");
@@ -253,21 +256,25 @@ public static partial class Scenes
 		return plate;
 	}
 
-	// The lift's switch at x and, west of it, a platform that stands 4 tiles higher for each step the switch counts
-	// up (0..2). The platform's script keeps one flag per step (count >= step) and the platform rises by the flags that are set.
+	// A platform over tiles x-1..x, level with the ground at row y, that stands 4.5 tiles higher for each step the switch on it (at x)
+	// counts up (0..2). The platform's script keeps one flag per step (count >= step) and the platform rises by the flags that are set.
+	// A rising platform pushes the hero standing on it out of itself upward (an ExplorationBlocker: PhysicalObject.HandleInsideWalls).
 	static void Lift(int x, int y, string count)
 	{
+		GameObject lift = Maps.Box("Lift", x - 1, y - 1, 2, 1, Maps.GroundLayer);
+		lift.AddComponent<ExplorationBlocker>();
 		UpDownSwitch lever = Maps.Thing<UpDownSwitch>("LiftSwitch", x, y);
+		lever.transform.SetParent(lift.transform);
 		lever.VariableName = count;
 		lever.MinValue = 0;
 		lever.MaxValue = 2;
 		lever.gameObject.AddComponent<tk2dSprite>().SetSprite(Assets.ThingArt, 0);
 		lever.gameObject.AddComponent<tk2dSpriteAnimator>().Library = Assets.ThingClips.GetComponent<tk2dSpriteAnimation>();
 
-		GameObject lift = Maps.Box("Lift", x - 3, y + 3, 2, 0.5f, Maps.GroundLayer);
 		lift.AddComponent<tk2dSprite>().SetSprite(Assets.ThingArt, 0);
 		OffsetByBoolSwitch offset = lift.AddComponent<OffsetByBoolSwitch>();
-		offset.Offset = new Vector3(0f, 64f, 0f);
+		offset.Offset = new Vector3(0f, 72f, 0f);
+		offset.MoveDuration = 1f;
 		ScriptOwner owner = lift.AddComponent<ScriptOwner>();
 		Assets.NextNodeId = 9000;
 		for (int step = 1; step <= lever.MaxValue; step++)
@@ -339,6 +346,9 @@ public static partial class Scenes
 	static MoveableObstacle Block(int x, int y)
 	{
 		GameObject go = Maps.Box("Block", x, y, 2, 2, Maps.GroundLayer);
+		// Its box is a unit narrower on each side than the block, so that the push's ray, which starts a unit inside the block's edge,
+		// starts outside the box.
+		go.GetComponent<BoxCollider2D>().size = new Vector2(30f, 32f);
 		go.AddComponent<tk2dSprite>().SetSprite(Assets.ThingArt, 0);
 		MoveableObstacle block = go.AddComponent<MoveableObstacle>();
 		block.BlockWidth = 32f;

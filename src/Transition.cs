@@ -170,7 +170,7 @@ public class Transition : Interactable
             position.x += GetRelativeSizeX() * PlayerController.Instance.RelativeTransitionPosition;
         }
 
-        PlayerController.Instance.Physics.SetPlayerPosition(position);
+        PlayerController.Instance.Physics.SetPlayerPosition(position, PlayerController.Instance.TransitionDirection != EDirection.Top);
 
         // Additionally reset the jump
         if (GetDoorDirection() == EDirection.Top)

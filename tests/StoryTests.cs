@@ -234,6 +234,29 @@ public class StoryTests
 	}
 
 	[Fact]
+	public void ASaveMadeOnArrivalThroughAWestEdgeContinuesInPlaceAndTheHeroTurnsStraightBack()
+	{
+		string home;
+		using (Harness game = new Harness())
+		{
+			NewGame(game, "Ada");
+			ChooseAndSkip(game);
+			game.Run("hold Right 5.3\nwait 0.5");
+			Assert.Equal("MountainPath_Center1", GameController.Instance.CurrentSceneName);
+			home = game.Home;
+		}
+		using (Harness game = new Harness(home: home))
+		{
+			game.ToMainMenu();
+			game.Run("press Confirm\nwait 0.5\npress Confirm\nwait 3");
+			Assert.Equal("MountainPath_Center1", GameController.Instance.CurrentSceneName);
+			Assert.Equal(16f, PlayerController.Instance.transform.position.x);
+			game.Run("hold Left 0.5\nwait 0.5");
+			Assert.Equal("MountainPath_Intro", GameController.Instance.CurrentSceneName);
+		}
+	}
+
+	[Fact]
 	public void ContinueListsTheSaveAndLoadsTheSameGameBack()
 	{
 		using (Harness game = new Harness())

@@ -142,12 +142,12 @@ public class WorldTests
 			Assert.Equal("KeeperStronghold_Yard", Scene);
 			Assert.InRange(Pos.x, 400f, 464f);
 			Assert.Contains("Keeper Stronghold", game.Screen());
-			game.Run("hold Right 1\nwait 0.5");
+			game.Run("hold Right 0.6\nwait 0.5");
 			Assert.Equal("KeeperStronghold_Smith", Scene);
 			Assert.InRange(Pos.x, 0f, 64f);
 
 			// The house door (tiles 36-37): Interact enters, and inside it leaves again at the same door.
-			game.Run("hold Right 4.6\npress Interact\nwait 1");
+			game.Run("hold Right 4.9\npress Interact\nwait 1");
 			Assert.Equal("KeeperStronghold_House", Scene);
 			Assert.Equal(GameStateManager.GameStates.Exploring, GameStateManager.Instance.State.CurrentState.ID);
 			game.Run("press Interact\nwait 1");
@@ -169,6 +169,30 @@ public class WorldTests
 	}
 
 	[Fact]
+	public void UpTheWellTheHeroClimbsOutOfTheShaftAndStandsAndJumpsOnTheStrongholdFloor()
+	{
+		using (Harness game = Boot("MainScene"))
+		{
+			// Down the shaft (tiles 44-46) into the ruins, then up their steps, from one side to the other.
+			game.Run("wait 1\nhold Right 5.5\nwait 2");
+			Assert.Equal("OldRuins_Hall", Scene);
+			string jumpRight = "down Right\ndown Jump\nwait 0.4\nup Jump\nwait 0.1\nup Right\nwait 0.8\n";
+			string jumpLeft = jumpRight.Replace("Right", "Left");
+			game.Run(jumpRight.Replace("wait 0.1", "wait 0.3") + jumpRight + jumpLeft + "hold Right 0.2\nwait 0.3\n" + jumpRight + jumpLeft);
+			Assert.Equal(17 * 16f + 12f, Pos.y);
+			// Over the shaft's wall into the top edge; in the stronghold the hero rises out of the shaft and steps onto its floor.
+			game.Run("down Jump\nwait 0.3\ndown Left\nwait 0.3\nup Jump\nwait 0.3\nup Left\nwait 0.6\nhold Right 0.8\nwait 1");
+			Assert.Equal("KeeperStronghold_Smith", Scene);
+			Assert.True(Player.Physics.Collisions.below);
+			Assert.Equal(44f, Pos.y);
+			Assert.True(Pos.x > 47 * 16f);
+			game.Run("down Jump\nup Jump");
+			Assert.InRange(Peak(() => Pos.y, 1f), 84f, 134f);
+			Assert.Equal(44f, Pos.y);
+		}
+	}
+
+	[Fact]
 	public void AChestGivesItsGoldOnceAndStaysOpenAfterTheMapIsLeft()
 	{
 		using (Harness game = Boot("KeeperStronghold_Yard"))
@@ -179,7 +203,7 @@ public class WorldTests
 			Assert.Contains("Obtained 100 G", game.Screen());
 			game.Run("press Confirm\nwait 0.5\npress Interact\nwait 1\npress Confirm\nwait 0.5");
 			Assert.Equal(gold + 100, Player.Gold);
-			game.Run("hold Right 1\nwait 0.5\nhold Left 0.7\nwait 0.5");
+			game.Run("hold Right 1\nwait 0.5\nhold Left 1.2\nwait 0.5");
 			Assert.Equal("KeeperStronghold_Yard", Scene);
 			Interactable chest = Find("Chest").GetComponent<Interactable>();
 			Assert.False(chest.CanInteract());
@@ -213,7 +237,7 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void ALeverOpensItsGateAGroundSwitchIsHeldByTheHeroAndTheUpDownSwitchMovesTheLift()
+	public void ALeverOpensItsGateAGroundSwitchIsHeldByTheHeroAndTheHeroRidesTheLiftUpAndDown()
 	{
 		using (Harness game = Boot("KeeperStronghold_Yard"))
 		{
@@ -231,15 +255,18 @@ public class WorldTests
 			game.Run("hold Left 0.3\nwait 0.2");
 			Assert.False(Flag("YardSwitch"));
 
-			// The lift's switch (tile 12): Up raises the count and the lift one step.
+			// The lift's switch (tile 12) stands on the lift: Up raises the count, the lift one step and the hero on it; Down takes
+			// them back.
 			GameObject lift = Find("Lift");
 			float bottom = lift.transform.position.y;
 			game.Run("press Interact\nwait 0.5\npress Confirm\nwait 1.5");
 			Assert.Equal(1, ProgressManager.Instance.GetInt("YardLift"));
-			Assert.Equal(bottom + 64f, lift.transform.position.y);
+			Assert.Equal(bottom + 72f, lift.transform.position.y);
+			Assert.Equal(lift.transform.position.y + 8f + 12f, Pos.y);
 			game.Run("press Interact\nwait 0.5\npress Down\npress Confirm\nwait 1.5");
 			Assert.Equal(0, ProgressManager.Instance.GetInt("YardLift"));
 			Assert.Equal(bottom, lift.transform.position.y);
+			Assert.Equal(44f, Pos.y);
 		}
 	}
 

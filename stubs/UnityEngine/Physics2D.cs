@@ -44,7 +44,8 @@ namespace UnityEngine
 			return boxes;
 		}
 
-		// The nearest box the ray enters within distance; a ray that starts inside a box does not hit it.
+		// The nearest box the ray enters within distance; a ray that starts inside a box hits it at once (distance 0, the normal
+		// against the ray), as the engine's queries that start in colliders do by default.
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = AllLayers)
 		{
 			RaycastHit2D best = new RaycastHit2D();
@@ -76,6 +77,11 @@ namespace UnityEngine
 						normal[axis] = d > 0f ? -1f : 1f;
 					}
 					exit = Math.Min(exit, t2);
+				}
+				if (enter < 0f && exit > 0f)
+				{
+					enter = 0f;
+					normal = -dir;
 				}
 				if (miss || enter < 0f || enter > exit || enter > distance || enter >= bestT)
 				{

@@ -20,17 +20,12 @@ public class Teleporter : MonoBehaviour
 		CameraController.Instance.AssignMap();
 		CameraController.Instance.FocusPlayer();
 
-		// Obstacles that fail validation remove themselves, so the check is simply repeated.
 		var obstacle = PlayerController.Instance.Physics.PhysObject.CheckGroundCollision();
 		while (obstacle)
 		{
-			if (obstacle.collider.GetComponent<Obstacle>() != null && !obstacle.collider.GetComponent<Obstacle>().ValidateObstacle())
-			{
-			}
-			else if (obstacle.collider.transform.parent != null && obstacle.collider.transform.parent.GetComponent<Obstacle>() != null && !obstacle.collider.transform.parent.GetComponent<Obstacle>().ValidateObstacle())
-			{
-			}
-			else
+			// Obstacles that fail validation do not move the player. The loop still checks again,
+			// so it only ends once no collision is reported.
+			if (obstacle.collider.GetComponent<Obstacle>() == null || obstacle.collider.GetComponent<Obstacle>().ValidateObstacle())
 			{
 				position.y += 1;
 				PlayerController.Instance.Physics.PhysObject.SetPosition(position);

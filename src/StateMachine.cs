@@ -97,27 +97,25 @@ public class StateMachine<T> where T : struct, Enum
 		int change = changeCount;
 
 		State state = CurrentState;
-		try
+		if (state.UpdateFunction != null)
 		{
-			if (state.UpdateFunction != null)
+			state.UpdateFunction();
+			if (change != changeCount)
 			{
-				state.UpdateFunction();
+				return;
 			}
 		}
-		finally
+
+		if (duration > 0f && !timedOut && timePassed >= duration)
 		{
-			// The time runs out even when the update function fails, so the machine never hangs in a state.
-			if (change == changeCount && duration > 0f && !timedOut && timePassed >= duration)
+			timedOut = true;
+			if (state.TimeoutFunction != null)
 			{
-				timedOut = true;
-				if (state.TimeoutFunction != null)
-				{
-					state.TimeoutFunction();
-				}
-				if (change == changeCount && state.FollowUpState.HasValue)
-				{
-					SetState(state.FollowUpState.Value);
-				}
+				state.TimeoutFunction();
+			}
+			if (change == changeCount && state.FollowUpState.HasValue)
+			{
+				SetState(state.FollowUpState.Value);
 			}
 		}
 	}

@@ -51,6 +51,7 @@ public static partial class Scenes
 		equipment.InventoryEquipment = Build.List("InventoryEquipment", equipment.transform, 8);
 		Build.Add<tk2dSlicedSprite>(equipment.InventoryEquipment);
 		equipment.BaseStatsView = StatsView(equipment.transform);
+		equipment.ItemTooltip = Tooltip(equipment.transform);
 
 		// Skills: tree rows and base skill icons are copied from their templates.
 		SkillMenu skills = menu.Skills = Build.Add<SkillMenu>("Skills", menu.transform);
@@ -63,6 +64,7 @@ public static partial class Scenes
 		inventory.MenuList = Build.Add<MenuList>(inventory);
 		inventory.MenuList.MenuItemPrefab = Assets.MenuItem;
 		inventory.MenuList.MaxItemsPerList = 8;
+		inventory.ItemTooltip = Tooltip(inventory.transform);
 
 		MapMenu map = menu.Map = Build.Add<MapMenu>("Map", menu.transform);
 		map.TilePrefab = Assets.MinimapTile.GetComponent<MinimapTileView>();
@@ -148,6 +150,17 @@ public static partial class Scenes
 		AnimElement effect = Build.Add<AnimElement>(name, holder);
 		effect.Duration = 1f;
 		return effect.gameObject;
+	}
+
+	// An item tooltip: a weapon's attack and magic values sit under their icons, which only a weapon shows.
+	static ItemTooltip Tooltip(Transform parent)
+	{
+		ItemTooltip tooltip = Build.Add<ItemTooltip>("ItemTooltip", parent);
+		tooltip.AttackIcon = Build.Add<tk2dSprite>("AttackIcon", tooltip.transform);
+		tooltip.AttackValue = Build.Add<tk2dTextMesh>("AttackValue", tooltip.AttackIcon.transform);
+		tooltip.MagicIcon = Build.Add<tk2dSprite>("MagicIcon", tooltip.transform);
+		tooltip.MagicValue = Build.Add<tk2dTextMesh>("MagicValue", tooltip.MagicIcon.transform);
+		return tooltip;
 	}
 
 	// Base stat bars: five icons with room for the highest stat value.

@@ -51,10 +51,15 @@ public class tk2dTextMesh : MonoBehaviour
 		changed.Clear();
 	}
 
-	// The screen shows the text with its colour codes applied, so the printed line leaves them out.
 	void Print()
 	{
-		Console.WriteLine(System.Text.RegularExpressions.Regex.Replace(_text, "\\^C[0-9A-Fa-f]{8}", "").Replace("^^", "^"));
+		Console.WriteLine(AsShown(_text));
+	}
+
+	// The screen shows a text with its colour codes applied, so the printed line leaves them out.
+	public static string AsShown(string text)
+	{
+		return System.Text.RegularExpressions.Regex.Replace(text, "\\^C[0-9A-Fa-f]{8}", "").Replace("^^", "^");
 	}
 
 	void OnDisable()

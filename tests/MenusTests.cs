@@ -117,12 +117,25 @@ public class MenusTests
 			Assert.Equal(0, inventory.GetItemQuantity(Assets.Apple.GetComponent<BaseItem>()));
 			Assert.True(Menu.Inventory.MenuList.IsSelecting && !Menu.Inventory.MenuList.IsLocked);
 
+			// A weapon's tooltip shows its attack and magic (the staff's 0 and 6, up from the first entry); a non-weapon's shows none.
+			inventory.AddItem(Assets.OakStaff.GetComponent<BaseItem>());
+			game.Run("press Cancel\nwait 0.3\npress Confirm\nwait 0.5\npress Up\nwait 0.3");
+			string[] lines = game.Screen().Split('\n');
+			Assert.Contains("Oak Staff", lines);
+			Assert.Contains("0", lines);
+			Assert.Contains("6", lines);
+
 			// An egg (listed first) hatches; the player shortens the offered name by one letter and confirms it.
 			game.Run("press Cancel\nwait 0.3\npress Cancel\nwait 0.3");
 			inventory.AddItem(Assets.EggOf[Assets.Blob].GetComponent<BaseItem>());
 			inventory.AddItem(Assets.LootBox.GetComponent<BaseItem>());
 			int monsters = Party.Active.Count + Party.Inactive.Count;
-			game.Run("press Menu\nwait 0.5\npress Confirm\nwait 0.5\npress Confirm\nwait 0.5");
+			game.Run("press Menu\nwait 0.5\npress Confirm\nwait 0.5");
+			lines = game.Screen().Split('\n');
+			Assert.Contains("Consumed to hatch a Blob", lines);
+			Assert.DoesNotContain("0", lines);
+			Assert.DoesNotContain("6", lines);
+			game.Run("press Confirm\nwait 0.5");
 			Assert.Contains("Hatch Blob Egg?", game.Screen());
 			game.Run("press Confirm\nwait 5\npress Confirm\nwait 0.5");
 			Assert.True(UIController.Instance.NameMenu.MenuList.IsSelecting);
@@ -193,7 +206,11 @@ public class MenusTests
 		{
 			Monster first = Party.Active[0], reserve = Party.Inactive[0];
 			// Party, then the first summary, then down through the second row to the first reserve button.
-			game.Run("press Menu\nwait 0.5\npress Down 3\npress Confirm\nwait 0.3\npress Confirm\npress Down 2\npress Confirm\nwait 0.3");
+			game.Run("press Menu\nwait 0.5\npress Down 3\npress Confirm\nwait 0.3\npress Confirm\npress Down 2");
+			// The cursor line names the monster a reserve button shows (it has no text).
+			Session.ShowCursor();
+			Assert.Contains("> " + reserve.GetName() + "\n", game.Screen());
+			game.Run("press Confirm\nwait 0.3");
 			Assert.Equal(reserve, Party.Active[0]);
 			Assert.Equal(first, Party.Inactive[0]);
 			game.Run("press Cancel\nwait 0.3\npress Cancel\nwait 0.5");

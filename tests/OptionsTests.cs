@@ -294,7 +294,9 @@ public class OptionsTests
 				Assert.Equal(EKeeperRank.KeeperNovice, PlayerController.Instance.Rank.GetKeeperRank());
 				// Set Bools lists the map's story flags; Confirm toggles one.
 				game.Run("press Tab\nwait 0.5\n" + Steps("Up", "Confirm") + "wait 0.3\n");
-				Assert.Contains("BellRung:false", game.Screen());
+				// The cursor line reads as the screen does (without the colour codes).
+				Session.ShowCursor();
+				Assert.Contains("> BellRung:false\n", game.Screen());
 				Assert.False(ProgressManager.Instance.GetBool("BellRung"));
 				game.Run(Steps("Confirm"));
 				Assert.True(ProgressManager.Instance.GetBool("BellRung"));

@@ -102,7 +102,7 @@ public class SelectionView : MonoBehaviour {
 
     /// <summary>
     /// Disabling stops the pulse on the current target and forgets it, so the next SetTarget plays
-    /// the intro again.
+    /// the intro again; a slide under way ends with it.
     /// </summary>
     public void SetEnabled(bool enabled)
     {
@@ -115,6 +115,7 @@ public class SelectionView : MonoBehaviour {
 
             targetGO = null;
             target = null;
+            State.SetState(States.Idle);
         }
         else
         {
@@ -342,11 +343,6 @@ public class SelectionView : MonoBehaviour {
 
     protected void StateMoving()
     {
-        if (target == null || oldTarget == null)
-        {
-            return;
-        }
-
         for (int i = 0; i < SELECTION_ARROW_COUNT; i++)
         {
             // Both ends are recomputed each frame, so moving targets are followed during the

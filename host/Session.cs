@@ -122,12 +122,12 @@ public static class Session
 	static MenuListItem cursor;
 
 	// An item's own text, or else the first text shown on it (a save slot shows its hero's name), as the screen shows it; a monster
-	// button, which has no text, names the monster it shows.
+	// button, which has no text, names the monster it shows (a black one, not yet met, as the journal does).
 	static string Label(MenuListItem item)
 	{
 		MonsterButton button = item.GetComponent<MonsterButton>();
 		if (button != null && button.Monster != null)
-			return button.Monster.GetName();
+			return button.Sprite.color == Color.black ? "???" : button.Monster.GetName();
 		if (item.Text != null && item.Text.text.Length > 0)
 			return tk2dTextMesh.AsShown(item.Text.text);
 		foreach (tk2dTextMesh text in item.GetComponentsInChildren<tk2dTextMesh>())

@@ -1180,16 +1180,16 @@ public class CombatController : MonoBehaviour
 			int currentBestScore = ProgressManager.Instance.GetChampionScore(champ);
 			ProgressManager.Instance.ChampionKilled(champ, CombatResult.StarsGained);
 
-			// Stars decide the reward count. Example: 3 stars gives up to 3 common items and 1
+			// Stars decide the reward count. Example: 3 stars gives up to 2 common items and 1
 			// rare. Rare items need more than 2 stars.
-			int commonCount = Mathf.Min(CombatResult.StarsGained, champ.RewardsCommon.Count);
+			int commonCount = Mathf.Min(Mathf.Min(2, CombatResult.StarsGained), champ.RewardsCommon.Count);
 			int rareCount = Mathf.Max(0, Mathf.Min(CombatResult.StarsGained - 2, champ.RewardsRare.Count));
 
 			for (int i = 0; i < commonCount; i++)
 			{
 				// Only items beyond the previous best score are given. Example: best 1 and 3 stars
-				// now gives common items at index 1 and 2. The best is read before ChampionKilled
-				// updates it.
+				// now gives the common item at index 1 and the rare one at index 0. The best is read
+				// before ChampionKilled updates it.
 				if (i >= currentBestScore)
 				{
 					AddRewardItem(commonRewards, champ.RewardsCommon[i].GetComponent<BaseItem>());
@@ -1215,7 +1215,7 @@ public class CombatController : MonoBehaviour
 			Monster champ = GetChampion();
 			ProgressManager.Instance.ChampionKilled(champ, CombatResult.StarsGained);
 
-			int commonCount = Mathf.Min(CombatResult.StarsGained, champ.RewardsCommon.Count);
+			int commonCount = Mathf.Min(Mathf.Min(2, CombatResult.StarsGained), champ.RewardsCommon.Count);
 			int rareCount = Mathf.Max(0, Mathf.Min(CombatResult.StarsGained - 2, champ.RewardsRare.Count));
 
 			for (int i = 0; i < commonCount; i++)
@@ -1266,6 +1266,9 @@ public class CombatController : MonoBehaviour
 		int gold = 0;
 		foreach (var monster in Enemies)
 			gold += monster.GetGoldReward();
+		// The gold bonus the result screen shows; a champion's screen shows loot amounts instead.
+		if (!CurrentEncounter.IsChampion)
+			gold = Mathf.RoundToInt(gold * CombatResult.GoldBonus);
 		// Every living player monster multiplies the gold in turn, rounding each time. Example:
 		// 100 gold with two 1.5x monsters gives 150, then 225.
 		foreach (var monster in PlayerMonsters)

@@ -85,6 +85,12 @@ public class CombatTests
 			inventory.Catalysts }.Sum(items => items.Sum(i => i.Quantity));
 	}
 
+	// A value the result screen shows, read from its text.
+	static string Shown(string text)
+	{
+		return UI.ResultScreen.transform.Find(text).GetComponent<tk2dTextMesh>().text;
+	}
+
 	static int SmokeBombs()
 	{
 		InventoryItem bombs = Player.Inventory.GetSmokeBombs();
@@ -275,9 +281,13 @@ public class CombatTests
 			game.Run("wait 4");
 			Assert.InRange(Combat.CombatResult.StarsGained, 1, 5);
 			Assert.Contains("Rare Loot Chance:", game.Screen());
+			// The gold given is the enemies' gold scaled by the bonus the screen shows.
+			float bonus = Combat.CombatResult.GoldBonus;
+			Assert.Equal(Mathf.RoundToInt(bonus * 100f) + "%", Shown("TextGoldBonusValue"));
+			int given = Mathf.RoundToInt(reward * bonus);
 			game.Run("press Confirm\nwait 1");
-			Assert.Contains(reward + "G", game.Screen());
-			Assert.Equal(gold + reward, Player.Gold);
+			Assert.Contains(given + "G", game.Screen());
+			Assert.Equal(gold + given, Player.Gold);
 			Assert.True(Loot() > items);
 			game.Run("press Confirm\nwait 3");
 			Assert.True(Combat.State.IsState(CombatController.CombatStates.ExpScreen));
@@ -338,11 +348,22 @@ public class CombatTests
 			Assert.True(Combat.CurrentEncounter.IsChampion);
 			Monster minitaur = Assets.Minitaur.GetComponent<Monster>();
 			Assert.False(ProgressManager.Instance.WasChampionKilled(minitaur));
+			Func<List<GameObject>, int> held = rewards => rewards.Sum(r => Player.Inventory.GetItemQuantity(r.GetComponent<BaseItem>()));
+			int common = held(minitaur.RewardsCommon), rare = held(minitaur.RewardsRare);
+			// A quick win earns more than two stars, so the loot is common and rare.
+			foreach (Monster enemy in Combat.Enemies)
+				enemy.CurrentHealth = 1;
 			game.Run("press Confirm");
 			Fight(game);
 			Assert.True(Won);
 			Until(game, () => Combat.State.IsState(CombatController.CombatStates.ResultScreen));
-			game.Run("wait 4\npress Confirm\nwait 1");
+			// The loot given is what the result screen shows.
+			game.Run("wait 4");
+			Assert.Contains("Common Loot Amount:", game.Screen());
+			string shownCommon = Shown("TextGoldBonusValue"), shownRare = Shown("TextRareLootValue");
+			game.Run("press Confirm\nwait 1");
+			Assert.Equal(shownCommon, (held(minitaur.RewardsCommon) - common).ToString());
+			Assert.Equal(shownRare, (held(minitaur.RewardsRare) - rare).ToString());
 			Assert.Equal(Combat.CombatResult.StarsGained, ProgressManager.Instance.GetChampionScore(minitaur));
 			Assert.True(ProgressManager.Instance.WasChampionKilled(minitaur));
 			Continue(game);

@@ -332,6 +332,9 @@ public class CheatMenu : MonoBehaviour
             CombatController.Instance.BackupEnemies.Clear();
         // Clears backup enemies so CheckEndCombat sees no one left to bring in and ends the fight.
         CombatUIController.Instance.Menu.Close();
+        // Before the fight has started, the pre-battle menu is the one open.
+        if (CombatUIController.Instance.StartMenu.Menu.IsOpen)
+            CombatUIController.Instance.StartMenu.Close();
         CombatController.Instance.CheckEndCombat();
     }
 
@@ -348,6 +351,8 @@ public class CheatMenu : MonoBehaviour
             CombatController.Instance.BackupPlayerMonsters.Clear();
 
         CombatUIController.Instance.Menu.Close();
+        if (CombatUIController.Instance.StartMenu.Menu.IsOpen)
+            CombatUIController.Instance.StartMenu.Close();
         CombatController.Instance.CheckEndCombat();
     }
 

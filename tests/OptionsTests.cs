@@ -372,6 +372,13 @@ public class OptionsTests
 				Assert.All(CombatController.Instance.PlayerMonsters, monster => Assert.True(monster.IsDead()));
 				game.Run("wait 5");
 				Assert.Contains("Lost Battle!", game.Screen());
+
+				// Used while the pre-battle menu is still open, the cheat closes that menu too: Confirm then closes the message.
+				game.Run("press Confirm\nwait 2");
+				RunUntil(game, "hold Left 0.5", InCombat, 12);
+				game.Run("wait 1.5\npress Tab\nwait 0.5\n" + Steps("Down", "Confirm") + "wait 5\npress Confirm\nwait 2");
+				Assert.False(CombatUIController.Instance.StartMenu.Menu.IsOpen);
+				Assert.Equal(GameStateManager.GameStates.Exploring, GameStateManager.Instance.State.CurrentState.ID);
 			}
 		});
 	}

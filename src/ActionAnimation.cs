@@ -188,7 +188,7 @@ public class ActionAnimation : ActionModifier
         }
         else if (TriggerOnEverySingleTarget)
         {
-            // Spawn order maps onto monsters after the leading dead ones; with two dead at the
+            // Spawn order maps onto living monsters, skipping dead ones; with two dead at the
             // front, the first effect lands on index 2.
             int timerNumber = GOs.IndexOf(go);
             MonsterList mc = (MonsterList)action.Target;
@@ -200,7 +200,7 @@ public class ActionAnimation : ActionModifier
                 {
                     number_of_dead++;
                 }
-                else
+                else if (i - number_of_dead == timerNumber)
                 {
                     break;
                 }

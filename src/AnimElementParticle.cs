@@ -73,6 +73,13 @@ public class AnimElementParticle : MonoBehaviour
 
 		ParticleSystem particleSystem = particleGO.GetComponentInChildren<ParticleSystem>();
 
+		// Without a particle system nothing would ever remove the spawned effect.
+		if (particleSystem == null)
+		{
+			Destroy(particleGO);
+			return;
+		}
+
 		// The duration can only be changed while stopped, hence the stop and replay.
 		if (DurationOverride != -1f)
 		{

@@ -146,7 +146,7 @@ public class BuffManager : UnityEngine.MonoBehaviour
         {
             monster.SkillManager.OnReceiveSpecialBuff(buff, stacks);
         }
-        CalculateCurrentStats();
+        monster.CalculateCurrentStats();
         OnSpecialBuffsChanged();
         return specialBuff;
     }
@@ -224,7 +224,7 @@ public class BuffManager : UnityEngine.MonoBehaviour
                 break;
             }
         }
-        CalculateCurrentStats();
+        monster.CalculateCurrentStats();
         OnSpecialBuffsChanged();
     }
 

@@ -375,11 +375,11 @@ public class CombatController : MonoBehaviour
 			j++;
 		}
 
-		// The shift code indexes enemies[0..2] directly, so it assumes the encounter produced
-		// three enemies. With fewer, the indexing throws.
+		// The shift code indexes enemies[0..2] directly, so it only runs when the encounter
+		// produced three enemies.
 		if (ProgressManager.Instance.GetBool("SanctuaryShifted"))
 		{
-			if (!isChampion && encounter.IsNormalEncounter)
+			if (!isChampion && encounter.IsNormalEncounter && enemies.Count >= 3)
 			{
 				EncounterShiftData shiftData;
 				// A recent encounter with the same scene and ID reuses its stored shifts, so

@@ -300,7 +300,16 @@ public class DialogueView : MonoBehaviour
 			{
 				if(timeSinceStart > this.autoCloseTime)
 				{
+					DialogueDelegate func = this.useNarrationBackground ? null : this.confirmDelegate;
+					if(func != null)
+					{
+						this.confirmDelegate = null;
+					}
 					this.Close();
+					if(func != null)
+					{
+						func();
+					}
 				}
 			}
 			else if(InputController.Instance.GetContinueDown())

@@ -39,6 +39,7 @@ public class ExpScreen : MonoBehaviour
 		state.GetState(States.AddExp).FollowUpState = States.Idle;
 
 		state.GetState(States.Closing).StateDefaultDuration = 0.2f;
+		state.GetState(States.Closing).TimeoutFunction = ClosingStateTimeout;
 
 	}
 

@@ -254,19 +254,26 @@ public class KeepersIntro : MonoBehaviour
 		FamiliarBaseStats.DisplayBaseStats(monster);
 		int num = 0;
 		DisplayedElements.Clear();
-		// Neutral is pre-added so it is never listed; slots are filled from index 0 and are not
-		// cleared, so slots beyond the new count keep the previous familiar's entries.
+		// Neutral is pre-added so it is never listed; slots are filled from index 0 and slots
+		// beyond the new count are hidden.
 		DisplayedElements.Add(EElement.Neutral);
 		foreach (GameObject baseSkill in monster.GetComponent<SkillManager>().BaseSkills)
 		{
 			ActionDamage component = baseSkill.GetComponent<ActionDamage>();
 			if (component != null && !DisplayedElements.Contains(component.Element))
 			{
+				ElementSprites[num].gameObject.SetActive(true);
+				ElementNames[num].gameObject.SetActive(true);
 				ElementSprites[num].SetSprite(GameDefines.GetElementIconString(component.Element));
 				ElementNames[num].text = GameDefines.GetElementAsString(component.Element);
 				num++;
 				DisplayedElements.Add(component.Element);
 			}
+		}
+		for (int i = num; i < ElementSprites.Count && i < ElementNames.Count; i++)
+		{
+			ElementSprites[i].gameObject.SetActive(false);
+			ElementNames[i].gameObject.SetActive(false);
 		}
 	}
 

@@ -61,7 +61,7 @@ public class MinimapView : MonoBehaviour
 		// On the main menu the minimap starts offscreen, 150 units to the right.
 		if (GameController.Instance.GameState.State.IsState(GameStateManager.GameStates.MainMenu))
 		{
-			transform.position = initialPosition + Vector3.right * 150;
+			transform.localPosition = initialPosition + Vector3.right * 150;
 		}
 	}
 	

@@ -924,7 +924,7 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 	public int GetExpReward()
 	{
 		int num = Mathf.Min(Level, Mathf.Max(10, PlayerController.Instance.Monsters.GetHighestLevel()));
-		float num2 = 3.5f * Mathf.Pow(1.22f, Level);
+		float num2 = 3.5f * Mathf.Pow(1.22f, num);
 		if (Level == 1)
 		{
 			num2 *= 1.5f;

@@ -95,6 +95,7 @@ public class MonsterAI : MonoBehaviour
     {
         int bestIndex = -1;
         highestRating = 0f;
+        healTarget = null;
         OrderInTurn = -1;
         for (int i = 0; i < monster.SkillManager.Actions.Count; i++)
         {
@@ -123,7 +124,7 @@ public class MonsterAI : MonoBehaviour
                 }
             }
 
-            if (finalAction.GetComponent<ActionHeal>() != null && finalAction.GetComponent<ActionDamage>() == null)
+            if (finalAction.GetComponent<ActionHeal>() != null && finalAction.GetComponent<ActionDamage>() == null && healTarget != null)
             {
                 // healTarget is set during RateAction only when a heal rating beats the running
                 // highest, so it marks the ally this heal will go to and keeps other monsters from

@@ -60,9 +60,9 @@ public class MonsterFlyingBehavior : MonsterBehavior
         Vector2 flyingVelocity = targetVelocity + GetFlyingOffsetVelocity();
 
         velocity.x += Mathf.Sign(flyingVelocity.x - velocity.x) * Mathf.Min(Mathf.Abs(flyingVelocity.x - velocity.x), 1000f * dTime);
-        // Vertical speed is set, not accumulated, each frame, so it jumps toward the bobbing
-        // target rather than easing in.
-        velocity.y = Mathf.Sign(flyingVelocity.y - velocity.y) * Mathf.Min(Mathf.Abs(flyingVelocity.y - velocity.y), 1000f * dTime);
+        // Vertical speed is accumulated each frame, so it eases toward the bobbing
+        // target like the horizontal speed.
+        velocity.y += Mathf.Sign(flyingVelocity.y - velocity.y) * Mathf.Min(Mathf.Abs(flyingVelocity.y - velocity.y), 1000f * dTime);
 
         if (velocity != Vector2.zero)
         {

@@ -17,6 +17,7 @@ public class PhysicalObject : MonoBehaviour
     protected BoxCollider2D col;
     private RaycastOrigins raycastOrigins;
     private PlayerPhysics.CollisionInfo collisions;
+    private Vector2 moveDeltaOld;
 
     public PlayerPhysics.CollisionInfo Collisions
     {
@@ -62,6 +63,7 @@ public class PhysicalObject : MonoBehaviour
         Vector2 moveDelta = velocity * deltaTime * multiplier;
 
         collisions.velocityOld = velocity;
+        moveDeltaOld = moveDelta;
 
         // Descending must run first. It bends the move along the slope before horizontal and
         // vertical rays clip it.
@@ -259,9 +261,9 @@ public class PhysicalObject : MonoBehaviour
                     if (collisions.descendingSlope)
                     {
                         collisions.descendingSlope = false;
-                        // A descent step switches into a climb, so the raw velocity is restored
-                        // before it is recomputed along the new slope.
-                        moveDelta = collisions.velocityOld;
+                        // A descent step switches into a climb, so the original step move is
+                        // restored before it is recomputed along the new slope.
+                        moveDelta = moveDeltaOld;
                     }
                     float distanceToSlopeStart = 0;
                     if (slopeAngle != collisions.slopeAngleOld)

@@ -13,7 +13,7 @@ public class PlayAnimationAction : ScriptAction {
 	{
 		GetTarget(Target).GetComponent<tk2dSpriteAnimator>().Play(AnimName);
 		tk2dSpriteAnimationClip.WrapMode wrapMode = GetTarget(Target).GetComponent<tk2dSpriteAnimator> ().CurrentClip.wrapMode;
-      if (wrapMode == tk2dSpriteAnimationClip.WrapMode.Loop || wrapMode == tk2dSpriteAnimationClip.WrapMode.RandomLoop || wrapMode == tk2dSpriteAnimationClip.WrapMode.PingPong)
+      if (wrapMode == tk2dSpriteAnimationClip.WrapMode.Loop || wrapMode == tk2dSpriteAnimationClip.WrapMode.LoopSection || wrapMode == tk2dSpriteAnimationClip.WrapMode.RandomLoop || wrapMode == tk2dSpriteAnimationClip.WrapMode.PingPong)
 		{
 			Finish ();
 		}

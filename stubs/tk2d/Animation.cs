@@ -21,7 +21,8 @@ public class tk2dSpriteAnimationClip
 		Loop,
 		Once,
 		PingPong,
-		RandomLoop
+		RandomLoop,
+		LoopSection
 	}
 
 	public string name = string.Empty;
@@ -193,6 +194,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		switch (clip.wrapMode)
 		{
 		case tk2dSpriteAnimationClip.WrapMode.Loop:
+		case tk2dSpriteAnimationClip.WrapMode.LoopSection:
 		case tk2dSpriteAnimationClip.WrapMode.RandomLoop:
 			return t % n;
 		case tk2dSpriteAnimationClip.WrapMode.PingPong:

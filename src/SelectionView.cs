@@ -182,7 +182,7 @@ public class SelectionView : MonoBehaviour {
         
 
 
-        if (animate)
+        if (animate && oldTarget != null)
         {
             State.SetState(States.Moving, 0);
         }

@@ -49,7 +49,7 @@ public class SkillManager : MonoBehaviour {
 		// learned.
 		foreach(GameObject skillGO in BaseSkills) {
 			if(skillGO == null) {
-				BaseSkills[0] = skillGO;
+				continue;
 			}
 			BaseSkill skill = skillGO.GetComponent<BaseSkill>();
 			if(skill is PassiveSkill) {

@@ -30,7 +30,7 @@ public class TriggerInteractableAction : ScriptAction
 
    public override void Update()
    {
-      if(triggeredImpulse.IsFinished())
+      if(triggeredImpulse == null || triggeredImpulse.IsFinished())
       {
          Finish();
       }

@@ -177,6 +177,13 @@ public class CombatTests
 			screen = game.Screen();
 			Assert.Contains("Enemy Turn", screen);
 			Assert.Contains("Player Turn", screen);
+
+			// Special buffs count once from the base stats: after two, the stats are what a full recount gives.
+			emberling.BuffManager.AddSpecialBuff(BuffManager.ESpecialBuff.Wound);
+			emberling.BuffManager.AddSpecialBuff(BuffManager.ESpecialBuff.Charge);
+			MonsterStats stats = emberling.CurrentStats;
+			emberling.CalculateCurrentStats();
+			Assert.Equal(stats, emberling.CurrentStats);
 		}
 	}
 
@@ -297,12 +304,18 @@ public class CombatTests
 			Assert.Contains("Lvl 11", screen);
 			Assert.All(Player.Monsters.Active.Where(m => m != wolf), m => Assert.Equal(exp, m.CurrentExp));
 			Continue(game);
+			Assert.False(UI.ExpScreen.gameObject.activeSelf);
 
 			// The pack stays beaten: it is recorded as solved and the way right is free.
 			Assert.True(weak.IsCompleted);
 			Assert.True(ProgressManager.Instance.ContainsSolvedEncounter(Scenes.Arena, weak.ID));
 			game.Run("hold Right 2");
 			Assert.False(InCombat);
+
+			// With the sanctuary shifted, the beaten pack of two spawns again, as the cheat menu's respawn does.
+			ProgressManager.Instance.SetBool("SanctuaryShifted", true);
+			weak.SpawnEnemies();
+			Assert.Equal(2, weak.DeterminedEnemies.Count);
 		}
 	}
 

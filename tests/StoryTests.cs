@@ -84,6 +84,11 @@ public class StoryTests
 			Assert.False(player.gameObject.activeSelf);
 			Assert.Contains("choose the spirit that will walk beside you", game.Screen());
 
+			// The second familiar's element is hidden again on the first, which has none but Neutral.
+			KeepersIntro intro = UnityEngine.Object.FindObjectsOfType<KeepersIntro>()[0];
+			game.Run("press Right\nwait 0.2\npress Left\nwait 0.2");
+			Assert.False(intro.ElementNames[0].gameObject.activeSelf);
+
 			// The second familiar, confirmed; the keepers come and greet, leave, and the naming starts.
 			game.Run("press Right\npress Confirm\nwait 0.5");
 			Assert.Contains("Choose Spirit Fae as your Familiar?", game.Screen());

@@ -63,7 +63,7 @@ public class ActionBuff : ActionModifier
                         {
                             AddToQueue(target, ApplyDelay + (i * 0.1f) + (k * 0.5f), Buffs[k]);
                         }
-                        else if (target.BuffManager.CanApplyBuff(Buffs[k]) && Random.Range(0f, 1f) < ((float)SecondaryBuffCount - counter) / (float)(targets.Monsters.Count - i))
+                        else if (target.BuffManager.CanApplyBuff(Buffs[k]) && Random.Range(0f, 1f) < ((float)SecondaryBuffCount - counter) / (targets.Monsters.Count - i))
                         {
                             AddToQueue(target, ApplyDelay + (i * 0.1f) + (k * 0.5f), Buffs[k]);
                             counter++;

@@ -23,8 +23,8 @@ public class AllSelectionProxy : MonoBehaviour, ISelectionViewSelectable {
         Vector2 max = new Vector2(float.MinValue, float.MinValue);
         foreach (Monster monster in monsters) {
             center += monster.transform.position;
-            Vector3 monsterMin = monster.transform.position + (Vector3)monster.GetBoundingSprite().GetUntrimmedBounds().min;
-            Vector3 monsterMax = monster.transform.position + (Vector3)monster.GetBoundingSprite().GetUntrimmedBounds().max;
+            Vector3 monsterMin = monster.transform.position + monster.GetBoundingSprite().GetUntrimmedBounds().min;
+            Vector3 monsterMax = monster.transform.position + monster.GetBoundingSprite().GetUntrimmedBounds().max;
             min.x = Mathf.Min(min.x, monsterMin.x);
             min.y = Mathf.Min(min.y, monsterMin.y);
             max.x = Mathf.Max(max.x, monsterMax.x);

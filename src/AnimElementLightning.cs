@@ -29,7 +29,7 @@ public class AnimElementLightning : MonoBehaviour
 	
 	void CreateLightning()
 	{
-		GameObject lightningRayGO = Instantiate(LightningRayPrefab) as GameObject;
+		GameObject lightningRayGO = Instantiate(LightningRayPrefab);
 		LightningRay lightningRay = lightningRayGO.GetComponent<LightningRay>();
 		
 		Vector3 offset = StartOffset;

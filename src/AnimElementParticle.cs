@@ -42,7 +42,7 @@ public class AnimElementParticle : MonoBehaviour
 
 	protected virtual void PlayParticleEffect()
 	{
-		particleGO = Instantiate(ParticleEffect) as GameObject;
+		particleGO = Instantiate(ParticleEffect);
 		particleGO.transform.Rotate(Rotation);
 		
 		PlayedParticleEffect = true;

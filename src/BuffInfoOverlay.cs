@@ -292,9 +292,9 @@ public class BuffInfoOverlay : MonoBehaviour {
                 );
         }else{
             float multiplier = (totalCount <= 12) ? BuffViewSize.y : BuffViewSize.y - 5f;
-            int row = (int) (index / 2);
+            int row = index / 2;
             int rowCount = Mathf.CeilToInt(totalCount / 2f);
-            int col = (int) (index % 2);
+            int col = index % 2;
             GetBuffInfo(index).transform.localPosition = new Vector3(
                 (-BuffViewSize.x / 2) + (BuffViewSize.x * col),
                 Mathf.Ceil((row - (rowCount - 1) / 2f) * multiplier),

@@ -272,7 +272,7 @@ public class CombatController : MonoBehaviour
 			float x2 = enemyPos.x + (pcount + 1) * MonsterDistance / 2 * Direction;
 			encounter.Trainer.StartCombat(new Vector3(x2, enemyPos.y + encounter.Trainer.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2, enemyPos.z - 0.5f));
 		}
-		GameObject effectGo = (GameObject)Instantiate(Prefabs.Instance.StartCombatEffect);
+		GameObject effectGo = Instantiate(Prefabs.Instance.StartCombatEffect);
 		effectGo.transform.position = PlayerController.Instance.transform.position + new Vector3(0, 0, -3);
 	}
 
@@ -362,7 +362,7 @@ public class CombatController : MonoBehaviour
 		{
 			if (j >= count) // HACK to prevent 4v3
 				break;
-			GameObject go = (GameObject)Instantiate(monsterGo);
+			GameObject go = Instantiate(monsterGo);
 			Monster enemy = go.GetComponent<Monster>();
 			GameController.Instance.EnemiesSpawned.Add(enemy);
 			enemies.Add(enemy);
@@ -441,7 +441,7 @@ public class CombatController : MonoBehaviour
 				usedFamiliar = true;
 			}
 
-			GameObject go = (GameObject)Instantiate(npcMonster.MonsterPrefab);
+			GameObject go = Instantiate(npcMonster.MonsterPrefab);
 			Monster enemy = go.GetComponent<Monster>();
 			GameController.Instance.EnemiesSpawned.Add(enemy);
 			enemies.Add(enemy);

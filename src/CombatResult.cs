@@ -87,7 +87,7 @@ public class CombatResult
         int monsterCount = cont.PlayerMonsters.Count;
         for (int i = 0; i < cont.PlayerMonsters.Count; i++)
         {
-            healthiness += (float)cont.PlayerMonsters[i].CurrentHealth / (float)cont.PlayerMonsters[i].MaxHealth;
+            healthiness += cont.PlayerMonsters[i].CurrentHealth / (float)cont.PlayerMonsters[i].MaxHealth;
         }
         healthiness /= monsterCount;
 
@@ -108,7 +108,7 @@ public class CombatResult
         {
             // The +1 tilts the comparison against the player. An average acting level of 9 counts
             // as 10.
-            playerLevel = (float)totalLevelCount / (float)totalActionsCount + 1;
+            playerLevel = totalLevelCount / (float)totalActionsCount + 1;
         }
 
         for (int i = 0; i < cont.Enemies.Count; i++)

@@ -93,8 +93,8 @@ public class Credits : MonoBehaviour
 	{
 		// Splits an oversized page into near-equal chunks, keeping the title on each. Example: 60
 		// lines with 26 per page gives 3 chunks of 20 lines.
-		int splitCount = Mathf.CeilToInt((float)page.Content.Count / (float)MaxLinesPerPage);
-		int linesPerEntry = Mathf.CeilToInt((float)page.Content.Count / (float)splitCount);
+		int splitCount = Mathf.CeilToInt(page.Content.Count / (float)MaxLinesPerPage);
+		int linesPerEntry = Mathf.CeilToInt(page.Content.Count / (float)splitCount);
 		// Rounds the chunk size up to an even number so ShowNextEntry can split it evenly into two
 		// columns.
 		linesPerEntry += linesPerEntry % 2;
@@ -148,7 +148,7 @@ public class Credits : MonoBehaviour
 		// Pages longer than half a page are laid out in two columns; the first column takes the
 		// rounded-up half.
 		int minSplitCount = MaxLinesPerPage / 2;
-		int linesPerEntry = (pages[currentPage].Content.Count > minSplitCount ? Mathf.CeilToInt((float)pages[currentPage].Content.Count / 2f) : pages[currentPage].Content.Count);
+		int linesPerEntry = (pages[currentPage].Content.Count > minSplitCount ? Mathf.CeilToInt(pages[currentPage].Content.Count / 2f) : pages[currentPage].Content.Count);
 		string totalContent = string.Empty;
 		for (int i = 0; i < linesPerEntry; ++i)
 		{

@@ -50,7 +50,7 @@ public class DieAction : ScriptAction {
          {
             // Only one dying effect is made per death; it is cleared once the sprite is fully
             // clipped.
-            dyingParticle = (GameObject)Instantiate(Prefabs.Instance.MonsterDyingEffectNormal);
+            dyingParticle = Instantiate(Prefabs.Instance.MonsterDyingEffectNormal);
             dyingParticle.AddComponent<ParticleAutoDestroyer>();            
          }
 

@@ -134,7 +134,7 @@ public class HealthBar : MonoBehaviour {
             float damageFromShield = Mathf.Min(shield, previewDamagePart);
             previewDamagePart -= damageFromShield;
             if (previewDamagePart > 0) {
-                if (previewDamagePart < 1 / (float)Preview.dimensions.x) {
+                if (previewDamagePart < 1 / Preview.dimensions.x) {
                     previewDamagePart = 1 / Preview.dimensions.x;
                 }
             }

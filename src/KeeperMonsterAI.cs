@@ -282,7 +282,7 @@ public class KeeperMonsterAI : MonoBehaviour
 
                 // The fraction of buff applications that can land, e.g. 4 of them with 1 secondary
                 // buff gives 4 / (3 + 1) = 1.0.
-                float buffWeight = (float)buffCount / (3f + actionBuff.SecondaryBuffCount);
+                float buffWeight = buffCount / (3f + actionBuff.SecondaryBuffCount);
 
                 // Only the first buff counts at full value; the secondary buffs are weighted by
                 // SecondaryBuffCount / 3.

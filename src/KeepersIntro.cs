@@ -190,7 +190,7 @@ public class KeepersIntro : MonoBehaviour
 		PlayerController.Instance.Follower.SetVisuals(PlayerController.Instance.Monsters.Active[0]);
 		// The follower is placed 48 units ahead of the player in the facing direction, e.g.
 		// Direction -1 puts it 48 units to the left.
-		PlayerController.Instance.Follower.ForcePosition(PlayerController.Instance.transform.position + (float)PlayerController.Instance.Direction * (Vector3.right * 48f), 1);
+		PlayerController.Instance.Follower.ForcePosition(PlayerController.Instance.transform.position + PlayerController.Instance.Direction * (Vector3.right * 48f), 1);
 	}
 
 	private void HideOtherKeepers()

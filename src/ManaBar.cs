@@ -44,13 +44,13 @@ public class ManaBar : MonoBehaviour
 
     public void UpdateMana(BaseAction previewAction)
     {
-        float currentManaValue = (float)Monster.CurrentMana / (float)Monster.MaxMana;
+        float currentManaValue = Monster.CurrentMana / (float)Monster.MaxMana;
         // Mana above the maximum (over 100%) is shown on a second bar, e.g. 150 of 100 fills it
         // halfway.
-        float dispensableMana = Mathf.Clamp((float)Monster.CurrentMana / (float)Monster.MaxMana-1, 0, 1);
+        float dispensableMana = Mathf.Clamp(Monster.CurrentMana / (float)Monster.MaxMana-1, 0, 1);
         float manaValue = currentManaValue;
         if (previewAction != null)
-            manaValue = (float)(Monster.CurrentMana - previewAction.GetManaCost(Monster)) / (float)Monster.MaxMana;
+            manaValue = (Monster.CurrentMana - previewAction.GetManaCost(Monster)) / (float)Monster.MaxMana;
 
         ScaleBar(Mathf.Clamp(manaValue, 0, 1), Mana);
         ScaleBar(Mathf.Clamp(manaValue-1, 0, 1), DispensableMana);

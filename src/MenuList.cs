@@ -91,14 +91,14 @@ public class MenuList : MonoBehaviour
 		{
 			Vector2 result = default(Vector2);
 			// Every column is counted as shrunk except the current, expanded one.
-			result.x = (float)(ActiveListCount - 1) * MenuListItemPrefab.ShrinkedItemSize.x + MenuListItemPrefab.ExpandedItemSize.x;
+			result.x = (ActiveListCount - 1) * MenuListItemPrefab.ShrinkedItemSize.x + MenuListItemPrefab.ExpandedItemSize.x;
 			if (MaxWidth > 0f)
 			{
 				result.x = Mathf.Min(result.x, MaxWidth);
 			}
 			// Height follows the items shown, capped at one full column; TotalSize always uses the
 			// full column.
-			result.y = (float)Mathf.Min(MaxItemsPerList, DisplayableItemCount) * MenuListItemPrefab.ShrinkedItemSize.y;
+			result.y = Mathf.Min(MaxItemsPerList, DisplayableItemCount) * MenuListItemPrefab.ShrinkedItemSize.y;
 			return result;
 		}
 	}
@@ -108,12 +108,12 @@ public class MenuList : MonoBehaviour
 		get
 		{
 			Vector2 result = default(Vector2);
-			result.x = (float)(ActiveListCount - 1) * MenuListItemPrefab.ShrinkedItemSize.x + MenuListItemPrefab.ExpandedItemSize.x;
+			result.x = (ActiveListCount - 1) * MenuListItemPrefab.ShrinkedItemSize.x + MenuListItemPrefab.ExpandedItemSize.x;
 			if (MaxWidth > 0f)
 			{
 				result.x = Mathf.Min(result.x, MaxWidth);
 			}
-			result.y = (float)MaxItemsPerList * MenuListItemPrefab.ShrinkedItemSize.y;
+			result.y = MaxItemsPerList * MenuListItemPrefab.ShrinkedItemSize.y;
 			return result;
 		}
 	}
@@ -466,7 +466,7 @@ public class MenuList : MonoBehaviour
 		// A move is treated as hitting the edge when the next index wrapped to the opposite side
 		// or stayed put; with the flag set, wrapping is replaced by the callback, which gets the
 		// direction negated because the vertical axis was already inverted on read.
-		if ((Mathf.Sign(nextViableIndex - CurrentIndex) != (float)dir || nextViableIndex == CurrentIndex) && SpecialBehaviorOnVerticalBounds)
+		if ((Mathf.Sign(nextViableIndex - CurrentIndex) != dir || nextViableIndex == CurrentIndex) && SpecialBehaviorOnVerticalBounds)
 		{
 			OnReachedBounds(-dir);
 			return;
@@ -482,7 +482,7 @@ public class MenuList : MonoBehaviour
 	{
 		int nextViableList = GetNextViableList(CurrentListIndex, dir);
 		// Same edge test as the vertical case, here passing the direction unchanged.
-		if ((Mathf.Sign(nextViableList - CurrentListIndex) != (float)dir || nextViableList == CurrentListIndex) && SpecialBehaviorOnHorizontalBounds)
+		if ((Mathf.Sign(nextViableList - CurrentListIndex) != dir || nextViableList == CurrentListIndex) && SpecialBehaviorOnHorizontalBounds)
 		{
 			OnReachedBounds(dir);
 			return;
@@ -515,7 +515,7 @@ public class MenuList : MonoBehaviour
 				menuListItem.SetExpanded(expanded || !ExpandableItems, animate);
 				Vector3 localPosition = menuListItem.transform.localPosition;
 				float num = menuListItem.ShrinkedItemSize.x;
-				float num2 = menuListItem.ExpandedItemSize.x + (float)(ActiveListCount - 1) * menuListItem.ShrinkedItemSize.x;
+				float num2 = menuListItem.ExpandedItemSize.x + (ActiveListCount - 1) * menuListItem.ShrinkedItemSize.x;
 				if (MaxWidth > 0f && ActiveListCount > 3)
 				{
 					num2 = Mathf.Min(MaxWidth, num2);
@@ -524,14 +524,14 @@ public class MenuList : MonoBehaviour
 					// inner ones two. Example: MaxWidth 400, expanded 200, shrunk 50, 6 columns,
 					// middle selected: (400-200-100)/(6-1-2) gives about 33 per column.
 					int num3 = ((CurrentListIndex == 0 || CurrentListIndex + 1 == ActiveListCount) ? 1 : 2);
-					num = Mathf.Min(num, (MaxWidth - menuListItem.ExpandedItemSize.x - menuListItem.ShrinkedItemSize.x * (float)num3) / (float)(ActiveListCount - 1 - num3));
+					num = Mathf.Min(num, (MaxWidth - menuListItem.ExpandedItemSize.x - menuListItem.ShrinkedItemSize.x * num3) / (ActiveListCount - 1 - num3));
 				}
 				Vector3 value;
 				if (expanded)
 				{
 					// The current column sits centred by its index; at either end it is nudged by
 					// half the squeeze so it stays inside the row.
-					value.x = ((float)CurrentListIndex - (float)(ActiveListCount - 1) / 2f) * num;
+					value.x = (CurrentListIndex - (ActiveListCount - 1) / 2f) * num;
 					if (CurrentListIndex == 0)
 					{
 						value.x -= (menuListItem.ShrinkedItemSize.x - num) / 2f;
@@ -545,7 +545,7 @@ public class MenuList : MonoBehaviour
 				{
 					// Columns before the current one are packed from the left edge, those after it
 					// from the right edge.
-					value.x = (0f - num2) / 2f + (float)i * num + 0.5f * menuListItem.ShrinkedItemSize.x;
+					value.x = (0f - num2) / 2f + i * num + 0.5f * menuListItem.ShrinkedItemSize.x;
 				}
 				else
 				{
@@ -555,9 +555,9 @@ public class MenuList : MonoBehaviour
 				value.x = Mathf.RoundToInt(value.x);
 				// Rows are centred around the middle of MaxItemsPerList: with 5 rows, row 0 is 2
 				// heights up.
-				value.y = ((float)(MaxItemsPerList - 1) / 2f - (float)j) * menuListItem.ExpandedItemSize.y;
+				value.y = ((MaxItemsPerList - 1) / 2f - j) * menuListItem.ExpandedItemSize.y;
 				// A small depth step per column keeps overlapping columns in a stable draw order.
-				value.z = -0.1f + (float)i * 0.001f;
+				value.z = -0.1f + i * 0.001f;
 				if (animate)
 				{
 					PositionTween.StartTween(menuListItem.gameObject, localPosition, value, 0.08f);

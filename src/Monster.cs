@@ -497,7 +497,7 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		{
 			// Player monsters start idle at offsets staggered 0.2 per slot so they do not animate
 			// in lockstep.
-			Animator.PlayFrom("idle", (float)index * 0.2f);
+			Animator.PlayFrom("idle", index * 0.2f);
 			Sprite.color = GameDefines.WhiteZeroA;
 			Timer.StartTimer(base.gameObject, 0.1f, PositionForCombat);
 			CombatController.Instance.PlayerHealthBars[index].Init(this);
@@ -522,12 +522,12 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 			ColorTween.StartTween(base.gameObject, GameDefines.Gray, GameDefines.White, 0.2f);
 			ColorTween.QueueTween(base.gameObject, GameDefines.White, GameDefines.WhiteZeroA, 0.3f, ColorTween.Type.Linear);
 			// Enemies fade in gray-to-white-to-clear, then appear staggered 0.2 s per slot.
-			Timer.StartTimer(base.gameObject, 0.5f + 0.2f * (float)index, PositionForCombat);
+			Timer.StartTimer(base.gameObject, 0.5f + 0.2f * index, PositionForCombat);
 		}
 		else
 		{
 			Sprite.color = GameDefines.WhiteZeroA;
-			Timer.StartTimer(base.gameObject, 2f + 0.2f * (float)index, PositionForCombat);
+			Timer.StartTimer(base.gameObject, 2f + 0.2f * index, PositionForCombat);
 		}
 	}
 
@@ -672,7 +672,7 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		// Diminishing returns: defense / (defense + (Level + 12) * 7). Example: defense 100 at
 		// Level 8 gives 100 / 240 ≈ 0.42. This is 0 when defense is 0 and stays below 1 for
 		// positive defense.
-		return (float)CurrentStats.defense / (float)((Level + 12) * 7 + CurrentStats.defense);
+		return CurrentStats.defense / (float)((Level + 12) * 7 + CurrentStats.defense);
 	}
 
 	public MonsterBaseStats GetShiftStats()
@@ -716,7 +716,7 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		// Level factor used by the base formulas. Example: Level 10 and calculated base health 4
 		// give num = 20, so health = round((6 + 4) * 20 * 1.5 * 1.1) = 330 before multipliers.
 		int num = 10 + Level;
-		currentStats.health = Mathf.RoundToInt((6f + (float)CalculatedBaseStats.health) * (float)num * 1.5f * (1f + (float)Level / 100f));
+		currentStats.health = Mathf.RoundToInt((6f + CalculatedBaseStats.health) * num * 1.5f * (1f + Level / 100f));
 		// Integer division truncates. Base attack 5 at num 20 gives 50.
 		currentStats.attack = CalculatedBaseStats.attack * num / 2;
 		currentStats.magic = CalculatedBaseStats.magic * num / 2;
@@ -726,8 +726,8 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		// Example: calculated base mana 2 at Level 10 gives (8 + 2.6) * 60 / 8 = 79.5. RoundToInt
 		// rounds this to the even 80. Regeneration uses the same numerator over 16, so it is about
 		// half of max mana (39.75 rounds to 40).
-		currentStats.mana = Mathf.RoundToInt((8f + (float)CalculatedBaseStats.mana * 1.3f) * (float)(40 + Level * 2) / 8f);
-		currentStats.manaRegeneration = Mathf.RoundToInt((8f + (float)CalculatedBaseStats.mana * 1.3f) * (float)(40 + Level * 2) / 16f);
+		currentStats.mana = Mathf.RoundToInt((8f + CalculatedBaseStats.mana * 1.3f) * (40 + Level * 2) / 8f);
+		currentStats.manaRegeneration = Mathf.RoundToInt((8f + CalculatedBaseStats.mana * 1.3f) * (40 + Level * 2) / 16f);
 		currentStats.damageMultiplicator = 1f;
 		currentStats.damageReduction = 1f;
 		currentStats.healthMulti = 1f;
@@ -806,21 +806,21 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 			}
 		}
 		// Multipliers are applied here, after every contributor has had its turn.
-		currentStats.health = Mathf.RoundToInt((float)currentStats.health * currentStats.healthMulti);
-		currentStats.mana = Mathf.RoundToInt((float)currentStats.mana * currentStats.manaMulti);
-		currentStats.attack = Mathf.RoundToInt((float)currentStats.attack * currentStats.attackMulti);
-		currentStats.magic = Mathf.RoundToInt((float)currentStats.magic * currentStats.magicMulti);
-		currentStats.defense = Mathf.RoundToInt((float)currentStats.defense * currentStats.defenseMulti);
+		currentStats.health = Mathf.RoundToInt(currentStats.health * currentStats.healthMulti);
+		currentStats.mana = Mathf.RoundToInt(currentStats.mana * currentStats.manaMulti);
+		currentStats.attack = Mathf.RoundToInt(currentStats.attack * currentStats.attackMulti);
+		currentStats.magic = Mathf.RoundToInt(currentStats.magic * currentStats.magicMulti);
+		currentStats.defense = Mathf.RoundToInt(currentStats.defense * currentStats.defenseMulti);
 		currentStats.critChance *= currentStats.critChanceMulti;
 		currentStats.critDamage *= currentStats.critDamageMulti;
-		currentStats.manaRegeneration = Mathf.RoundToInt((float)currentStats.manaRegeneration * currentStats.manaRegenerationMulti);
+		currentStats.manaRegeneration = Mathf.RoundToInt(currentStats.manaRegeneration * currentStats.manaRegenerationMulti);
 		SkillManager.CalculateCurrentStatsPostMultiplication();
 		if (!IsKeeperMonster)
 		{
 			// Piecewise level growth on health, with extra slopes past levels 3, 9 and 17. At
 			// Level 10: 1 + 2 + 0.35 + 0.15 = 3.5, so 330 becomes 1155.
-			float d = 1f + (float)Level * 0.2f + (float)Mathf.Max(0, Level - 3) * 0.05f + (float)Mathf.Max(0, Level - 9) * 0.15f + (float)Mathf.Max(0, Level - 17) * 0.1f;
-			currentStats.health = Mathf.RoundToInt((float)currentStats.health * d);
+			float d = 1f + Level * 0.2f + Mathf.Max(0, Level - 3) * 0.05f + Mathf.Max(0, Level - 9) * 0.15f + Mathf.Max(0, Level - 17) * 0.1f;
+			currentStats.health = Mathf.RoundToInt(currentStats.health * d);
 		}
 		// Keeper battles halve the damage, heal and shield output of every monster in them.
 		if (CombatController.Instance.CurrentEncounter != null && CombatController.Instance.CurrentEncounter.IsKeeperBattle)
@@ -903,17 +903,17 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		int num = (int)(40f * Mathf.Pow(1.25f, level));
 		if (level < 5)
 		{
-			num = Mathf.RoundToInt((float)num * 0.75f);
+			num = Mathf.RoundToInt(num * 0.75f);
 		}
 		return num;
 	}
 
 	public int GetGoldReward()
 	{
-		float num = (float)(5 + Level) * CurrentStats.GoldMultiplicator;
+		float num = (5 + Level) * CurrentStats.GoldMultiplicator;
 		// Example: Level 5 with gold multiplier 1 gives 10 * (1.5 to 2), depending on difficulty
 		// rating relative to the count.
-		num *= Mathf.Lerp(1.5f, 2f, (float)DifficultyRating / (float)GameDefines.DifficultyRatingCount);
+		num *= Mathf.Lerp(1.5f, 2f, DifficultyRating / (float)GameDefines.DifficultyRatingCount);
 		return Mathf.RoundToInt(num);
 	}
 
@@ -938,7 +938,7 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		{
 			num2 *= 1.5f;
 		}
-		num2 *= Mathf.Lerp(0.8f, 1.2f, (float)DifficultyRating / (float)GameDefines.DifficultyRatingCount);
+		num2 *= Mathf.Lerp(0.8f, 1.2f, DifficultyRating / (float)GameDefines.DifficultyRatingCount);
 		num2 *= CurrentStats.ExpMultiplicator;
 		return (int)num2;
 	}
@@ -984,7 +984,7 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 	{
 		// The receive-heal multiplier is applied before skills are told the amount, so they see
 		// the final value.
-		healValue = Mathf.RoundToInt((float)healValue * currentStats.receiveHealMultiplicator);
+		healValue = Mathf.RoundToInt(healValue * currentStats.receiveHealMultiplicator);
 		if (source != null)
 		{
 			source.SkillManager.OnHealTarget(this, healValue, isCritical);
@@ -1055,7 +1055,7 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		}
 		float damageMultiplier = SkillManager.GetDamageMultiplier(element, type);
 		// The multiplied damage is what is shown, dealt and returned.
-		damage = Mathf.RoundToInt((float)damage * damageMultiplier);
+		damage = Mathf.RoundToInt(damage * damageMultiplier);
 		DamageNumber component = gameObject.GetComponent<DamageNumber>();
 		component.InitDamage(damage, -Direction, damageMultiplier, true);
 		Vector3 position = base.transform.position;
@@ -1113,11 +1113,11 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 			float num = 0f;
 			if (CurrentHealth < 0)
 			{
-				num = (float)damage / (float)MaxHealth / 3f;
+				num = damage / (float)MaxHealth / 3f;
 			}
 			if (CurrentHealth - damage < 0)
 			{
-				num += (float)(damage - CurrentHealth) / (float)MaxHealth / 3f;
+				num += (damage - CurrentHealth) / (float)MaxHealth / 3f;
 			}
 			if (IsChampion)
 			{
@@ -1352,9 +1352,9 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 	{
 		if (damageType == EDamageType.Physical)
 		{
-			return (float)CurrentStats.attack / (float)CurrentStats.magic;
+			return CurrentStats.attack / (float)CurrentStats.magic;
 		}
-		return (float)CurrentStats.magic / (float)CurrentStats.attack;
+		return CurrentStats.magic / (float)CurrentStats.attack;
 	}
 
 	public string GetName()

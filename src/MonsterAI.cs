@@ -258,7 +258,7 @@ public class MonsterAI : MonoBehaviour
 
                 // Counts monster and buff pairs; if at least half already have the buff, the group
                 // buff is not worth casting.
-                if (successfulTargetCount >= (float)targetCount / 2f)
+                if (successfulTargetCount >= targetCount / 2f)
                     return -1f;
             }
             else

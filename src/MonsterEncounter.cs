@@ -149,7 +149,7 @@ public class MonsterEncounter : Interactable
 		}
 		// The player side stands half the contrahents distance opposite the enemies; combat starts
 		// only if ground is found under both positions, otherwise nothing happens.
-		Vector3 vector = base.transform.position + Vector3.left * ContrahentsDistance / 2f * (float)CombatController.Instance.Direction;
+		Vector3 vector = base.transform.position + Vector3.left * ContrahentsDistance / 2f * CombatController.Instance.Direction;
 		RaycastHit2D raycastHit2D = Utils.CheckForGround(vector, 0f, 256f);
 		RaycastHit2D raycastHit2D2 = Utils.CheckForGround(GetEnemyPos(contactedMonster), 0f, 256f);
 		if (raycastHit2D.collider != null && raycastHit2D2.collider != null)
@@ -276,7 +276,7 @@ public class MonsterEncounter : Interactable
 				{
 					// Each enemy adds its exp reward times 1.1 rounded to spawn exp, e.g. 45 gives
 					// 50; done only when this encounter is the one setting the area level.
-					num += Mathf.RoundToInt((float)determinedEnemy.GetExpReward() * 1.1f);
+					num += Mathf.RoundToInt(determinedEnemy.GetExpReward() * 1.1f);
 				}
 				PlayerController.Instance.AddSpawnExp(num);
 			}
@@ -313,7 +313,7 @@ public class MonsterEncounter : Interactable
 
 	private Vector3 GetEnemyPos(Monster contactedMonster = null)
 	{
-		Vector3 vector = base.transform.position + Vector3.right * ContrahentsDistance / 2f * (float)GetDirection(contactedMonster);
+		Vector3 vector = base.transform.position + Vector3.right * ContrahentsDistance / 2f * GetDirection(contactedMonster);
 		RaycastHit2D raycastHit2D = Utils.CheckForGround(vector, 0f, 256f);
 		if (raycastHit2D.collider != null)
 		{

@@ -92,7 +92,7 @@ public class MonsterVisuals : MonoBehaviour {
             {
                 foreach (ParticleSystem ps in particles)
                 {
-                    GameObject particleEffect = (GameObject)GameObject.Instantiate(ps.gameObject);
+                    GameObject particleEffect = GameObject.Instantiate(ps.gameObject);
                     particleEffect.SetActive(true);
                     particleEffect.name = ps.name;
                     // SetParent with false keeps local values, so copying the prefab's local

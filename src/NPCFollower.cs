@@ -119,7 +119,7 @@ public class NPCFollower : MonoBehaviour
 		if (isVisible)
 		{
 			Clear();
-			Vector3 vector = FollowingTarget.transform.position + Vector3.down * (float)Mathf.RoundToInt(FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2f);
+			Vector3 vector = FollowingTarget.transform.position + Vector3.down * Mathf.RoundToInt(FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2f);
 			// Tries to spawn 32 units behind the target's facing, using that ground point only if
 			// it is within 10 units of the target's feet height.
 			Vector3 vector2 = vector + Vector3.left * FollowingTarget.transform.localScale.x * 32f;
@@ -197,7 +197,7 @@ public class NPCFollower : MonoBehaviour
 
 	private void ProgressGroundMovement()
 	{
-		Vector3 vector = FollowingTarget.transform.position + Vector3.down * (float)Mathf.RoundToInt(FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2f);
+		Vector3 vector = FollowingTarget.transform.position + Vector3.down * Mathf.RoundToInt(FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2f);
 		float b = Mathf.Sign(vector.x - base.transform.position.x);
 		float num2 = currentSpeed * Time.deltaTime;
 		Vector3 vector2 = lastPosition + Vector3.right * num2 * b;
@@ -222,7 +222,7 @@ public class NPCFollower : MonoBehaviour
 		// to whole pixels and raised by sprite half-height and flying offset.
 		lastPosition = position;
 		position.x = Mathf.RoundToInt(position.x);
-		position.y = Mathf.RoundToInt(position.y + (float)GetFlyingOffset() + Sprite.GetUntrimmedBounds().size.y / 2f + jumpOffset);
+		position.y = Mathf.RoundToInt(position.y + GetFlyingOffset() + Sprite.GetUntrimmedBounds().size.y / 2f + jumpOffset);
 		// Sits slightly behind the target in z.
 		position.z = FollowingTarget.transform.localPosition.z + 0.05f;
 		base.transform.position = position;
@@ -246,7 +246,7 @@ public class NPCFollower : MonoBehaviour
 		{
 			// Bobs between 0 and 14 units above FlyingOffset.
 			float num = ((!monster.FlyingWaveMovement) ? 0f : (Mathf.Sin(dTimeAcc * 2f) * 7f + 7f));
-			return Mathf.RoundToInt((float)monster.FlyingOffset + num);
+			return Mathf.RoundToInt(monster.FlyingOffset + num);
 		}
 		return 0;
 	}

@@ -536,10 +536,10 @@ public class OptionsMenu : MonoBehaviour {
         else if (optionName == "Music Volume") {
             // One step changes the volume by 0.01, shown as 1%. Any clamping happens inside
             // OptionsManager.
-            OptionsManager.Instance.SetVolumeBGM(OptionsManager.Instance.OptionsData.VolumeBGM + 0.01f * (float)(direction));
+            OptionsManager.Instance.SetVolumeBGM(OptionsManager.Instance.OptionsData.VolumeBGM + 0.01f * direction);
         }
         else if (optionName == "SFX Volume") {
-            OptionsManager.Instance.SetVolumeSFX(OptionsManager.Instance.OptionsData.VolumeSFX + 0.01f * (float)(direction));
+            OptionsManager.Instance.SetVolumeSFX(OptionsManager.Instance.OptionsData.VolumeSFX + 0.01f * direction);
         }
 
         SFXController.Instance.PlaySFX(SFXController.Instance.SFXMenuNavigate, 1.0f, 1.0f);

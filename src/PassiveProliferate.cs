@@ -14,7 +14,7 @@ public class PassiveProliferate : PassiveSkill
             {
                 // The extra hit deals half the caster's attack stat and lands half a second after
                 // the last queued hit.
-                actionDamage.AddDamageToQueue(target, (float)Damage * (float)actionDamage.GetAttackStatValue(), actionDamage.DamageQueue[actionDamage.DamageQueue.Count - 1].hitTime + 0.5f, null, false);
+                actionDamage.AddDamageToQueue(target, Damage * (float)actionDamage.GetAttackStatValue(), actionDamage.DamageQueue[actionDamage.DamageQueue.Count - 1].hitTime + 0.5f, null, false);
                 // Preview copies only get the queued damage for the forecast; no extra duration or
                 // effect timer.
                 if (!IsPreview(action))

@@ -345,7 +345,7 @@ public class PlayerFollower : MonoBehaviour {
 
             GameController.Instance.SFX.PlaySFX(GameController.Instance.SFX.SFXLanding);
 
-            GameObject particleEffect = (GameObject)GameObject.Instantiate(PlayerController.Instance.LandingParticleEffect);
+            GameObject particleEffect = GameObject.Instantiate(PlayerController.Instance.LandingParticleEffect);
             // Spawns the landing effect near the follower's feet, 3 units above the sprite bottom
             // and slightly toward the camera.
             particleEffect.transform.position = transform.position + Vector3.down * 

@@ -420,7 +420,7 @@ public class PopupController : MonoBehaviour {
             egg_clone.transform.localPosition = this.Egg.transform.localPosition + new Vector3(0f, 0f, 0.09f - 0.01f * this.cloneCount);
         }
 
-        Vector3 vector = Vector2.one * (2f + (float)this.cloneCount);
+        Vector3 vector = Vector2.one * (2f + this.cloneCount);
         ColorTween.StartTween(egg_clone, GameDefines.GrayZeroA, GameDefines.GrayAlpha(0.25f), 1.5f, ColorTween.Type.Linear, 0f, false, 0);
         ScaleTween.StartTween(egg_clone, vector, Vector2.one, 1f, ScaleTween.Type.Accelerated, 0f);
         egg_clone.AddComponent<AutoDestroyer>().DestroyTimer = 1.25f;

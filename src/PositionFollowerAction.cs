@@ -28,13 +28,13 @@ public class PositionFollowerAction : ScriptAction {
          int offsetDirection = (FaceAwayFromPlayer ? -1 : 1) * -PlayerController.Instance.Direction;
          // 32 units ahead; with the player facing left (Direction -1) the follower stands 32 units
          // to the left.
-         PositionFollower(PlayerController.Instance.transform.position + (float)PlayerController.Instance.Direction * Vector3.right * 32f, offsetDirection);
+         PositionFollower(PlayerController.Instance.transform.position + PlayerController.Instance.Direction * Vector3.right * 32f, offsetDirection);
       }
       else if (Type == PositioningType.BehindPlayer)
       {
          // Behind, the follower faces the same way as the player unless FaceAwayFromPlayer is set.
          int offsetDirection = (FaceAwayFromPlayer ? -1 : 1) * PlayerController.Instance.Direction;
-         PositionFollower(PlayerController.Instance.transform.position - (float)PlayerController.Instance.Direction * Vector3.right * 32f, offsetDirection);
+         PositionFollower(PlayerController.Instance.transform.position - PlayerController.Instance.Direction * Vector3.right * 32f, offsetDirection);
       }
       else if (Type == PositioningType.AtSocket)
       {

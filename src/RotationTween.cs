@@ -216,7 +216,7 @@ public class RotationTween : MonoBehaviour
         float delay = 0.0f)
     {
         RotationTween tween = gameObject.GetComponent<RotationTween>();
-        if (tween == (UnityEngine.Object)null)
+        if (tween == null)
         {
             tween = gameObject.AddComponent<RotationTween>();
 
@@ -236,7 +236,7 @@ public class RotationTween : MonoBehaviour
     {
 
         RotationTween tween = gameObject.GetComponent<RotationTween>();
-        if (tween == (UnityEngine.Object)null)
+        if (tween == null)
         {
             tween = gameObject.AddComponent<RotationTween>();
             
@@ -250,7 +250,7 @@ public class RotationTween : MonoBehaviour
         RotationTween component = gameObject.GetComponent<RotationTween>();
         // Returns without doing anything when the component is missing or already disabled. The
         // end pose is then left as it is.
-        if (!(component != (UnityEngine.Object)null) || !component.enabled)
+        if (!(component != null) || !component.enabled)
         {
             return;
         }

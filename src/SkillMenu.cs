@@ -477,11 +477,11 @@ public class SkillMenu : MonoBehaviour
 				int num = j % 2;
 				int num2 = j / 2;
 				int num3 = ((num2 == 0) ? 2 : (baseSkillCount - 2));
-				BaseSkills[j].transform.localPosition = new Vector3(((float)num - (float)num3 / 2f) * 20f + 10f, (float)(10 - num2 * 20), -0.1f);
+				BaseSkills[j].transform.localPosition = new Vector3((num - num3 / 2f) * 20f + 10f, 10 - num2 * 20, -0.1f);
 			}
 			else
 			{
-				BaseSkills[j].transform.localPosition = new Vector3(((float)j - (float)baseSkillCount / 2f) * 20f + 10f, 0f, -0.1f);
+				BaseSkills[j].transform.localPosition = new Vector3((j - baseSkillCount / 2f) * 20f + 10f, 0f, -0.1f);
 			}
 		}
 		for (int k = baseSkillCount; k < BaseSkills.Count; k++)
@@ -523,7 +523,7 @@ public class SkillMenu : MonoBehaviour
 		gameObject.transform.SetParent(SkillTreeRoot.transform, worldPositionStays: false);
 		// Tier 0 is at y = 45 and each later tier is 30 lower, down to tier 4 at y = -75. Tier 0
 		// gets an extra 3 down.
-		Vector3 localPosition = new Vector3(0f, (float)((3 - tier) * 30 - 45), -0.1f);
+		Vector3 localPosition = new Vector3(0f, (3 - tier) * 30 - 45, -0.1f);
 		if (tier == 0)
 		{
 			localPosition.y -= 3f;

@@ -57,7 +57,7 @@ public class SkillTreeIcon : MonoBehaviour, ISelectionViewSelectable
 	{
 		// Pulse value in 0..1 offset per icon by Index; it is computed each frame but not read
 		// below.
-		float f = 0.5f + 0.5f * Mathf.Sin(Time.time * 3f + (float)Index);
+		float f = 0.5f + 0.5f * Mathf.Sin(Time.time * 3f + Index);
 		if (Skill != null && Skill.Learned)
 		{
 			Outline.color = GameDefines.GetLearnedSkillColor();
@@ -135,17 +135,17 @@ public class SkillTreeIcon : MonoBehaviour, ISelectionViewSelectable
 		if (skill.Learned)
 		{
 			UpperConnector.transform.localPosition = Utils.VectorChangeZ(UpperConnector.transform.localPosition, 0.2f);
-			HorizontalConnector.transform.localPosition = Utils.VectorChangeZ(HorizontalConnector.transform.localPosition, 0.2f + (float)Index * 0.001f);
+			HorizontalConnector.transform.localPosition = Utils.VectorChangeZ(HorizontalConnector.transform.localPosition, 0.2f + Index * 0.001f);
 		}
 		else if (isLearnable)
 		{
 			UpperConnector.transform.localPosition = Utils.VectorChangeZ(UpperConnector.transform.localPosition, 0.25f);
-			HorizontalConnector.transform.localPosition = Utils.VectorChangeZ(HorizontalConnector.transform.localPosition, 0.25f + (float)Index * 0.001f);
+			HorizontalConnector.transform.localPosition = Utils.VectorChangeZ(HorizontalConnector.transform.localPosition, 0.25f + Index * 0.001f);
 		}
 		else
 		{
 			UpperConnector.transform.localPosition = Utils.VectorChangeZ(UpperConnector.transform.localPosition, 0.25f);
-			HorizontalConnector.transform.localPosition = Utils.VectorChangeZ(HorizontalConnector.transform.localPosition, 0.26f + (float)Index * 0.001f);
+			HorizontalConnector.transform.localPosition = Utils.VectorChangeZ(HorizontalConnector.transform.localPosition, 0.26f + Index * 0.001f);
 		}
 		if (HasLowerSkillLearned)
 		{

@@ -91,7 +91,7 @@ public class SkillTreeView : MonoBehaviour
 		TBD.gameObject.SetActive(tier >= 4);
 		Vector2 dimensions = Background.dimensions;
 		// Each skill slot is 20 wide plus 10 of padding; e.g. 4 skills give a width of 90.
-		dimensions.x = (float)(maxSkills * 20 + 10);
+		dimensions.x = maxSkills * 20 + 10;
 		if (tier == 0)
 		{
 			dimensions.y = 52f;
@@ -106,13 +106,13 @@ public class SkillTreeView : MonoBehaviour
 		SkillCount = skillsByTier.Count;
 		// An even skill count shifts every icon 10 to the left, half a slot, so the skills stay
 		// centred; an odd count gives no shift.
-		float num = (float)(10 * ((skillsByTier.Count + 1) % 2));
+		float num = 10 * ((skillsByTier.Count + 1) % 2);
 		for (int i = 0; i < Icons.Count; i++)
 		{
 			Vector3 localPosition = Icons[i].transform.localPosition;
 			// Places the icons in slots 20 apart around the middle of the list; all icons start
 			// hidden until SetSkill activates those with skills.
-			localPosition.x = (float)((i - Icons.Count / 2) * 20) - num;
+			localPosition.x = (i - Icons.Count / 2) * 20 - num;
 			Icons[i].transform.localPosition = localPosition;
 			Icons[i].gameObject.SetActive(false);
 			Icons[i].Index = i;

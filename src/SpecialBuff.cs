@@ -401,7 +401,7 @@ public class BleedBuff : SpecialBuff
         if(hasPassiveBleedOut == false)
         {
             // Remove half of the stacks (rounded up)
-            int toRemove = Mathf.CeilToInt((float)Stacks / 2f);
+            int toRemove = Mathf.CeilToInt(Stacks / 2f);
             Stacks -= toRemove;
             for (int amountToRemove = 0; amountToRemove < toRemove; amountToRemove++)
             {

@@ -38,7 +38,7 @@ public class StartCombatMenu : MonoBehaviour
 		base.gameObject.SetActive(true);
 		// Places the menu on the player's side: the X keeps its size but takes the sign of the
 		// combat direction.
-		this.Menu.transform.localPosition = Utils.VectorChangeX(this.MenuOriginPos, Mathf.Abs(this.MenuOriginPos.x) * (float)CombatController.Instance.Direction);
+		this.Menu.transform.localPosition = Utils.VectorChangeX(this.MenuOriginPos, Mathf.Abs(this.MenuOriginPos.x) * CombatController.Instance.Direction);
 		// Must follow the repositioning, or the opening animation would return the menu to its old
 		// root position.
 		this.Menu.OpeningAnim.UpdateOriginalRootPos();
@@ -61,12 +61,12 @@ public class StartCombatMenu : MonoBehaviour
 			{
 				// Enemies face the opposite direction; each slot's 0.05 s stagger makes them
 				// appear one after another (slot 2 starts at 0.1 s).
-				this.Enemies[i].SetMonster(CombatController.Instance.Enemies[i], (float)i * 0.05f, -CombatController.Instance.Direction);
+				this.Enemies[i].SetMonster(CombatController.Instance.Enemies[i], i * 0.05f, -CombatController.Instance.Direction);
 				this.Enemies[i].SetSelected(i);
 			}
 			else
 			{
-				this.Enemies[i].SetMonster(null, (float)i * 0.05f, -CombatController.Instance.Direction);
+				this.Enemies[i].SetMonster(null, i * 0.05f, -CombatController.Instance.Direction);
 				this.Enemies[i].SetSelected(-1);
 			}
 		}
@@ -74,12 +74,12 @@ public class StartCombatMenu : MonoBehaviour
 		for (int j = 0; j < 6; j++)
 		{
 			Monster activeMonster = PlayerController.Instance.Monsters.GetActiveMonster(j);
-			this.Monsters[j].SetMonster(activeMonster, (float)j * 0.05f, CombatController.Instance.Direction);
+			this.Monsters[j].SetMonster(activeMonster, j * 0.05f, CombatController.Instance.Direction);
 			MonsterStartCombatSummary monsterStartCombatSummary = this.Monsters[j];
 			monsterStartCombatSummary.MenuItem.IsSelectable = (activeMonster != null);
 		}
 		this.SetDefaultMonsters();
-		this.VSSprite.transform.localPosition = Utils.VectorChangeX(this.VSSprite.transform.localPosition, Mathf.Abs(this.VSSprite.transform.localPosition.x) * (float)CombatController.Instance.Direction);
+		this.VSSprite.transform.localPosition = Utils.VectorChangeX(this.VSSprite.transform.localPosition, Mathf.Abs(this.VSSprite.transform.localPosition.x) * CombatController.Instance.Direction);
 		this.VSSprite.transform.localScale = new Vector2(4f, 0f);
 		ScaleTween.StartTween(this.VSSprite.gameObject, new Vector2(4f, 0f), Vector2.one, 0.1f, ScaleTween.Type.Linear, 0.2f);
 		this.isOpen = true;
@@ -114,12 +114,12 @@ public class StartCombatMenu : MonoBehaviour
 			if (i < CombatController.Instance.BackupPlayerMonsters.Count)
 			{
 				Monster activeMonster = CombatController.Instance.BackupPlayerMonsters[i];
-				this.Monsters[i + 3].SetMonster(activeMonster, (float)i * 0.05f, CombatController.Instance.Direction);
+				this.Monsters[i + 3].SetMonster(activeMonster, i * 0.05f, CombatController.Instance.Direction);
 				this.Monsters[i + 3].MenuItem.IsSelectable = true;
 			}
 			else
 			{
-				this.Monsters[i + 3].SetMonster(null, (float)i * 0.05f, CombatController.Instance.Direction);
+				this.Monsters[i + 3].SetMonster(null, i * 0.05f, CombatController.Instance.Direction);
 				this.Monsters[i + 3].MenuItem.IsSelectable = false;
 			}
 			this.Monsters[i + 3].SetSelected(-1);

@@ -28,7 +28,7 @@ public class TurnTitle : MonoBehaviour
 			ColorTween.StartTween(this.Copies[i + this.Copies.Count / 2].gameObject, GameDefines.GrayZeroA, GameDefines.Gray, 0.3f, ColorTween.Type.Linear, 0f, false, 0, false);
 			float z = this.Copies[i].transform.localPosition.z;
 			PositionTween.StartTween(this.Copies[i].gameObject, new Vector3((float)(-(float)(i + 1)) * 8f, 0f, z), new Vector3(0f, 0f, z), 0.3f, PositionTween.Type.Accelerated, 0f);
-			PositionTween.StartTween(this.Copies[i + this.Copies.Count / 2].gameObject, new Vector3((float)(i + 1) * 8f, 0f, z), new Vector3(0f, 0f, z), 0.3f, PositionTween.Type.Accelerated, 0f);
+			PositionTween.StartTween(this.Copies[i + this.Copies.Count / 2].gameObject, new Vector3((i + 1) * 8f, 0f, z), new Vector3(0f, 0f, z), 0.3f, PositionTween.Type.Accelerated, 0f);
 			ScaleTween.StartTween(this.Copies[i].gameObject, new Vector2(1.2f, 2f), Vector2.one, 0.3f, ScaleTween.Type.Accelerated, 0f);
 			ScaleTween.StartTween(this.Copies[i + this.Copies.Count / 2].gameObject, new Vector2(1.2f, 2f), Vector2.one, 0.3f, ScaleTween.Type.Accelerated, 0f);
 		}
@@ -47,7 +47,7 @@ public class TurnTitle : MonoBehaviour
 			PositionTween.StartTween(this.Copies[i].gameObject, new Vector3(0f, 0f, z), new Vector3((float)(-(float)(i + 1)) * 8f, 0f, z), 0.2f, PositionTween.Type.Accelerated, 0f);
 			// The right half takes 0.5 s against 0.2 s for the left, so the two sides leave
 			// unevenly.
-			PositionTween.StartTween(this.Copies[i + this.Copies.Count / 2].gameObject, new Vector3(0f, 0f, z), new Vector3((float)(i + 1) * 8f, 0f, z), 0.5f, PositionTween.Type.Accelerated, 0f);
+			PositionTween.StartTween(this.Copies[i + this.Copies.Count / 2].gameObject, new Vector3(0f, 0f, z), new Vector3((i + 1) * 8f, 0f, z), 0.5f, PositionTween.Type.Accelerated, 0f);
 			ScaleTween.StartTween(this.Copies[i].gameObject, Vector2.one, new Vector2(2f, 0f), 0.2f, ScaleTween.Type.Accelerated, 0f);
 			ScaleTween.StartTween(this.Copies[i + this.Copies.Count / 2].gameObject, Vector2.one, new Vector2(2f, 0f), 0.2f, ScaleTween.Type.Accelerated, 0f);
 		}

@@ -161,15 +161,15 @@ public static class Utils
         foreach (UnityEngine.Object obj in objArray)
         {
             GameObject go = (GameObject)obj;
-            if (go.GetComponent<MapSettings>() != (UnityEngine.Object)null)
+            if (go.GetComponent<MapSettings>() != null)
             {
                 return go.GetComponent<MapSettings>().WorldData;
             }
-            if (go.GetComponent<GameController>() != (UnityEngine.Object)null)
+            if (go.GetComponent<GameController>() != null)
             {
                 return go.GetComponent<GameController>().WorldData;
             }
-            if (go.GetComponent<ScriptedScene>() != (UnityEngine.Object)null)
+            if (go.GetComponent<ScriptedScene>() != null)
             {
                 return go.GetComponent<ScriptedScene>().WorldData;
             }
@@ -183,7 +183,7 @@ public static class Utils
         foreach (UnityEngine.Object obj in objArray)
         {
             GameObject go = (GameObject)obj;
-            if (go.GetComponent<MapSettings>() != (UnityEngine.Object)null)
+            if (go.GetComponent<MapSettings>() != null)
             {
                 return go.GetComponent<MapSettings>();
             }
@@ -298,7 +298,7 @@ public static class Utils
     public static void AdjustInventoryText(MenuListItem menuItem, InventoryItem item)
     {
         TextFontAdjuster text = menuItem.Text.GetComponent<TextFontAdjuster>();
-        if (text != (UnityEngine.Object)null)
+        if (text != null)
         {
             // Longer quantity numbers leave less room for the name: 6 less for two digits, and 10
             // less for three or more.

@@ -21,7 +21,7 @@ public class Water : MonoBehaviour
             return;
 
         //if PlayerController not in water, check if on water
-        if (PlayerController.Instance.CurrentWater != (this as Water))
+        if (PlayerController.Instance.CurrentWater != this)
         {
             if (IsPlayerTouchingWater())
             {

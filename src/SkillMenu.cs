@@ -50,7 +50,7 @@ public class SkillMenu : MonoBehaviour
 		/// </summary>
 		public void SetXPos(float newPos)
 		{
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < SkillTree.TierCount; i++)
 			{
 				SkillTreeView by = GetByTier(i);
 				Vector3 localPosition = by.transform.localPosition;
@@ -156,16 +156,16 @@ public class SkillMenu : MonoBehaviour
 	/// </summary>
 	private void SelectFirstSkill()
 	{
-		int num = 0;
+		int firstTreeIndex = 0;
 		for (int i = 0; i < TreeViews.Count; i++)
 		{
 			if (TreeViews[i].Tier1.SkillCount > 0)
 			{
-				num = i;
+				firstTreeIndex = i;
 				break;
 			}
 		}
-		SelectSkill(TreeViews[num].Tier1.GetLeftmostActiveSkill(), false);
+		SelectSkill(TreeViews[firstTreeIndex].Tier1.GetLeftmostActiveSkill(), false);
 	}
 
 	private void Update()
@@ -333,14 +333,14 @@ public class SkillMenu : MonoBehaviour
 	private void UpdateOpeningAnim()
 	{
 		OpeningAnim.SubElements.Clear();
-		int num = 0;
+		int treeIndex = 0;
 		foreach (FullSkillTreeView treeView in TreeViews)
 		{
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < SkillTree.TierCount; i++)
 			{
-				OpeningAnim.Add(treeView.GetByTier(i).gameObject, num);
+				OpeningAnim.Add(treeView.GetByTier(i).gameObject, treeIndex);
 			}
-			num++;
+			treeIndex++;
 		}
 	}
 
@@ -363,13 +363,13 @@ public class SkillMenu : MonoBehaviour
 		skillTreeCount = skillTrees.Length;
 		// The starting width is the gaps: 2 units between each pair of trees. For example, 3 trees
 		// give 4 units plus the tier-0 widths.
-		float num = (skillTrees.Length - 1) * 2;
+		float totalWidth = (skillTrees.Length - 1) * 2;
 		for (int i = 0; i < skillTrees.Length; i++)
 		{
 			SetupSkillTree(skillTrees[i], i);
-			num += TreeViews[i].Tier1.TotalWidth;
+			totalWidth += TreeViews[i].Tier1.TotalWidth;
 		}
-		SetupPositions(num);
+		SetupPositions(totalWidth);
 		SetupBaseSkills();
 		monsterVisuals.Init(monster, Animator);
 		Name.text = monster.GetName();
@@ -406,7 +406,7 @@ public class SkillMenu : MonoBehaviour
 	private void SetupPositions(float totalWidth)
 	{
 		SkillTree[] skillTrees = monster.SkillManager.SkillTrees;
-		float num = (0f - totalWidth) / 2f;
+		float treeX = (0f - totalWidth) / 2f;
 		if (totalWidth < MinWidth)
 		{
 			totalWidth = MinWidth;
@@ -416,12 +416,11 @@ public class SkillMenu : MonoBehaviour
 			// Pooled trees beyond this monster's tree count are hidden, all five rows each.
 			if (i < skillTrees.Length)
 			{
-				FullSkillTreeView fullSkillTreeView = TreeViews[i];
-				fullSkillTreeView.SetXPos(num + TreeViews[i].Tier1.TotalWidth / 2f);
-				num += TreeViews[i].Tier1.TotalWidth + 2f;
+				TreeViews[i].SetXPos(treeX + TreeViews[i].Tier1.TotalWidth / 2f);
+				treeX += TreeViews[i].Tier1.TotalWidth + 2f;
 				continue;
 			}
-			for (int j = 0; j < 5; j++)
+			for (int j = 0; j < SkillTree.TierCount; j++)
 			{
 				TreeViews[i].GetByTier(j).gameObject.SetActive(value: false);
 			}
@@ -447,10 +446,10 @@ public class SkillMenu : MonoBehaviour
 			}
 			if (baseSkillCount >= BaseSkills.Count)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(BaseSkillPrefab);
-				BaseSkillIcon component = gameObject.GetComponent<BaseSkillIcon>();
-				gameObject.transform.SetParent(BaseSkillsContainer.transform, worldPositionStays: false);
-				BaseSkills.Add(component);
+				GameObject iconObject = UnityEngine.Object.Instantiate(BaseSkillPrefab);
+				BaseSkillIcon icon = iconObject.GetComponent<BaseSkillIcon>();
+				iconObject.transform.SetParent(BaseSkillsContainer.transform, worldPositionStays: false);
+				BaseSkills.Add(icon);
 			}
 			BaseSkills[baseSkillCount].SetSkill(monster.SkillManager.BaseSkills[i].GetComponent<BaseSkill>());
 			baseSkillCount++;
@@ -459,10 +458,10 @@ public class SkillMenu : MonoBehaviour
 		{
 			if (baseSkillCount >= BaseSkills.Count)
 			{
-				GameObject gameObject2 = UnityEngine.Object.Instantiate(BaseSkillPrefab);
-				BaseSkillIcon component2 = gameObject2.GetComponent<BaseSkillIcon>();
-				gameObject2.transform.SetParent(BaseSkillsContainer.transform, worldPositionStays: false);
-				BaseSkills.Add(component2);
+				GameObject iconObject = UnityEngine.Object.Instantiate(BaseSkillPrefab);
+				BaseSkillIcon icon = iconObject.GetComponent<BaseSkillIcon>();
+				iconObject.transform.SetParent(BaseSkillsContainer.transform, worldPositionStays: false);
+				BaseSkills.Add(icon);
 			}
 			BaseSkills[baseSkillCount].SetSkill(monster.SkillManager.GetShiftPassive());
 			baseSkillCount++;
@@ -474,10 +473,10 @@ public class SkillMenu : MonoBehaviour
 		{
 			if (baseSkillCount > 2)
 			{
-				int num = j % 2;
-				int num2 = j / 2;
-				int num3 = ((num2 == 0) ? 2 : (baseSkillCount - 2));
-				BaseSkills[j].transform.localPosition = new Vector3((num - num3 / 2f) * 20f + 10f, 10 - num2 * 20, -0.1f);
+				int column = j % 2;
+				int row = j / 2;
+				int iconsInRow = ((row == 0) ? 2 : (baseSkillCount - 2));
+				BaseSkills[j].transform.localPosition = new Vector3((column - iconsInRow / 2f) * 20f + 10f, 10 - row * 20, -0.1f);
 			}
 			else
 			{
@@ -505,16 +504,16 @@ public class SkillMenu : MonoBehaviour
 			TreeViews.Add(item);
 		}
 		FullSkillTreeView fullSkillTreeView = TreeViews[index];
-		int num = skillTree.Tier1Skills.Count;
-		num = Math.Max(num, skillTree.Tier2Skills.Count);
-		num = Math.Max(num, skillTree.Tier3Skills.Count);
-		num = Math.Max(num, skillTree.Tier4Skills.Count);
-		num = Math.Max(num, skillTree.Tier5Skills.Count);
-		fullSkillTreeView.Tier1.Init(monster, skillTree, 0, num);
-		fullSkillTreeView.Tier2.Init(monster, skillTree, 1, num);
-		fullSkillTreeView.Tier3.Init(monster, skillTree, 2, num);
-		fullSkillTreeView.Tier4.Init(monster, skillTree, 3, num);
-		fullSkillTreeView.Tier5.Init(monster, skillTree, 4, num);
+		int maxSkillCount = skillTree.Tier1Skills.Count;
+		maxSkillCount = Math.Max(maxSkillCount, skillTree.Tier2Skills.Count);
+		maxSkillCount = Math.Max(maxSkillCount, skillTree.Tier3Skills.Count);
+		maxSkillCount = Math.Max(maxSkillCount, skillTree.Tier4Skills.Count);
+		maxSkillCount = Math.Max(maxSkillCount, skillTree.Tier5Skills.Count);
+		fullSkillTreeView.Tier1.Init(monster, skillTree, 0, maxSkillCount);
+		fullSkillTreeView.Tier2.Init(monster, skillTree, 1, maxSkillCount);
+		fullSkillTreeView.Tier3.Init(monster, skillTree, 2, maxSkillCount);
+		fullSkillTreeView.Tier4.Init(monster, skillTree, 3, maxSkillCount);
+		fullSkillTreeView.Tier5.Init(monster, skillTree, 4, maxSkillCount);
 	}
 
 	private SkillTreeView CreateNewSkillTreeView(int tier)
@@ -565,21 +564,21 @@ public class SkillMenu : MonoBehaviour
 		if (CurrentSelected is SkillTreeIcon)
 		{
 			SkillTreeIcon skillTreeIcon = (SkillTreeIcon)CurrentSelected;
-			int num = skillTreeIcon.SkillTreeView.Tier;
+			int tier = skillTreeIcon.SkillTreeView.Tier;
 			// Going up from tier 0 or down from tier 4 leaves the trees for the base skills, when
 			// there are any.
-			if (baseSkillCount > 0 && ((dir == -1 && num == 0) || (dir == 1 && num == 4)))
+			if (baseSkillCount > 0 && ((dir == -1 && tier == 0) || (dir == 1 && tier == 4)))
 			{
 				return MapTreeSkillToBaseSkill(dir);
 			}
-			num = GetNextTier(num, dir);
-			SkillTreeView byTier = GetFullSkillTreeView(skillTreeIcon.SkillTreeView).GetByTier(num);
+			tier = GetNextTier(tier, dir);
+			SkillTreeView byTier = GetFullSkillTreeView(skillTreeIcon.SkillTreeView).GetByTier(tier);
 			// With no base skills, empty tiers are skipped by wrapping around. This loops forever
 			// if all five tiers of the tree are empty.
 			while (baseSkillCount == 0 && byTier.SkillCount == 0)
 			{
-				num = GetNextTier(num, dir);
-				byTier = GetFullSkillTreeView(skillTreeIcon.SkillTreeView).GetByTier(num);
+				tier = GetNextTier(tier, dir);
+				byTier = GetFullSkillTreeView(skillTreeIcon.SkillTreeView).GetByTier(tier);
 			}
 			if (byTier.SkillCount == 0)
 			{
@@ -598,18 +597,18 @@ public class SkillMenu : MonoBehaviour
 			return byTier.GetRightmostActiveSkill();
 		}
 		BaseSkillIcon baseSkillIcon = (BaseSkillIcon)CurrentSelected;
-		int num2 = BaseSkills.IndexOf(baseSkillIcon);
+		int baseSkillIndex = BaseSkills.IndexOf(baseSkillIcon);
 		// In the 2-wide grid, vertical moves stay inside the grid between its rows. Otherwise they
 		// leave it, toward tier 0 or tier 4.
 		if (baseSkillCount > 2)
 		{
-			if (num2 < 2 && dir == 1)
+			if (baseSkillIndex < 2 && dir == 1)
 			{
-				return BaseSkills[Mathf.Min(baseSkillCount - 1, num2 + 2)];
+				return BaseSkills[Mathf.Min(baseSkillCount - 1, baseSkillIndex + 2)];
 			}
-			if (num2 >= 2 && dir == -1)
+			if (baseSkillIndex >= 2 && dir == -1)
 			{
-				return BaseSkills[num2 - 2];
+				return BaseSkills[baseSkillIndex - 2];
 			}
 		}
 		return MapBaseSkillToTreeSkill(baseSkillIcon, 0, (dir == 1) ? 0 : 3);
@@ -620,34 +619,34 @@ public class SkillMenu : MonoBehaviour
 		if (CurrentSelected is SkillTreeIcon)
 		{
 			SkillTreeIcon skillTreeIcon = (SkillTreeIcon)CurrentSelected;
-			int num = skillTreeIcon.SkillTreeView.Tier;
+			int tier = skillTreeIcon.SkillTreeView.Tier;
 			// Moving past either edge, or onto a hidden icon, jumps to the next tree on the
 			// remembered tier. An index of 0..4 is assumed, so Index + dir stays within the row.
 			if ((skillTreeIcon.Index == 0 && dir == -1) || ((skillTreeIcon.Index == 4 && dir == 1) || !skillTreeIcon.SkillTreeView.Icons[skillTreeIcon.Index + dir].gameObject.activeSelf))
 			{
-				num = previousHorizontalTier;
+				tier = previousHorizontalTier;
 				int fullSkillTreeIndex = GetFullSkillTreeIndex(skillTreeIcon.SkillTreeView);
-				FullSkillTreeView nextViableSkillTreeView = GetNextViableSkillTreeView(fullSkillTreeIndex, dir, num);
-				previousHorizontalTier = num;
+				FullSkillTreeView nextViableSkillTreeView = GetNextViableSkillTreeView(fullSkillTreeIndex, dir, tier);
+				previousHorizontalTier = tier;
 				// If that tier is empty, it moves down until it finds a row with skills or reaches
 				// tier 4.
-				while (nextViableSkillTreeView.GetByTier(num).SkillCount == 0 && num < 4)
+				while (nextViableSkillTreeView.GetByTier(tier).SkillCount == 0 && tier < 4)
 				{
-					num++;
+					tier++;
 				}
 				if (dir == 1)
 				{
-					return nextViableSkillTreeView.GetByTier(num).GetLeftmostActiveSkill();
+					return nextViableSkillTreeView.GetByTier(tier).GetLeftmostActiveSkill();
 				}
-				return nextViableSkillTreeView.GetByTier(num).GetRightmostActiveSkill();
+				return nextViableSkillTreeView.GetByTier(tier).GetRightmostActiveSkill();
 			}
 			return skillTreeIcon.SkillTreeView.Icons[skillTreeIcon.Index + dir];
 		}
 		BaseSkillIcon baseSkillIcon = (BaseSkillIcon)CurrentSelected;
-		int num2 = BaseSkills.IndexOf(baseSkillIcon);
+		int baseSkillIndex = BaseSkills.IndexOf(baseSkillIcon);
 		// Moves inside the 2-wide grid: 0 and 1 swap, and 2 and 3 swap. The Min keeps an odd last
 		// icon as its own neighbour.
-		return num2 switch
+		return baseSkillIndex switch
 		{
 			0 => BaseSkills[Mathf.Min(baseSkillCount - 1, 1)], 
 			1 => BaseSkills[0], 
@@ -661,16 +660,16 @@ public class SkillMenu : MonoBehaviour
 	/// </summary>
 	private int GetNextTier(int tier, int dir)
 	{
-		int num = tier + dir;
-		if (num >= 5)
+		int nextTier = tier + dir;
+		if (nextTier >= SkillTree.TierCount)
 		{
-			num = 0;
+			nextTier = 0;
 		}
-		else if (num < 0)
+		else if (nextTier < 0)
 		{
-			num = 4;
+			nextTier = 4;
 		}
-		return num;
+		return nextTier;
 	}
 
 	/// <summary>
@@ -714,40 +713,40 @@ public class SkillMenu : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Skill counts of a tier are chained across trees, and index is a position in that chain. num3
-	/// ends up as the last tree with skills in that tier. Trees up to num3 are checked, and the
+	/// Skill counts of a tier are chained across trees, and index is a position in that chain. lastTreeWithSkills
+	/// ends up as the last tree with skills in that tier. Trees up to lastTreeWithSkills are checked, and the
 	/// rest falls back to that tree's leftmost skill.
 	/// </summary>
 	private SkillTreeIcon MapBaseSkillToTreeSkill(BaseSkillIcon icon, int index, int tier)
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
+		int totalSkillCount = 0;
+		int skillsBefore = 0;
+		int lastTreeWithSkills = 0;
 		for (int i = 0; i < TreeViews.Count; i++)
 		{
 			if (i < skillTreeCount)
 			{
-				num += TreeViews[i].GetByTier(tier).SkillCount;
+				totalSkillCount += TreeViews[i].GetByTier(tier).SkillCount;
 			}
 			if (i < skillTreeCount && TreeViews[i].GetByTier(tier).SkillCount > 0)
 			{
-				num3 = i;
+				lastTreeWithSkills = i;
 			}
 		}
-		for (int j = 0; j < num3; j++)
+		for (int j = 0; j < lastTreeWithSkills; j++)
 		{
 			FullSkillTreeView fullSkillTreeView = TreeViews[j];
-			if (index < num2 + fullSkillTreeView.GetByTier(tier).SkillCount)
+			if (index < skillsBefore + fullSkillTreeView.GetByTier(tier).SkillCount)
 			{
 				// Offset to the first shown icon, for skills centred among the icon slots. For
 				// example, 5 slots and 2 skills give (1 + 5 - 2) / 2 = 2.
-				int num4 = (1 + fullSkillTreeView.GetByTier(tier).Icons.Count - fullSkillTreeView.GetByTier(tier).SkillCount) / 2;
-				int index2 = index - num2 + num4;
-				return fullSkillTreeView.GetByTier(tier).Icons[index2];
+				int firstIconOffset = (1 + fullSkillTreeView.GetByTier(tier).Icons.Count - fullSkillTreeView.GetByTier(tier).SkillCount) / 2;
+				int iconIndex = index - skillsBefore + firstIconOffset;
+				return fullSkillTreeView.GetByTier(tier).Icons[iconIndex];
 			}
-			num2 += fullSkillTreeView.GetByTier(tier).SkillCount;
+			skillsBefore += fullSkillTreeView.GetByTier(tier).SkillCount;
 		}
-		return TreeViews[num3].GetByTier(tier).GetLeftmostActiveSkill();
+		return TreeViews[lastTreeWithSkills].GetByTier(tier).GetLeftmostActiveSkill();
 	}
 
 	/// <summary>
@@ -755,15 +754,15 @@ public class SkillMenu : MonoBehaviour
 	/// </summary>
 	private FullSkillTreeView GetNextViableSkillTreeView(int index, int dir, int tier)
 	{
-		int num = (index += dir);
-		if (num < 0)
+		int nextIndex = (index += dir);
+		if (nextIndex < 0)
 		{
-			num = skillTreeCount - 1;
+			nextIndex = skillTreeCount - 1;
 		}
-		else if (num >= skillTreeCount)
+		else if (nextIndex >= skillTreeCount)
 		{
-			num = 0;
+			nextIndex = 0;
 		}
-		return TreeViews[num];
+		return TreeViews[nextIndex];
 	}
 }

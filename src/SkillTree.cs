@@ -68,9 +68,9 @@ public class SkillTree : MonoBehaviour
 
     public List<SkillTreeEntry> GetFirstAvailableTier()
     {
-        // The loop bound of 5 matches TierCount. Returns the lowest tier with at least one entry;
+        // Returns the lowest tier with at least one entry;
         // if every tier is empty, the empty tier 1 list is returned, never null.
-        for (int tier = 0; tier < 5; tier++)
+        for (int tier = 0; tier < TierCount; tier++)
         {
             if (GetSkillsByTier(tier).Count > 0)
             {

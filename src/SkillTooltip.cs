@@ -53,40 +53,40 @@ public class SkillTooltip : UnityEngine.MonoBehaviour
 				this.SubTitle.text = Utils.LOCA("Mana", ELoca.UI) + ": " + GameDefines.FormatTextAsInfo(manaCost.ToString());
 			}
 		}
-		ActionBuff component = skill.GetComponent<ActionBuff>();
-		ActionDebuff component2 = skill.GetComponent<ActionDebuff>();
-		ActionDebuffOnHit component3 = skill.GetComponent<ActionDebuffOnHit>();
-		ActionSpecialBuff component4 = skill.GetComponent<ActionSpecialBuff>();
-		ActionDamage component5 = skill.GetComponent<ActionDamage>();
+		ActionBuff actionBuff = skill.GetComponent<ActionBuff>();
+		ActionDebuff actionDebuff = skill.GetComponent<ActionDebuff>();
+		ActionDebuffOnHit actionDebuffOnHit = skill.GetComponent<ActionDebuffOnHit>();
+		ActionSpecialBuff actionSpecialBuff = skill.GetComponent<ActionSpecialBuff>();
+		ActionDamage actionDamage = skill.GetComponent<ActionDamage>();
 		PassiveSkill passiveSkill = skill as PassiveSkill;
-		bool flag = false;
+		bool hasBuffInfo = false;
 		// The previous skill's entries are cleared first, so the overlay never mixes in effects
 		// from the last hovered skill.
 		UIController.Instance.BuffInfoOverlay.ClearSkills();
-		if (component != null)
+		if (actionBuff != null)
 		{
-			UIController.Instance.BuffInfoOverlay.SetInfoAvailable(component.Buffs);
-			flag = true;
+			UIController.Instance.BuffInfoOverlay.SetInfoAvailable(actionBuff.Buffs);
+			hasBuffInfo = true;
 		}
-		if (component2 != null)
+		if (actionDebuff != null)
 		{
-			UIController.Instance.BuffInfoOverlay.SetInfoAvailable(component2.Debuffs);
-			flag = true;
+			UIController.Instance.BuffInfoOverlay.SetInfoAvailable(actionDebuff.Debuffs);
+			hasBuffInfo = true;
 		}
-		else if (component3 != null)
+		else if (actionDebuffOnHit != null)
 		{
-			UIController.Instance.BuffInfoOverlay.SetInfoAvailable(component3.GetOverlayDebuffs());
-			flag = true;
+			UIController.Instance.BuffInfoOverlay.SetInfoAvailable(actionDebuffOnHit.GetOverlayDebuffs());
+			hasBuffInfo = true;
 		}
-		if (component4 != null)
+		if (actionSpecialBuff != null)
 		{
-			UIController.Instance.BuffInfoOverlay.SetInfoAvailable(BuffManager.CreateSpecialBuff(component4.Buff));
-			flag = true;
+			UIController.Instance.BuffInfoOverlay.SetInfoAvailable(BuffManager.CreateSpecialBuff(actionSpecialBuff.Buff));
+			hasBuffInfo = true;
 		}
-		if (component5 != null && component5.TriggersBleed)
+		if (actionDamage != null && actionDamage.TriggersBleed)
 		{
 			UIController.Instance.BuffInfoOverlay.SetInfoAvailable(BuffManager.CreateSpecialBuff(BuffManager.ESpecialBuff.Bleed));
-			flag = true;
+			hasBuffInfo = true;
 		}
 		if (passiveSkill != null)
 		{
@@ -94,24 +94,24 @@ public class SkillTooltip : UnityEngine.MonoBehaviour
 			if (overlayDebuffs != null)
 			{
 				UIController.Instance.BuffInfoOverlay.SetInfoAvailable(overlayDebuffs);
-				flag = true;
+				hasBuffInfo = true;
 			}
 			System.Collections.Generic.List<BuffManager.BuffType> overlayBuffs = passiveSkill.GetOverlayBuffs();
 			if (overlayBuffs != null)
 			{
 				UIController.Instance.BuffInfoOverlay.SetInfoAvailable(overlayBuffs);
-				flag = true;
+				hasBuffInfo = true;
 			}
 			// The monster must be non-null for passive skills, since its BuffManager is read here.
 			SpecialBuff overlaySpecialBuff = passiveSkill.GetOverlaySpecialBuff(monster.BuffManager);
 			if (overlaySpecialBuff != null)
 			{
 				UIController.Instance.BuffInfoOverlay.SetInfoAvailable(overlaySpecialBuff);
-				flag = true;
+				hasBuffInfo = true;
 			}
 		}
 		// If no effect was added, the overlay is hidden rather than left empty.
-		if (!flag)
+		if (!hasBuffInfo)
 		{
 			UIController.Instance.BuffInfoOverlay.SetUnavailable();
 		}

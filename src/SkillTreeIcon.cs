@@ -121,9 +121,9 @@ public class SkillTreeIcon : MonoBehaviour, ISelectionViewSelectable
 		}
 		// The upper and horizontal connectors appear only below tier 0 and only when the tier
 		// above has at least one skill.
-		bool flag = tier != 0 && SkillTreeView.SkillTree.GetSkillsByTier(tier - 1).Count > 0;
-		UpperConnector.gameObject.SetActive(flag);
-		HorizontalConnector.gameObject.SetActive(flag);
+		bool hasUpperTier = tier != 0 && SkillTreeView.SkillTree.GetSkillsByTier(tier - 1).Count > 0;
+		UpperConnector.gameObject.SetActive(hasUpperTier);
+		HorizontalConnector.gameObject.SetActive(hasUpperTier);
 		LowerConnector.gameObject.SetActive(hasLowerConnector);
 		// The lower connector is brightened only when this skill is learned and the level
 		// requirement is met; otherwise it uses the dim colour.
@@ -155,17 +155,17 @@ public class SkillTreeIcon : MonoBehaviour, ISelectionViewSelectable
 		{
 			LowerConnector.transform.localPosition = Utils.VectorChangeZ(LowerConnector.transform.localPosition, 0.25f);
 		}
-		if (flag)
+		if (hasUpperTier)
 		{
 			// Icons with Index 0 and 1 link to the rightmost learned icon with a connector in the
 			// tier above; all others link to the leftmost.
-			Vector3 vector = UIController.Instance.IngameMenu.Skills.GetFullSkillTreeView(SkillTreeView).GetByTier(tier - 1).GetRelatedIconWithConnector(Index < 2);
+			Vector3 relatedIconPosition = UIController.Instance.IngameMenu.Skills.GetFullSkillTreeView(SkillTreeView).GetByTier(tier - 1).GetRelatedIconWithConnector(Index < 2);
 			// The width spans the horizontal distance to that icon plus 2; e.g. x = 20 against x =
 			// -20 gives 42 by 2.
-			HorizontalConnector.dimensions = new Vector2(Mathf.Abs(vector.x - base.transform.localPosition.x) + 2f, 2f);
+			HorizontalConnector.dimensions = new Vector2(Mathf.Abs(relatedIconPosition.x - base.transform.localPosition.x) + 2f, 2f);
 			// The anchor is on the side facing away from the target, so the connector extends
 			// toward it; the 1 unit nudge centres it on this icon.
-			if (vector.x < base.transform.localPosition.x)
+			if (relatedIconPosition.x < base.transform.localPosition.x)
 			{
 				HorizontalConnector.anchor = tk2dBaseSprite.Anchor.MiddleRight;
 				HorizontalConnector.transform.localPosition = Utils.VectorChangeX(HorizontalConnector.transform.localPosition, 1f);

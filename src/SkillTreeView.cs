@@ -106,13 +106,13 @@ public class SkillTreeView : MonoBehaviour
 		SkillCount = skillsByTier.Count;
 		// An even skill count shifts every icon 10 to the left, half a slot, so the skills stay
 		// centred; an odd count gives no shift.
-		float num = 10 * ((skillsByTier.Count + 1) % 2);
+		float evenCountShift = 10 * ((skillsByTier.Count + 1) % 2);
 		for (int i = 0; i < Icons.Count; i++)
 		{
 			Vector3 localPosition = Icons[i].transform.localPosition;
 			// Places the icons in slots 20 apart around the middle of the list; all icons start
 			// hidden until SetSkill activates those with skills.
-			localPosition.x = (i - Icons.Count / 2) * 20 - num;
+			localPosition.x = (i - Icons.Count / 2) * 20 - evenCountShift;
 			Icons[i].transform.localPosition = localPosition;
 			Icons[i].gameObject.SetActive(false);
 			Icons[i].Index = i;
@@ -124,12 +124,12 @@ public class SkillTreeView : MonoBehaviour
 			{
 				SkillTreeIcon iconForSkill = GetIconForSkill(j);
 				// Tier 0 is always learnable; higher tiers need a prerequisite in the tier above.
-				bool flag = tier == 0 || tree.HasPrerequisiteSkill(skillsByTier[j].Skill, tier - 1);
-				bool flag2 = j == 0 || tree.HasNextLevelSkill(skillsByTier[j].Skill, tier + 1);
+				bool isLearnable = tier == 0 || tree.HasPrerequisiteSkill(skillsByTier[j].Skill, tier - 1);
+				bool hasNextLevelSkill = j == 0 || tree.HasNextLevelSkill(skillsByTier[j].Skill, tier + 1);
 				// Tier 3 and above never get a lower connector, and neither does a tier whose next
 				// tier is empty.
-				bool hasLowerConnector = tier < 3 && tree.GetSkillsByTier(tier + 1).Count > 0 && flag2;
-				iconForSkill.SetSkill(this, skillsByTier[j], tier, hasLowerConnector, flag);
+				bool hasLowerConnector = tier < 3 && tree.GetSkillsByTier(tier + 1).Count > 0 && hasNextLevelSkill;
+				iconForSkill.SetSkill(this, skillsByTier[j], tier, hasLowerConnector, isLearnable);
 			}
 		}
 	}
@@ -149,9 +149,9 @@ public class SkillTreeView : MonoBehaviour
 	/// </summary>
 	private SkillTreeIcon GetIconForSkill(int index)
 	{
-		int num = index % 2 * 2 - 1;
-		int index2 = Icons.Count / 2 + (index + 1) / 2 * num;
-		return Icons[index2];
+		int side = index % 2 * 2 - 1;
+		int iconIndex = Icons.Count / 2 + (index + 1) / 2 * side;
+		return Icons[iconIndex];
 	}
 	
 	public SkillTreeIcon GetLeftmostActiveSkill()

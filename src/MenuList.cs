@@ -276,8 +276,7 @@ public class MenuList : MonoBehaviour
 		}
 		while (listIndex >= Lists.Count)
 		{
-			List<MenuListItem> obj = CreateList();
-			FillList(obj);
+			FillList(CreateList());
 		}
 		if (indexInList == -1)
 		{
@@ -304,8 +303,7 @@ public class MenuList : MonoBehaviour
 		}
 		while (listIndex >= Lists.Count)
 		{
-			List<MenuListItem> obj = CreateList();
-			FillList(obj);
+			FillList(CreateList());
 		}
 		// The next slot is taken to be the number of selectable items already in the column, which
 		// assumes those fill the slots from the top.
@@ -323,28 +321,27 @@ public class MenuList : MonoBehaviour
 
 	public int GetItemCountInList(int listIndex)
 	{
-		int num = 0;
+		int count = 0;
 		foreach (MenuListItem item in Lists[listIndex])
 		{
 			if (item.IsSelectable)
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	protected int GetCurrentListIndex()
 	{
 		// A column is created and filled with pooled items only when the count has run past the
 		// existing ones.
-		int num = DisplayableItemCount / MaxItemsPerList;
-		if (num >= Lists.Count)
+		int listIndex = DisplayableItemCount / MaxItemsPerList;
+		if (listIndex >= Lists.Count)
 		{
-			List<MenuListItem> obj = CreateList();
-			FillList(obj);
+			FillList(CreateList());
 		}
-		return num;
+		return listIndex;
 	}
 
 	protected virtual void Awake()
@@ -514,57 +511,57 @@ public class MenuList : MonoBehaviour
 				bool expanded = i == CurrentListIndex;
 				menuListItem.SetExpanded(expanded || !ExpandableItems, animate);
 				Vector3 localPosition = menuListItem.transform.localPosition;
-				float num = menuListItem.ShrinkedItemSize.x;
-				float num2 = menuListItem.ExpandedItemSize.x + (ActiveListCount - 1) * menuListItem.ShrinkedItemSize.x;
+				float columnStep = menuListItem.ShrinkedItemSize.x;
+				float rowWidth = menuListItem.ExpandedItemSize.x + (ActiveListCount - 1) * menuListItem.ShrinkedItemSize.x;
 				if (MaxWidth > 0f && ActiveListCount > 3)
 				{
-					num2 = Mathf.Min(MaxWidth, num2);
+					rowWidth = Mathf.Min(MaxWidth, rowWidth);
 					// With more than three columns and a MaxWidth, shrunk columns are squeezed so
 					// the whole row fits; columns at the ends leave one full-width neighbour,
 					// inner ones two. Example: MaxWidth 400, expanded 200, shrunk 50, 6 columns,
 					// middle selected: (400-200-100)/(6-1-2) gives about 33 per column.
-					int num3 = ((CurrentListIndex == 0 || CurrentListIndex + 1 == ActiveListCount) ? 1 : 2);
-					num = Mathf.Min(num, (MaxWidth - menuListItem.ExpandedItemSize.x - menuListItem.ShrinkedItemSize.x * num3) / (ActiveListCount - 1 - num3));
+					int fullNeighbourCount = ((CurrentListIndex == 0 || CurrentListIndex + 1 == ActiveListCount) ? 1 : 2);
+					columnStep = Mathf.Min(columnStep, (MaxWidth - menuListItem.ExpandedItemSize.x - menuListItem.ShrinkedItemSize.x * fullNeighbourCount) / (ActiveListCount - 1 - fullNeighbourCount));
 				}
-				Vector3 value;
+				Vector3 targetPosition;
 				if (expanded)
 				{
 					// The current column sits centred by its index; at either end it is nudged by
 					// half the squeeze so it stays inside the row.
-					value.x = (CurrentListIndex - (ActiveListCount - 1) / 2f) * num;
+					targetPosition.x = (CurrentListIndex - (ActiveListCount - 1) / 2f) * columnStep;
 					if (CurrentListIndex == 0)
 					{
-						value.x -= (menuListItem.ShrinkedItemSize.x - num) / 2f;
+						targetPosition.x -= (menuListItem.ShrinkedItemSize.x - columnStep) / 2f;
 					}
 					else if (CurrentListIndex + 1 == ActiveListCount)
 					{
-						value.x += (menuListItem.ShrinkedItemSize.x - num) / 2f;
+						targetPosition.x += (menuListItem.ShrinkedItemSize.x - columnStep) / 2f;
 					}
 				}
 				else if (i < CurrentListIndex)
 				{
 					// Columns before the current one are packed from the left edge, those after it
 					// from the right edge.
-					value.x = (0f - num2) / 2f + i * num + 0.5f * menuListItem.ShrinkedItemSize.x;
+					targetPosition.x = (0f - rowWidth) / 2f + i * columnStep + 0.5f * menuListItem.ShrinkedItemSize.x;
 				}
 				else
 				{
-					float num4 = ActiveListCount - i - 1;
-					value.x = num2 / 2f - num4 * num - 0.5f * menuListItem.ShrinkedItemSize.x;
+					float columnsAfter = ActiveListCount - i - 1;
+					targetPosition.x = rowWidth / 2f - columnsAfter * columnStep - 0.5f * menuListItem.ShrinkedItemSize.x;
 				}
-				value.x = Mathf.RoundToInt(value.x);
+				targetPosition.x = Mathf.RoundToInt(targetPosition.x);
 				// Rows are centred around the middle of MaxItemsPerList: with 5 rows, row 0 is 2
 				// heights up.
-				value.y = ((MaxItemsPerList - 1) / 2f - j) * menuListItem.ExpandedItemSize.y;
+				targetPosition.y = ((MaxItemsPerList - 1) / 2f - j) * menuListItem.ExpandedItemSize.y;
 				// A small depth step per column keeps overlapping columns in a stable draw order.
-				value.z = -0.1f + i * 0.001f;
+				targetPosition.z = -0.1f + i * 0.001f;
 				if (animate)
 				{
-					PositionTween.StartTween(menuListItem.gameObject, localPosition, value, 0.08f);
+					PositionTween.StartTween(menuListItem.gameObject, localPosition, targetPosition, 0.08f);
 				}
 				else
 				{
-					menuListItem.transform.localPosition = value;
+					menuListItem.transform.localPosition = targetPosition;
 				}
 			}
 		}
@@ -581,11 +578,11 @@ public class MenuList : MonoBehaviour
 	{
 		for (int i = 0; i < MaxItemsPerList; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(MenuItemPrefab);
-			gameObject.transform.SetParent(RootElement.transform, worldPositionStays: false);
-			MenuListItem component = gameObject.GetComponent<MenuListItem>();
-			list.Add(component);
-			component.SetDisplayable(null);
+			GameObject itemObject = UnityEngine.Object.Instantiate(MenuItemPrefab);
+			itemObject.transform.SetParent(RootElement.transform, worldPositionStays: false);
+			MenuListItem item = itemObject.GetComponent<MenuListItem>();
+			list.Add(item);
+			item.SetDisplayable(null);
 		}
 	}
 
@@ -641,26 +638,26 @@ public class MenuList : MonoBehaviour
 
 	public int GetNextViableList(int listIndex, int dir)
 	{
-		int num = listIndex + dir;
-		if (num < 0)
+		int nextListIndex = listIndex + dir;
+		if (nextListIndex < 0)
 		{
-			num = Lists.Count - 1;
+			nextListIndex = Lists.Count - 1;
 		}
-		else if (num >= Lists.Count)
+		else if (nextListIndex >= Lists.Count)
 		{
-			num = 0;
+			nextListIndex = 0;
 		}
-		bool num2 = HasListSelectableItems(num);
+		bool hasSelectable = HasListSelectableItems(nextListIndex);
 		// Skips a column whose item at the same row is already the current selection, so wrapping
 		// back onto the column in use does not count as a move.
-		bool flag = num2 && num != CurrentListIndex && Lists[num].Count > CurrentIndex && CurrentSelected == Lists[num][CurrentIndex];
-		if (num2 && !flag)
+		bool isCurrentSelection = hasSelectable && nextListIndex != CurrentListIndex && Lists[nextListIndex].Count > CurrentIndex && CurrentSelected == Lists[nextListIndex][CurrentIndex];
+		if (hasSelectable && !isCurrentSelection)
 		{
-			return num;
+			return nextListIndex;
 		}
 		// Recurses until a column with a selectable item is found; if no column has one this never
 		// ends, so callers must ensure at least one exists.
-		return GetNextViableList(num, dir);
+		return GetNextViableList(nextListIndex, dir);
 	}
 
 	protected bool HasListSelectableItems(int listIndex)
@@ -677,22 +674,22 @@ public class MenuList : MonoBehaviour
 
 	public int GetNextViableIndex(int originIndex, int direction)
 	{
-		int num = originIndex + direction;
-		if (num >= CurrentList.Count)
+		int nextIndex = originIndex + direction;
+		if (nextIndex >= CurrentList.Count)
 		{
-			num = 0;
+			nextIndex = 0;
 		}
-		else if (num < 0)
+		else if (nextIndex < 0)
 		{
-			num = CurrentList.Count - 1;
+			nextIndex = CurrentList.Count - 1;
 		}
-		if (CurrentList[num].IsSelectable)
+		if (CurrentList[nextIndex].IsSelectable)
 		{
-			return num;
+			return nextIndex;
 		}
 		// Recurses with wraparound until a selectable item is found; a column with no selectable
 		// items never returns, which is why SelectList checks HasValidItems first.
-		return GetNextViableIndex(num, direction);
+		return GetNextViableIndex(nextIndex, direction);
 	}
 
 	public void SelectDisplayable(IMenuListDisplayable displayable, bool animate = false)

@@ -24,16 +24,16 @@ public class StartCombatMenu : MonoBehaviour
 		this.combatSpeedOnOpen = OptionsManager.Instance.OptionsData.CombatSpeed;
 		if (CombatController.Instance.CurrentEncounter.Trainer != null)
 		{
-			ScriptOwner component = CombatController.Instance.CurrentEncounter.Trainer.GetComponent<ScriptOwner>();
-			if (component != null)
+			ScriptOwner trainerScriptOwner = CombatController.Instance.CurrentEncounter.Trainer.GetComponent<ScriptOwner>();
+			if (trainerScriptOwner != null)
 			{
-				component.StartCombatScreen();
+				trainerScriptOwner.StartCombatScreen();
 			}
 		}
-		ScriptOwner component2 = CombatController.Instance.CurrentEncounter.GetComponent<ScriptOwner>();
-		if (component2 != null)
+		ScriptOwner encounterScriptOwner = CombatController.Instance.CurrentEncounter.GetComponent<ScriptOwner>();
+		if (encounterScriptOwner != null)
 		{
-			component2.StartCombatScreen();
+			encounterScriptOwner.StartCombatScreen();
 		}
 		base.gameObject.SetActive(true);
 		// Places the menu on the player's side: the X keeps its size but takes the sign of the
@@ -55,7 +55,7 @@ public class StartCombatMenu : MonoBehaviour
 		// Reset before SetDefaultMonsters, which numbers selections starting from this counter.
 		this.selectedMonsterCount = 0;
 		GameController.Instance.SFX.PlaySFX(GameController.Instance.SFX.SFXMonsterTurn, 1f, 1f);
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < Constants.ACTIVE_MONSTER_COUNT; i++)
 		{
 			if (i < CombatController.Instance.Enemies.Count)
 			{
@@ -75,8 +75,7 @@ public class StartCombatMenu : MonoBehaviour
 		{
 			Monster activeMonster = PlayerController.Instance.Monsters.GetActiveMonster(j);
 			this.Monsters[j].SetMonster(activeMonster, j * 0.05f, CombatController.Instance.Direction);
-			MonsterStartCombatSummary monsterStartCombatSummary = this.Monsters[j];
-			monsterStartCombatSummary.MenuItem.IsSelectable = (activeMonster != null);
+			this.Monsters[j].MenuItem.IsSelectable = (activeMonster != null);
 		}
 		this.SetDefaultMonsters();
 		this.VSSprite.transform.localPosition = Utils.VectorChangeX(this.VSSprite.transform.localPosition, Mathf.Abs(this.VSSprite.transform.localPosition.x) * CombatController.Instance.Direction);
@@ -91,15 +90,15 @@ public class StartCombatMenu : MonoBehaviour
 		}
 		else
 		{
-			int num = 0;
+			int smokeBombCount = 0;
 			InventoryItem smokeBombs = PlayerController.Instance.Inventory.GetSmokeBombs();
 			if (smokeBombs != null)
 			{
-				num = smokeBombs.Quantity;
+				smokeBombCount = smokeBombs.Quantity;
 			}
-			this.BtnRetreat.Text.text = Utils.LOCA("Retreat", ELoca.UI) + " (x" + num + ")";
+			this.BtnRetreat.Text.text = Utils.LOCA("Retreat", ELoca.UI) + " (x" + smokeBombCount + ")";
 			// Retreating needs a normal encounter and at least one smoke bomb.
-			this.BtnRetreat.SetDisabled(!CombatController.Instance.CurrentEncounter.IsNormalEncounter || num == 0);
+			this.BtnRetreat.SetDisabled(!CombatController.Instance.CurrentEncounter.IsNormalEncounter || smokeBombCount == 0);
 		}
 	}
 
@@ -109,20 +108,20 @@ public class StartCombatMenu : MonoBehaviour
 		// chosen.
 		this.IsBackupSelect = true;
 		CombatUIController.Instance.PlayerBackupMonsters.SetVisible(false);
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < Constants.ACTIVE_MONSTER_COUNT; i++)
 		{
 			if (i < CombatController.Instance.BackupPlayerMonsters.Count)
 			{
 				Monster activeMonster = CombatController.Instance.BackupPlayerMonsters[i];
-				this.Monsters[i + 3].SetMonster(activeMonster, i * 0.05f, CombatController.Instance.Direction);
-				this.Monsters[i + 3].MenuItem.IsSelectable = true;
+				this.Monsters[i + Constants.ACTIVE_MONSTER_COUNT].SetMonster(activeMonster, i * 0.05f, CombatController.Instance.Direction);
+				this.Monsters[i + Constants.ACTIVE_MONSTER_COUNT].MenuItem.IsSelectable = true;
 			}
 			else
 			{
-				this.Monsters[i + 3].SetMonster(null, i * 0.05f, CombatController.Instance.Direction);
-				this.Monsters[i + 3].MenuItem.IsSelectable = false;
+				this.Monsters[i + Constants.ACTIVE_MONSTER_COUNT].SetMonster(null, i * 0.05f, CombatController.Instance.Direction);
+				this.Monsters[i + Constants.ACTIVE_MONSTER_COUNT].MenuItem.IsSelectable = false;
 			}
-			this.Monsters[i + 3].SetSelected(-1);
+			this.Monsters[i + Constants.ACTIVE_MONSTER_COUNT].SetSelected(-1);
 			this.Monsters[i].MenuItem.IsSelectable = false;
 			this.Monsters[i].SetSelected(-1);
 		}
@@ -135,9 +134,9 @@ public class StartCombatMenu : MonoBehaviour
 		this.IsBackupSelect = false;
 		this.MonsterMenu.Close(true, false);
 		CombatUIController.Instance.PlayerBackupMonsters.SetVisible(true);
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < Constants.ACTIVE_MONSTER_COUNT; i++)
 		{
-			this.Monsters[i + 3].Close();
+			this.Monsters[i + Constants.ACTIVE_MONSTER_COUNT].Close();
 		}
 		CombatUIController.Instance.TurnTitle.Hide();
 	}
@@ -160,7 +159,7 @@ public class StartCombatMenu : MonoBehaviour
 	{
 		for (int i = 0; i < this.Monsters.Count; i++)
 		{
-			if (i < 3 && this.Monsters[i].Monster != null)
+			if (i < Constants.ACTIVE_MONSTER_COUNT && this.Monsters[i].Monster != null)
 			{
 				this.SelectMonster(this.Monsters[i]);
 			}
@@ -244,8 +243,8 @@ public class StartCombatMenu : MonoBehaviour
 	{
 		CombatController.Instance.PlayerMonsters.Clear();
 		// Collects fighters by order 0, 1, 2; at most three, fewer when the party is smaller.
-		int num = Mathf.Min(3, PlayerController.Instance.Monsters.Active.Count);
-		for (int i = 0; i < num; i++)
+		int fighterCount = Mathf.Min(Constants.ACTIVE_MONSTER_COUNT, PlayerController.Instance.Monsters.Active.Count);
+		for (int i = 0; i < fighterCount; i++)
 		{
 			foreach (MonsterStartCombatSummary current in this.Monsters)
 			{
@@ -257,16 +256,16 @@ public class StartCombatMenu : MonoBehaviour
 				}
 			}
 		}
-		using (List<MonsterStartCombatSummary>.Enumerator enumerator2 = this.Monsters.GetEnumerator())
+		using (List<MonsterStartCombatSummary>.Enumerator enumerator = this.Monsters.GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (enumerator.MoveNext())
 			{
-				MonsterStartCombatSummary current2 = enumerator2.Current;
+				MonsterStartCombatSummary summary = enumerator.Current;
 				// Only keeper battles take the unselected monsters along as backups.
-				if (current2.SelectedMonsterIndex < 0 && current2.Monster != null && CombatController.Instance.CurrentEncounter.IsKeeperBattle)
+				if (summary.SelectedMonsterIndex < 0 && summary.Monster != null && CombatController.Instance.CurrentEncounter.IsKeeperBattle)
 				{
-					CombatController.Instance.BackupPlayerMonsters.Add(current2.Monster);
-					current2.Monster.StartCombat();
+					CombatController.Instance.BackupPlayerMonsters.Add(summary.Monster);
+					summary.Monster.StartCombat();
 				}
 			}
 		}
@@ -355,7 +354,7 @@ public class StartCombatMenu : MonoBehaviour
 			this.PlaySelectMonsterAnimation(component);
 			// Once every fighter slot is filled (three, or the whole party if smaller), combat
 			// starts after 0.3 s so the confirm animation can play.
-			if (this.selectedMonsterCount == 3 || this.selectedMonsterCount == PlayerController.Instance.Monsters.Active.Count)
+			if (this.selectedMonsterCount == Constants.ACTIVE_MONSTER_COUNT || this.selectedMonsterCount == PlayerController.Instance.Monsters.Active.Count)
 			{
 				this.MonsterMenu.Close(true, false);
 				Timer.StartTimer(base.gameObject, 0.3f, new Timer.TimeoutFunction(this.StartCombat), false);

@@ -132,7 +132,7 @@ public class CombatMenu : MonoBehaviour
 		// update the header monster display
 		header.transform.localPosition = new Vector3(0, (background.dimensions.y - header.dimensions.y - BorderSize) / 2, -0.1f);
 		header.dimensions = new Vector2(width - 6, header.dimensions.y);
-		for (int i=0; i<3; ++i)
+		for (int i=0; i<Constants.ACTIVE_MONSTER_COUNT; ++i)
         {
 			List<Monster> monsters = GameController.Instance.Combat.PlayerMonsters;
 			if (i < monsters.Count)
@@ -143,7 +143,7 @@ public class CombatMenu : MonoBehaviour
 				Monster portraitMonster = monsters[idx];
 
 				// Portraits are centred. Three sit at -60, 0, 60; two at -30, 30; one stays at 0.
-				if (monsters.Count == 3 )
+				if (monsters.Count == Constants.ACTIVE_MONSTER_COUNT )
 					posX = -60 + i * 60;
 				else if (monsters.Count == 2)
 					posX = -30 + i * 60;

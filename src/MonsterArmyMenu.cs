@@ -124,7 +124,7 @@ public class MonsterArmyMenu : MonoBehaviour
         DonateEggButton.SetDisabled(PlayerController.Instance.Inventory.Eggs.Count == 0);
         // Donating is disabled unless more than three active monsters remain, so at least three
         // stay with the player.
-        DonateMonsterButton.SetDisabled(PlayerController.Instance.Monsters.Active.Count <= 3);
+        DonateMonsterButton.SetDisabled(PlayerController.Instance.Monsters.Active.Count <= Constants.ACTIVE_MONSTER_COUNT);
 
         // Only the next unclaimed milestone is checked; GrandReward re-enters CheckReward after
         // the popup, so several milestones passed at once are paid one after another.

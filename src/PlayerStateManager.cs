@@ -5,10 +5,6 @@ public class PlayerStateManager : MonoBehaviour
 {
   private PlayerController player;
   private tk2dSprite sprite;
-  /// <summary>
-  /// The constant values are used directly in Start and StartCombat, so changing a constant alone
-  /// does not change the fadeout length.
-  /// </summary>
   private const float CombatStartFadeoutTime = 0.5f;
   private const float CombatStartPauseTime = 1.1f;
   private const float CombatStartFadeinTime = 0.3f;
@@ -27,7 +23,7 @@ public class PlayerStateManager : MonoBehaviour
     // The chain is fadeout, then pause, where the hero moves to the combat position, then fade-in,
     // then Combat.
     this.State.GetState(PlayerStateManager.States.CombatStartFadeout).FollowUpState = PlayerStateManager.States.CombatStartPause;
-    this.State.GetState(PlayerStateManager.States.CombatStartFadeout).StateDefaultDuration = 0.5f;
+    this.State.GetState(PlayerStateManager.States.CombatStartFadeout).StateDefaultDuration = CombatStartFadeoutTime;
     this.State.GetState(PlayerStateManager.States.CombatStartPause).StateEnterFunction = new StateFunction(this.TransitionToCombatPos);
     this.State.GetState(PlayerStateManager.States.CombatStartPause).FollowUpState = PlayerStateManager.States.CombatStartFadein;
     this.State.GetState(PlayerStateManager.States.CombatStartPause).StateDefaultDuration = CombatStartPauseTime;
@@ -38,7 +34,7 @@ public class PlayerStateManager : MonoBehaviour
 
   public void StartCombat()
   {
-    this.State.SetState(PlayerStateManager.States.CombatStartFadeout, 0.5f);
+    this.State.SetState(PlayerStateManager.States.CombatStartFadeout, CombatStartFadeoutTime);
     this.player.Animator.Pause();
     // The gray-to-white tint runs 0.2 s and then fades to transparent over 0.3 s, together the 0.5
     // s fadeout.

@@ -252,25 +252,25 @@ public class KeepersIntro : MonoBehaviour
 		Monster monster = menuItem.GetComponent<SelectFamiliarButton>().FamiliarPrefab.GetComponent<Monster>();
 		FamiliarName.text = monster.GetName();
 		FamiliarBaseStats.DisplayBaseStats(monster);
-		int num = 0;
+		int shownElementCount = 0;
 		DisplayedElements.Clear();
 		// Neutral is pre-added so it is never listed; slots are filled from index 0 and slots
 		// beyond the new count are hidden.
 		DisplayedElements.Add(EElement.Neutral);
 		foreach (GameObject baseSkill in monster.GetComponent<SkillManager>().BaseSkills)
 		{
-			ActionDamage component = baseSkill.GetComponent<ActionDamage>();
-			if (component != null && !DisplayedElements.Contains(component.Element))
+			ActionDamage actionDamage = baseSkill.GetComponent<ActionDamage>();
+			if (actionDamage != null && !DisplayedElements.Contains(actionDamage.Element))
 			{
-				ElementSprites[num].gameObject.SetActive(true);
-				ElementNames[num].gameObject.SetActive(true);
-				ElementSprites[num].SetSprite(GameDefines.GetElementIconString(component.Element));
-				ElementNames[num].text = GameDefines.GetElementAsString(component.Element);
-				num++;
-				DisplayedElements.Add(component.Element);
+				ElementSprites[shownElementCount].gameObject.SetActive(true);
+				ElementNames[shownElementCount].gameObject.SetActive(true);
+				ElementSprites[shownElementCount].SetSprite(GameDefines.GetElementIconString(actionDamage.Element));
+				ElementNames[shownElementCount].text = GameDefines.GetElementAsString(actionDamage.Element);
+				shownElementCount++;
+				DisplayedElements.Add(actionDamage.Element);
 			}
 		}
-		for (int i = num; i < ElementSprites.Count && i < ElementNames.Count; i++)
+		for (int i = shownElementCount; i < ElementSprites.Count && i < ElementNames.Count; i++)
 		{
 			ElementSprites[i].gameObject.SetActive(false);
 			ElementNames[i].gameObject.SetActive(false);
@@ -282,9 +282,9 @@ public class KeepersIntro : MonoBehaviour
 		Monster monster = menuItem.GetComponent<SelectFamiliarButton>().FamiliarPrefab.GetComponent<Monster>();
 		// The menu stays locked while the confirm popup is up; cancel unlocks it again.
 		SelectFamiliarMenu.SetLocked(locked: true);
-		string text = Utils.LOCA("Selected Familiar");
-		string text2 = string.Format(Utils.LOCA("Choose {0} as your Familiar?"), GameDefines.FormatTextAsInfo(Utils.LOCA(monster.GetName())));
-		PopupController.Instance.ShowRequest(text, text2, ConfirmSelectFamiliar, CancelSelectFamiliar);
+		string title = Utils.LOCA("Selected Familiar");
+		string question = string.Format(Utils.LOCA("Choose {0} as your Familiar?"), GameDefines.FormatTextAsInfo(Utils.LOCA(monster.GetName())));
+		PopupController.Instance.ShowRequest(title, question, ConfirmSelectFamiliar, CancelSelectFamiliar);
 	}
 
 	public void ConfirmSelectFamiliar()

@@ -118,11 +118,11 @@ public class HealthBar : MonoBehaviour {
         }
 
         // health
-        Vector3 vector = Health.scale;
-        vector.x = health;
+        Vector3 scale = Health.scale;
+        scale.x = health;
         if (health > 0) {
             if (health < 1 / Health.dimensions.x) {
-                vector.x = 1 / Health.dimensions.x;
+                scale.x = 1 / Health.dimensions.x;
             }
         }
 
@@ -139,11 +139,11 @@ public class HealthBar : MonoBehaviour {
                 }
             }
 
-            Preview.scale = Utils.VectorChangeX(vector, health);
+            Preview.scale = Utils.VectorChangeX(scale, health);
             float blink = (Mathf.Sin(Time.time * 10) * 0.12f);
             Preview.color = new Color(0.5f, 0.2f + blink, 0f);
 
-            ShieldPreview.scale = Utils.VectorChangeX(vector, shield);
+            ShieldPreview.scale = Utils.VectorChangeX(scale, shield);
 
             float critHealthValue = Mathf.Max(0, health - previewDamagePart);
             if (critHealthValue > 0) {
@@ -163,14 +163,14 @@ public class HealthBar : MonoBehaviour {
                 }
             }
 
-            CriticalPreview.scale = Utils.VectorChangeX(vector, critHealthValue);
+            CriticalPreview.scale = Utils.VectorChangeX(scale, critHealthValue);
             // Blink strength reaches its maximum at a 50 % crit chance, and no blink happens at 0
             // %.
             float critHealthBlinkIntensity = Mathf.Clamp01(previewCritChance * 2);
             float critHealthBlinkRed = 1 - (1 - ((Mathf.Sin(Time.time * 10 / 3) * 0.5f) + 0.5f)) * critHealthBlinkIntensity;
             CriticalPreview.color = new Color(0.5f, 0.3f + 0.2f * critHealthBlinkRed, 0.2f + 0.3f * critHealthBlinkRed);
             CriticalShieldPreview.color = Color.Lerp(ShieldPreview.color, Shield.color, critHealthBlinkRed);
-            CriticalShieldPreview.scale = Utils.VectorChangeX(vector, shield - damageFromShield);
+            CriticalShieldPreview.scale = Utils.VectorChangeX(scale, shield - damageFromShield);
 
             critHealthValue = Mathf.Max(0, health - critPreviewDamagePart);
             if (critHealthValue > 0) {
@@ -195,7 +195,7 @@ public class HealthBar : MonoBehaviour {
                 Preview.scale = Vector3.zero;
             }
 
-            Health.scale = vector;
+            Health.scale = scale;
             ShieldPreview.scale = Vector3.zero;
             CriticalPreview.scale = Vector3.zero;
             CriticalShieldPreview.scale = Vector3.zero;
@@ -225,13 +225,13 @@ public class HealthBar : MonoBehaviour {
                 damageAdjustmentTime = 0;
             }
         }
-        vector.x = currentHealth;
+        scale.x = currentHealth;
         if (currentHealth > 0) {
             if (currentHealth < 1 / Damage.dimensions.x) {
-                vector.x = 1 / Damage.dimensions.x;
+                scale.x = 1 / Damage.dimensions.x;
             }
         }
-        Damage.scale = vector;
+        Damage.scale = scale;
         ShieldDamage.scale = Utils.VectorChangeX(ShieldDamage.scale, currentShield);
 
         // hide shield when there is not

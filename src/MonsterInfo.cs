@@ -88,8 +88,8 @@ public class MonsterInfo : MonoBehaviour {
 			skill.SetSkill(null);
 		}
 
-		int r = 0;
-		int w = 0;
+		int resistanceCount = 0;
+		int weaknessCount = 0;
 		// Positive modifiers count as weaknesses, zero or negative as resistances; more of either
 		// than slots listed would run past the list.
 		foreach (var skill in monster.SkillManager.Passives)
@@ -99,27 +99,27 @@ public class MonsterInfo : MonoBehaviour {
 			{
 				if (ele.Modifier > 0)
 				{
-					Weaknesses[w].SetElement(ele);
-					Weaknesses[w].gameObject.SetActive(true);
-					w++;
+					Weaknesses[weaknessCount].SetElement(ele);
+					Weaknesses[weaknessCount].gameObject.SetActive(true);
+					weaknessCount++;
 				}
 				else
 				{
-					Resistances[r].SetElement(ele);
-					Resistances[r].gameObject.SetActive(true);
-					r++;
+					Resistances[resistanceCount].SetElement(ele);
+					Resistances[resistanceCount].gameObject.SetActive(true);
+					resistanceCount++;
 				}
 			}
 
 		}
 
 		// Hide slots left over from a monster with more entries.
-		for (int i = w; i < Weaknesses.Count; i++)
+		for (int i = weaknessCount; i < Weaknesses.Count; i++)
 		{
 			Weaknesses[i].gameObject.SetActive(false);
 		}
 
-		for (int i = r; i < Resistances.Count; i++)
+		for (int i = resistanceCount; i < Resistances.Count; i++)
 		{
 			Resistances[i].gameObject.SetActive(false);
 		}

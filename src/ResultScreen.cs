@@ -252,21 +252,21 @@ public class ResultScreen : MonoBehaviour {
 		TextGoldBonusValue.transform.localScale = zeroScaleXsX;
 
 		//monster acted string
-		string s = string.Empty;
+		string actedText = string.Empty;
 		if (cr.MonsterActed == 1)
 		{
 			if (GameController.Instance.Combat.PlayerMonsters.Count == 2)
 			{
-				s = ".5";
+				actedText = ".5";
 			}
 			else
 			{
-				s = ".33";
+				actedText = ".33";
 			}
 		}
 		else if (cr.MonsterActed == 2)
 		{
-			s = ".66";
+			actedText = ".66";
 		}
 
 		//set texts
@@ -275,7 +275,7 @@ public class ResultScreen : MonoBehaviour {
 		TextOverkillValue.text = "0";
 
 		TextOverkillPercent.text = Mathf.RoundToInt(cr.OverkillDamagePercent * 100f) + "%";
-		TextTurns.text = GameDefines.FormatTextAsInfo(cr.TurnsPlayed + s) + " turns";
+		TextTurns.text = GameDefines.FormatTextAsInfo(cr.TurnsPlayed + actedText) + " turns";
 		TextHealthValue.text = "0";
 
 		TextHealthPercent.text = Mathf.RoundToInt(cr.MonsterHealthinessPercent * 100f) + "%";

@@ -87,10 +87,10 @@ public class TradePopup : MonoBehaviour
 	
 	private int GetItemPrice()
 	{
-		float num = (!this.Sell) ? 1f : 0.5f;
+		float priceFactor = (!this.Sell) ? 1f : 0.5f;
 		// Selling pays half the price and buying costs the full price, rounded; e.g. a price of 5
 		// and a quantity of 3 sell for 8.
-		return Mathf.RoundToInt(num * this.Item.Price * this.Quantity);
+		return Mathf.RoundToInt(priceFactor * this.Item.Price * this.Quantity);
 	}
 	
 	private void OnItemSelected(MenuListItem menuItem)

@@ -22,22 +22,22 @@ public class CombatConsumable : BaseItem {
 		if (Description != string.Empty)
 			return Utils.LocalizeString(Description);
 		
-		string t = string.Empty;
+		string tooltip = string.Empty;
 		// EffectAction must be set, otherwise GetComponent throws. The text joins revive, then
 		// heal, then debuff-removal tooltips.
 		ActionHeal healAction = EffectAction.GetComponent<ActionHeal>();
 		ActionRevive reviveAction = EffectAction.GetComponent<ActionRevive>();
 		if (reviveAction != null) {
-			t += reviveAction.GetTooltip(EffectAction.GetComponent<BaseAction>());
+			tooltip += reviveAction.GetTooltip(EffectAction.GetComponent<BaseAction>());
 		}
 		if (healAction != null) {
-			t += healAction.GetTooltip(EffectAction.GetComponent<BaseAction>());
+			tooltip += healAction.GetTooltip(EffectAction.GetComponent<BaseAction>());
 		}
 		ActionRemoveDebuff removeDebuffAction = EffectAction.GetComponent<ActionRemoveDebuff>();
 		if (removeDebuffAction != null) {
-			t += removeDebuffAction.GetTooltip(EffectAction.GetComponent<BaseAction>());
+			tooltip += removeDebuffAction.GetTooltip(EffectAction.GetComponent<BaseAction>());
 		}
 
-		return t;
+		return tooltip;
 	}
 }

@@ -12,14 +12,14 @@ public class Food : Consumable
     #region Tooltip
     public override string GetTooltip(int variation)
     {
-        string val = Amount.ToString();
+        string amountText = Amount.ToString();
         // Crit stats are fractions, so 0.02 is shown as "2%".
         if(Stat == EStat.CritChance || Stat == EStat.CritDamage)
         {
-            val = (Amount * 100f) + "%";
+            amountText = (Amount * 100f) + "%";
         }
         
-        return Utils.GetStatName(Stat) + " +" + GameDefines.FormatTextAsInfo(val);
+        return Utils.GetStatName(Stat) + " +" + GameDefines.FormatTextAsInfo(amountText);
     }
     #endregion
 

@@ -13,8 +13,8 @@ public class AttackAnimationAction : ScriptAction {
       GameObject target = GetTarget(Target);
       // The x scale sign gives the facing, so the lunge always goes the way the target faces; an x
       // scale of 2 would double the distance.
-      PositionTween ptw = PositionTween.StartTween(target, target.transform.position, target.transform.position + target.transform.localScale.x * 8f * Vector3.right, 0.3f, PositionTween.Type.Linear, 0f);
-      ptw.JumpOffset = 5f;
+      PositionTween tween = PositionTween.StartTween(target, target.transform.position, target.transform.position + target.transform.localScale.x * 8f * Vector3.right, 0.3f, PositionTween.Type.Linear, 0f);
+      tween.JumpOffset = 5f;
 
       // The effect timer matches the 0.3 s tween, so the effect fires when the lunge ends.
       Timer.StartTimer(target, 0.3f, StartActionEffect, false);

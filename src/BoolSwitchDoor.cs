@@ -33,15 +33,15 @@ public class BoolSwitchDoor : MonoBehaviour
     {
         get
         {
-            bool val = ProgressManager.Instance.GetBool(BoolSwitchName);
+            bool isSet = ProgressManager.Instance.GetBool(BoolSwitchName);
             // A single false flag keeps the combined value false. An empty list leaves only
             // BoolSwitchName.
             foreach(string s in AdditionalBoolSwitchNames)
             {
-                val &= ProgressManager.Instance.GetBool(s);
+                isSet &= ProgressManager.Instance.GetBool(s);
             }
 
-            return val;
+            return isSet;
         }
     }
 

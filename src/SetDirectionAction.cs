@@ -10,13 +10,13 @@ public class SetDirectionAction : ScriptAction {
 
 	public override void StartNode(ScriptImpulse impulse)
 	{
-      GameObject o = GetTarget(Target);
+      GameObject target = GetTarget(Target);
 
       // Right maps to +1 and Left to -1, matching the sign used as the x scale.
       int dir = ((Direction == EHorizontalDirection.Right) ? +1 : -1);
 
-      PlayerController player = o.GetComponent<PlayerController>();
-      PlayerFollower follower = o.GetComponent<PlayerFollower>();
+      PlayerController player = target.GetComponent<PlayerController>();
+      PlayerFollower follower = target.GetComponent<PlayerFollower>();
 
       // The player and the follower each have their own SetDirection; other objects have their x
       // scale set directly.
@@ -30,8 +30,8 @@ public class SetDirectionAction : ScriptAction {
       }
       else
       {
-         o.transform.localScale = Utils.VectorChangeX(o.transform.localScale, dir);
-         NPC npc = o.GetComponent<NPC>();
+         target.transform.localScale = Utils.VectorChangeX(target.transform.localScale, dir);
+         NPC npc = target.GetComponent<NPC>();
          // An NPC's follower is turned along with it.
          if (npc != null && npc.FollowerInstance != null)
          {

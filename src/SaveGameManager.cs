@@ -301,16 +301,16 @@ public class SaveGameManager : MonoBehaviour
         BinaryFormatter bf = new BinaryFormatter();
 
         SurrogateSelector surrogateSelector = new SurrogateSelector();
-        Vector3SerializationSurrogate v3 = new Vector3SerializationSurrogate();
-        Vector2SerializationSurrogate v2 = new Vector2SerializationSurrogate();
+        Vector3SerializationSurrogate vector3Surrogate = new Vector3SerializationSurrogate();
+        Vector2SerializationSurrogate vector2Surrogate = new Vector2SerializationSurrogate();
         ReferenceableSerializationSurrogate reference = new ReferenceableSerializationSurrogate();
         MapDataSerializationSurrogate mapData = new MapDataSerializationSurrogate();
 
         reference.WorldData = GameController.Instance.WorldData;
         mapData.WorldData = GameController.Instance.WorldData;
 
-        surrogateSelector.AddSurrogate(typeof(Vector3), new StreamingContext(StreamingContextStates.All), v3);
-        surrogateSelector.AddSurrogate(typeof(Vector2), new StreamingContext(StreamingContextStates.All), v2);
+        surrogateSelector.AddSurrogate(typeof(Vector3), new StreamingContext(StreamingContextStates.All), vector3Surrogate);
+        surrogateSelector.AddSurrogate(typeof(Vector2), new StreamingContext(StreamingContextStates.All), vector2Surrogate);
         surrogateSelector.AddSurrogate(typeof(CombatConsumable), new StreamingContext(StreamingContextStates.All), reference);
         surrogateSelector.AddSurrogate(typeof(Equipment), new StreamingContext(StreamingContextStates.All), reference);
         surrogateSelector.AddSurrogate(typeof(EquipmentAddBuff), new StreamingContext(StreamingContextStates.All), reference);

@@ -202,9 +202,9 @@ public class PopupController : MonoBehaviour {
         this.Description.text = string.Empty;
         this.ItemRarity.text = rarities_text;
         this.ItemRarity.gameObject.SetActive(showRarities);
-        Vector2 vector = this.originalOuterBoxSize - this.originalInnerBoxSize;
+        Vector2 borderSize = this.originalOuterBoxSize - this.originalInnerBoxSize;
         this.InnerBox.dimensions = new Vector2(this.InnerBox.dimensions.x, this.MinBoxSize.y + this.ItemMenuList.CurrentSize.y);
-        this.OuterBox.dimensions = this.InnerBox.dimensions + vector;
+        this.OuterBox.dimensions = this.InnerBox.dimensions + borderSize;
         this.HeaderBox.transform.localPosition = Utils.VectorChangeY(this.originalHeaderPosition, this.originalHeaderPosition.y + (this.InnerBox.dimensions.y - this.originalInnerBoxSize.y) / 2f);
         Vector3 new_list_position = this.originalItemMenuPosition + Vector3.down * (this.ItemMenuList.TotalSize - this.ItemMenuList.CurrentSize).y / 2f;
 
@@ -420,9 +420,9 @@ public class PopupController : MonoBehaviour {
             egg_clone.transform.localPosition = this.Egg.transform.localPosition + new Vector3(0f, 0f, 0.09f - 0.01f * this.cloneCount);
         }
 
-        Vector3 vector = Vector2.one * (2f + this.cloneCount);
+        Vector3 startScale = Vector2.one * (2f + this.cloneCount);
         ColorTween.StartTween(egg_clone, GameDefines.GrayZeroA, GameDefines.GrayAlpha(0.25f), 1.5f, ColorTween.Type.Linear, 0f, false, 0);
-        ScaleTween.StartTween(egg_clone, vector, Vector2.one, 1f, ScaleTween.Type.Accelerated, 0f);
+        ScaleTween.StartTween(egg_clone, startScale, Vector2.one, 1f, ScaleTween.Type.Accelerated, 0f);
         egg_clone.AddComponent<AutoDestroyer>().DestroyTimer = 1.25f;
         this.cloneCount++;
     }

@@ -195,11 +195,11 @@ public static class Utils
     {
         // The ray starts upOffset above the position, so a point already slightly inside the
         // ground still hits its surface on the way down.
-        Vector2 vector = (Vector2)(position + Vector3.up * upOffset);
+        Vector2 origin = (Vector2)(position + Vector3.up * upOffset);
         Vector2 direction = Vector2.down;
         float maxDistance = distance;
         int mask = (int)PlayerController.Instance.Physics.CollisionMask;
-        return Physics2D.Raycast(vector, direction, maxDistance, mask);
+        return Physics2D.Raycast(origin, direction, maxDistance, mask);
     }
 
     public static string GetStatName(EStat stat)

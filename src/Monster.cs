@@ -588,9 +588,9 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 	protected void AddInfinityBuff(Monster monster)
 	{
 		BuffManager.AddSpecialBuff(BuffManager.ESpecialBuff.Infinity, 1, true);
-		GameObject gameObject = Object.Instantiate(Prefabs.Instance.InfinityBuffEffect);
-		gameObject.transform.position = monster.transform.position + new Vector3(0f, 0f, -3f);
-		gameObject.AddComponent<ParticleAutoDestroyer>();
+		GameObject infinityEffect = Object.Instantiate(Prefabs.Instance.InfinityBuffEffect);
+		infinityEffect.transform.position = monster.transform.position + new Vector3(0f, 0f, -3f);
+		infinityEffect.AddComponent<ParticleAutoDestroyer>();
 		UpkeepTriggerDelay = 0.5f;
 	}
 
@@ -708,19 +708,17 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 	/// </summary>
 	public void CalculateCurrentStats()
 	{
-		int currentHealth = CurrentHealth;
 		int maxHealth = MaxHealth;
-		int currentMana = CurrentMana;
 		int maxMana = MaxMana;
 		CalculateBaseStats();
 		// Level factor used by the base formulas. Example: Level 10 and calculated base health 4
-		// give num = 20, so health = round((6 + 4) * 20 * 1.5 * 1.1) = 330 before multipliers.
-		int num = 10 + Level;
-		currentStats.health = Mathf.RoundToInt((6f + CalculatedBaseStats.health) * num * 1.5f * (1f + Level / 100f));
-		// Integer division truncates. Base attack 5 at num 20 gives 50.
-		currentStats.attack = CalculatedBaseStats.attack * num / 2;
-		currentStats.magic = CalculatedBaseStats.magic * num / 2;
-		currentStats.defense = CalculatedBaseStats.defense * num * 6 / 10;
+		// give levelFactor = 20, so health = round((6 + 4) * 20 * 1.5 * 1.1) = 330 before multipliers.
+		int levelFactor = 10 + Level;
+		currentStats.health = Mathf.RoundToInt((6f + CalculatedBaseStats.health) * levelFactor * 1.5f * (1f + Level / 100f));
+		// Integer division truncates. Base attack 5 at levelFactor 20 gives 50.
+		currentStats.attack = CalculatedBaseStats.attack * levelFactor / 2;
+		currentStats.magic = CalculatedBaseStats.magic * levelFactor / 2;
+		currentStats.defense = CalculatedBaseStats.defense * levelFactor * 6 / 10;
 		currentStats.critChance = 0.1f;
 		currentStats.critDamage = 0.5f;
 		// Example: calculated base mana 2 at Level 10 gives (8 + 2.6) * 60 / 8 = 79.5. RoundToInt
@@ -755,21 +753,21 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		// 3 for 15–25, and 4 above 25. At Level 10, attack gains 20 * 2 = 40.
 		if (!IsKeeperMonster)
 		{
-			int num2 = 1;
+			int tierMultiplier = 1;
 			if (Level > 25)
 			{
-				num2 = 4;
+				tierMultiplier = 4;
 			}
 			else if (Level > 14)
 			{
-				num2 = 3;
+				tierMultiplier = 3;
 			}
 			else if (Level > 5)
 			{
-				num2 = 2;
+				tierMultiplier = 2;
 			}
-			currentStats.attack += num * num2;
-			currentStats.magic += num * num2;
+			currentStats.attack += levelFactor * tierMultiplier;
+			currentStats.magic += levelFactor * tierMultiplier;
 			currentStats.defense += Level * 3;
 		}
 		// Gear, skills, buffs, meals and then allied and enemy skills only add to the raw values
@@ -819,8 +817,8 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		{
 			// Piecewise level growth on health, with extra slopes past levels 3, 9 and 17. At
 			// Level 10: 1 + 2 + 0.35 + 0.15 = 3.5, so 330 becomes 1155.
-			float d = 1f + Level * 0.2f + Mathf.Max(0, Level - 3) * 0.05f + Mathf.Max(0, Level - 9) * 0.15f + Mathf.Max(0, Level - 17) * 0.1f;
-			currentStats.health = Mathf.RoundToInt(currentStats.health * d);
+			float healthFactor = 1f + Level * 0.2f + Mathf.Max(0, Level - 3) * 0.05f + Mathf.Max(0, Level - 9) * 0.15f + Mathf.Max(0, Level - 17) * 0.1f;
+			currentStats.health = Mathf.RoundToInt(currentStats.health * healthFactor);
 		}
 		// Keeper battles halve the damage, heal and shield output of every monster in them.
 		if (CombatController.Instance.CurrentEncounter != null && CombatController.Instance.CurrentEncounter.IsKeeperBattle)
@@ -862,10 +860,10 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		{
 			return;
 		}
-		int num = 0;
+		int overflowExp = 0;
 		if (CurrentExp + expAmount > ExpNeeded)
 		{
-			num = expAmount - (ExpNeeded - CurrentExp);
+			overflowExp = expAmount - (ExpNeeded - CurrentExp);
 			expAmount = ExpNeeded - CurrentExp;
 		}
 		CurrentExp += expAmount;
@@ -874,9 +872,9 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		{
 			LevelUp();
 		}
-		if (num > 0)
+		if (overflowExp > 0)
 		{
-			AddExp(num);
+			AddExp(overflowExp);
 		}
 	}
 
@@ -900,21 +898,21 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 	{
 		// Example: level 1 gives (int)(40 * 1.25) = 50, then 50 * 0.75 = 37.5, which RoundToInt
 		// rounds to the even 38. Level 5 gives 122, with no reduction.
-		int num = (int)(40f * Mathf.Pow(1.25f, level));
+		int neededExp = (int)(40f * Mathf.Pow(1.25f, level));
 		if (level < 5)
 		{
-			num = Mathf.RoundToInt(num * 0.75f);
+			neededExp = Mathf.RoundToInt(neededExp * 0.75f);
 		}
-		return num;
+		return neededExp;
 	}
 
 	public int GetGoldReward()
 	{
-		float num = (5 + Level) * CurrentStats.GoldMultiplicator;
+		float goldReward = (5 + Level) * CurrentStats.GoldMultiplicator;
 		// Example: Level 5 with gold multiplier 1 gives 10 * (1.5 to 2), depending on difficulty
 		// rating relative to the count.
-		num *= Mathf.Lerp(1.5f, 2f, DifficultyRating / (float)GameDefines.DifficultyRatingCount);
-		return Mathf.RoundToInt(num);
+		goldReward *= Mathf.Lerp(1.5f, 2f, DifficultyRating / (float)GameDefines.DifficultyRatingCount);
+		return Mathf.RoundToInt(goldReward);
 	}
 
 	/// <summary>
@@ -923,24 +921,24 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 	/// </summary>
 	public int GetExpReward()
 	{
-		int num = Mathf.Min(Level, Mathf.Max(10, PlayerController.Instance.Monsters.GetHighestLevel()));
-		float num2 = 3.5f * Mathf.Pow(1.22f, num);
+		int rewardLevel = Mathf.Min(Level, Mathf.Max(10, PlayerController.Instance.Monsters.GetHighestLevel()));
+		float expReward = 3.5f * Mathf.Pow(1.22f, rewardLevel);
 		if (Level == 1)
 		{
-			num2 *= 1.5f;
+			expReward *= 1.5f;
 		}
 		else if (Level < 10)
 		{
-			num2 *= 1.2f;
+			expReward *= 1.2f;
 		}
 		// A party of fewer than three active monsters earns 50% more.
-		if (PlayerController.Instance.Monsters.Active.Count < 3)
+		if (PlayerController.Instance.Monsters.Active.Count < Constants.ACTIVE_MONSTER_COUNT)
 		{
-			num2 *= 1.5f;
+			expReward *= 1.5f;
 		}
-		num2 *= Mathf.Lerp(0.8f, 1.2f, DifficultyRating / (float)GameDefines.DifficultyRatingCount);
-		num2 *= CurrentStats.ExpMultiplicator;
-		return (int)num2;
+		expReward *= Mathf.Lerp(0.8f, 1.2f, DifficultyRating / (float)GameDefines.DifficultyRatingCount);
+		expReward *= CurrentStats.ExpMultiplicator;
+		return (int)expReward;
 	}
 
 	public void ModifyHealth(int healthDelta)
@@ -962,19 +960,19 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 	/// </summary>
 	public void AddShield(Monster source, int shield)
 	{
-		int shield2 = Shield;
+		int previousShield = Shield;
 		SkillManager.OnReceiveShield(source, shield);
 		shield = Mathf.Min(shield, MaxHealth - Shield);
-		GameObject obj = Object.Instantiate(Prefabs.Instance.DamageShield);
-		DamageNumber component = obj.GetComponent<DamageNumber>();
-		component.InitDamage(shield, -Direction, 1f, false);
+		GameObject damageNumberObject = Object.Instantiate(Prefabs.Instance.DamageShield);
+		DamageNumber damageNumber = damageNumberObject.GetComponent<DamageNumber>();
+		damageNumber.InitDamage(shield, -Direction, 1f, false);
 		Vector3 position = base.transform.position;
 		position.z -= 50f;
-		obj.transform.position = position;
+		damageNumberObject.transform.position = position;
 		GameController.Instance.SFX.PlaySFX(GameController.Instance.SFX.SFXHealApply, 0.8f);
 		Shield += shield;
 		AnimElement.PlayAnimElement(Prefabs.Instance.ShieldProc, base.transform.position);
-		if (shield2 == 0)
+		if (previousShield == 0)
 		{
 			CalculateCurrentStats();
 		}
@@ -995,12 +993,12 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		}
 		ModifyHealth(healValue);
 		SkillManager.OnHeal(this);
-		GameObject obj = Object.Instantiate(isCritical ? Prefabs.Instance.DamageHealCritical : Prefabs.Instance.DamageHeal);
-		DamageNumber component = obj.GetComponent<DamageNumber>();
-		component.InitDamage(healValue, -Direction, 1f, true);
+		GameObject damageNumberObject = Object.Instantiate(isCritical ? Prefabs.Instance.DamageHealCritical : Prefabs.Instance.DamageHeal);
+		DamageNumber damageNumber = damageNumberObject.GetComponent<DamageNumber>();
+		damageNumber.InitDamage(healValue, -Direction, 1f, true);
 		Vector3 position = base.transform.position;
 		position.z -= 50f;
-		obj.transform.position = position;
+		damageNumberObject.transform.position = position;
 		BuffManager.OnHeal();
 		if (playSFX)
 		{
@@ -1026,12 +1024,12 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 			{
 				SFXController.Instance.PlaySFX(SFXController.Instance.SFXRecoverMana, 0.7f);
 			}
-			GameObject obj = Object.Instantiate(Prefabs.Instance.DamageMana);
-			DamageNumber component = obj.GetComponent<DamageNumber>();
-			component.InitDamage(manaDelta, -Direction, 1f, true);
+			GameObject damageNumberObject = Object.Instantiate(Prefabs.Instance.DamageMana);
+			DamageNumber damageNumber = damageNumberObject.GetComponent<DamageNumber>();
+			damageNumber.InitDamage(manaDelta, -Direction, 1f, true);
 			Vector3 position = base.transform.position;
 			position.z -= 50f;
-			obj.transform.position = position;
+			damageNumberObject.transform.position = position;
 		}
 		// Only gains notify skills, and only when triggerSkills is set.
 		if (manaDelta > 0 && triggerSkills)
@@ -1044,28 +1042,28 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 
 	public int Hit(int damage, bool isCritical, EElement element, EElement type, float flashDuration, bool triggerCombo = true, bool playHitAnim = true, bool isDoubleStrike = false)
 	{
-		GameObject gameObject = null;
+		GameObject damageNumberObject;
 		if (isCritical && damage > 0)
 		{
-			gameObject = Object.Instantiate(Prefabs.Instance.DamageCritical);
+			damageNumberObject = Object.Instantiate(Prefabs.Instance.DamageCritical);
 		}
 		else
 		{
-			gameObject = Object.Instantiate(Prefabs.Instance.DamageNormal);
+			damageNumberObject = Object.Instantiate(Prefabs.Instance.DamageNormal);
 		}
 		float damageMultiplier = SkillManager.GetDamageMultiplier(element, type);
 		// The multiplied damage is what is shown, dealt and returned.
 		damage = Mathf.RoundToInt(damage * damageMultiplier);
-		DamageNumber component = gameObject.GetComponent<DamageNumber>();
-		component.InitDamage(damage, -Direction, damageMultiplier, true);
+		DamageNumber damageNumber = damageNumberObject.GetComponent<DamageNumber>();
+		damageNumber.InitDamage(damage, -Direction, damageMultiplier, true);
 		Vector3 position = base.transform.position;
 		position.z -= 50f;
 		if (isDoubleStrike)
 		{
 			position.x += 14 * Direction;
-			component.CurrentSpeed = new Vector2(component.CurrentSpeed.x, component.CurrentSpeed.y * 1.2f);
+			damageNumber.CurrentSpeed = new Vector2(damageNumber.CurrentSpeed.x, damageNumber.CurrentSpeed.y * 1.2f);
 		}
-		gameObject.transform.position = position;
+		damageNumberObject.transform.position = position;
 		// Zero damage plays the dodge sound instead of hit effects.
 		if (damage > 0)
 		{
@@ -1110,36 +1108,35 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		// measured before the shield is subtracted.
 		if (!BelongsToPlayer)
 		{
-			float num = 0f;
+			float overkillPercent = 0f;
 			if (CurrentHealth < 0)
 			{
-				num = damage / (float)MaxHealth / 3f;
+				overkillPercent = damage / (float)MaxHealth / 3f;
 			}
 			if (CurrentHealth - damage < 0)
 			{
-				num += (damage - CurrentHealth) / (float)MaxHealth / 3f;
+				overkillPercent += (damage - CurrentHealth) / (float)MaxHealth / 3f;
 			}
 			if (IsChampion)
 			{
-				num *= 3f;
+				overkillPercent *= 3f;
 			}
-			CombatController.Instance.CombatResult.OverkillDamagePercent += num;
+			CombatController.Instance.CombatResult.OverkillDamagePercent += overkillPercent;
 		}
-		int num2 = damage;
+		int healthDamage = damage;
 		// The shield absorbs first and only the rest reaches health. Stats are recalculated only
 		// when the shield drops to zero, matching AddShield, which recalculates only when it rises
 		// from zero.
 		if (Shield > 0)
 		{
-			int count = damage;
-			num2 = Mathf.Max(0, damage - Shield);
-			Shield = Mathf.Max(0, Shield - count);
+			healthDamage = Mathf.Max(0, damage - Shield);
+			Shield = Mathf.Max(0, Shield - damage);
 			if (Shield == 0)
 			{
 				CalculateCurrentStats();
 			}
 		}
-		ModifyHealth(-num2);
+		ModifyHealth(-healthDamage);
 		if (playHitAnim && Animator.GetClipByName("hit") != null)
 		{
 			Animator.Play("hit");
@@ -1178,31 +1175,31 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 
 	public void PreviewAction(BaseAction action)
 	{
-		ActionDamage component = action.GetComponent<ActionDamage>();
-		ActionHeal component2 = action.GetComponent<ActionHeal>();
-		if (component != null && !BelongsToPlayer)
+		ActionDamage actionDamage = action.GetComponent<ActionDamage>();
+		ActionHeal actionHeal = action.GetComponent<ActionHeal>();
+		if (actionDamage != null && !BelongsToPlayer)
 		{
 			ITargetable target = this;
 			if (action.TargetType == ETargetType.AllEnemies)
 			{
 				target = CombatController.Instance.TargetEnemies;
 			}
-			int minValue = component.PrecalculateDamage(action, false, CombatController.Instance.CurrentMonster, target, this);
-			int maxValue = component.PrecalculateDamage(action, true, CombatController.Instance.CurrentMonster, target, this);
-			float num = CombatController.Instance.CurrentMonster.currentStats.critChance;
+			int minValue = actionDamage.PrecalculateDamage(action, false, CombatController.Instance.CurrentMonster, target, this);
+			int maxValue = actionDamage.PrecalculateDamage(action, true, CombatController.Instance.CurrentMonster, target, this);
+			float critChance = CombatController.Instance.CurrentMonster.currentStats.critChance;
 			SkillManager skillManager = CombatController.Instance.CurrentMonster.SkillManager;
-			num += (skillManager.HasPassiveSkill(typeof(PassivePrecision)) ? ((PassivePrecision)skillManager.GetPassiveSkill(typeof(PassivePrecision))).critChance : 0f);
-			float damageMultiplier = SkillManager.GetDamageMultiplier(component.Element, component.TypeElement);
-			HealthBar.ShowDamagePreview(minValue, maxValue, num, damageMultiplier > 1f, damageMultiplier < 0.7f);
+			critChance += (skillManager.HasPassiveSkill(typeof(PassivePrecision)) ? ((PassivePrecision)skillManager.GetPassiveSkill(typeof(PassivePrecision))).critChance : 0f);
+			float damageMultiplier = SkillManager.GetDamageMultiplier(actionDamage.Element, actionDamage.TypeElement);
+			HealthBar.ShowDamagePreview(minValue, maxValue, critChance, damageMultiplier > 1f, damageMultiplier < 0.7f);
 		}
-		else if (component2 != null && BelongsToPlayer)
+		else if (actionHeal != null && BelongsToPlayer)
 		{
 			ITargetable target2 = this;
 			if (action.TargetType == ETargetType.AllAllies)
 			{
 				target2 = CombatController.Instance.TargetPlayerMonsters;
 			}
-			int healAmount = component2.PrecalculateHeal(action, CombatController.Instance.CurrentMonster, target2, this);
+			int healAmount = actionHeal.PrecalculateHeal(action, CombatController.Instance.CurrentMonster, target2, this);
 			HealthBar.ShowHealPreview(healAmount);
 		}
 		else
@@ -1218,33 +1215,33 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 	/// </summary>
 	public Monster TryToTarget(Monster attacker)
 	{
-		float num = -1f;
-		Monster result = this;
+		float bestRoll = -1f;
+		Monster redirectTarget = this;
 		foreach (Monster alliedMonster in GameController.Instance.Combat.GetAlliedMonsters(this))
 		{
 			if (alliedMonster == this || alliedMonster.IsDead())
 			{
 				continue;
 			}
-			foreach (Monster alliedMonster2 in GameController.Instance.Combat.GetAlliedMonsters(this))
+			foreach (Monster candidate in GameController.Instance.Combat.GetAlliedMonsters(this))
 			{
-				if (!alliedMonster2.IsDead())
+				if (!candidate.IsDead())
 				{
-					float redirectAttackChance = alliedMonster.SkillManager.GetRedirectAttackChance(this, alliedMonster2, attacker);
-					float num2 = Random.Range(0f, 1f);
-					if (num2 < redirectAttackChance && num2 > num)
+					float redirectAttackChance = alliedMonster.SkillManager.GetRedirectAttackChance(this, candidate, attacker);
+					float roll = Random.Range(0f, 1f);
+					if (roll < redirectAttackChance && roll > bestRoll)
 					{
-						num = num2;
-						result = alliedMonster2;
+						bestRoll = roll;
+						redirectTarget = candidate;
 					}
 				}
 			}
 		}
-		if (result != this)
+		if (redirectTarget != this)
 		{
-			result.StateManager.StartTauntRedirect(this);
+			redirectTarget.StateManager.StartTauntRedirect(this);
 		}
-		return result;
+		return redirectTarget;
 	}
 
 	public bool IsDead()

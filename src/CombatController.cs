@@ -119,7 +119,7 @@ public class CombatController : MonoBehaviour
 
 		PlayerHealthBars = new List<HealthBar>();
 		EnemyHealthBars = new List<HealthBar>();
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < Constants.ACTIVE_MONSTER_COUNT; i++)
 		{
 			PlayerHealthBars.Add(CreateHealthBar(false));
 			EnemyHealthBars.Add(CreateHealthBar(false));
@@ -259,17 +259,17 @@ public class CombatController : MonoBehaviour
 			}
 		}
 
-		int pcount = Mathf.Min(3, player.Monsters.Active.Count);
+		int playerMonsterCount = Mathf.Min(Constants.ACTIVE_MONSTER_COUNT, player.Monsters.Active.Count);
 		// Places the player behind their monsters. Example: with 3 monsters, MonsterDistance 1.5
 		// and Direction 1, x = playerPos.x - 4 * 1.5 / 2 = playerPos.x - 3.
-		float x = playerPos.x - (pcount + 1) * MonsterDistance / 2 * Direction;
+		float x = playerPos.x - (playerMonsterCount + 1) * MonsterDistance / 2 * Direction;
 		player.CombatPosition = new Vector3(x, playerPos.y + player.Sprite.GetUntrimmedBounds().size.y / 2, player.transform.position.z - 0.5f);
 
 		if (encounter.Trainer != null)
 		{
 			// Mirrors the player's offset on the enemy side, so the trainer stands behind the
 			// enemy row at the same spacing.
-			float x2 = enemyPos.x + (pcount + 1) * MonsterDistance / 2 * Direction;
+			float x2 = enemyPos.x + (playerMonsterCount + 1) * MonsterDistance / 2 * Direction;
 			encounter.Trainer.StartCombat(new Vector3(x2, enemyPos.y + encounter.Trainer.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2, enemyPos.z - 0.5f));
 		}
 		GameObject effectGo = Instantiate(Prefabs.Instance.StartCombatEffect);
@@ -294,14 +294,14 @@ public class CombatController : MonoBehaviour
 
 	public void SetupPlayerMonster(int index)
 	{
-		// plx is the x of the first monster; each later index steps back by MonsterDistance
+		// firstMonsterX is the x of the first monster; each later index steps back by MonsterDistance
 		// against Direction, centring the row on PlayerPos. Example: 3 monsters at spacing 1.5
-		// gives plx = PlayerPos.x + 1.5, with the others at +0 and -1.5.
-		float plx = Mathf.RoundToInt(PlayerPos.x + (PlayerMonsters.Count - 1) * MonsterDistance / 2 * Direction);
+		// gives firstMonsterX = PlayerPos.x + 1.5, with the others at +0 and -1.5.
+		float firstMonsterX = Mathf.RoundToInt(PlayerPos.x + (PlayerMonsters.Count - 1) * MonsterDistance / 2 * Direction);
 		Monster mon = PlayerMonsters[index];
 		// Adding height % 2 rounds an odd sprite height up to even, so halving it gives a
 		// whole-unit offset. Each index's z is 0.1 lower, which draws later monsters in front.
-		var pos = new Vector3(plx - index * MonsterDistance * Direction, PlayerPos.y + (mon.Sprite.GetUntrimmedBounds().size.y + mon.Sprite.GetUntrimmedBounds().size.y % 2) / 2 + mon.FlyingOffset, index * -0.1f);
+		var pos = new Vector3(firstMonsterX - index * MonsterDistance * Direction, PlayerPos.y + (mon.Sprite.GetUntrimmedBounds().size.y + mon.Sprite.GetUntrimmedBounds().size.y % 2) / 2 + mon.FlyingOffset, index * -0.1f);
 		mon.CombatPos = pos;
 		mon.transform.position = pos;
 		foreach (var particle in mon.ParticleEffects)
@@ -317,8 +317,8 @@ public class CombatController : MonoBehaviour
 
 		// Only the first three enemies are set up and placed; keeper backups stay inactive until
 		// they are swapped in during the enemy upkeep.
-		int pcount = Mathf.Min(enemies.Count, 3);
-		for (int i = 0; i < pcount; i++)
+		int enemyCount = Mathf.Min(enemies.Count, Constants.ACTIVE_MONSTER_COUNT);
+		for (int i = 0; i < enemyCount; i++)
 		{
 			SetupEnemy(encounter, enemies[i], enemyPos, i);
 		}
@@ -355,7 +355,7 @@ public class CombatController : MonoBehaviour
 		MonsterEncounter.EncounterConfig eConfig = encounter.DetermineEnemy();
 		// Enemy count is capped at the player's active team size, at most 3, so a smaller team
 		// never faces more enemies than it has.
-		int count = Mathf.Min(3, PlayerController.Instance.Monsters.Active.Count);
+		int count = Mathf.Min(Constants.ACTIVE_MONSTER_COUNT, PlayerController.Instance.Monsters.Active.Count);
 		// Create New Enemies
 		int j = 0;
 		foreach (var monsterGo in eConfig.Monster)
@@ -433,7 +433,7 @@ public class CombatController : MonoBehaviour
 			if (familiar != null) // Special familiar case
 			{
 				// At most one familiar is used, and never one of the player's own familiar type. A
-				// skipped familiar shifts later monsters down, so the "i >= 3" check below uses
+				// skipped familiar shifts later monsters down, so the "i >= Constants.ACTIVE_MONSTER_COUNT" check below uses
 				// the component index, not the list index.
 				if (usedFamiliar || familiar.FamiliarType == PlayerController.Instance.Monsters.Familiar.GetComponent<MonsterFamiliar>().FamiliarType)
 					continue; // Don't use additional familiars or the player's familiar here
@@ -446,7 +446,7 @@ public class CombatController : MonoBehaviour
 			GameController.Instance.EnemiesSpawned.Add(enemy);
 			enemies.Add(enemy);
 			// Monsters past the first three components start inactive as backups.
-			if (i >= 3)
+			if (i >= Constants.ACTIVE_MONSTER_COUNT)
 				enemy.gameObject.SetActive(false);
 
 			if (encounter.IsKeeperBattle)
@@ -466,10 +466,10 @@ public class CombatController : MonoBehaviour
 
 	public void SetupEnemyPosition(Monster enemy, Vector3 enemyPos, int index, bool reposition = true)
 	{
-		int pcount = Mathf.Min(3, PlayerController.Instance.Monsters.Active.Count);
-		// Uses the same pcount-based centring as the player side but steps the other way, so the
+		int playerMonsterCount = Mathf.Min(Constants.ACTIVE_MONSTER_COUNT, PlayerController.Instance.Monsters.Active.Count);
+		// Uses the same playerMonsterCount-based centring as the player side but steps the other way, so the
 		// enemy row fans out in the direction of Direction.
-		float x = Mathf.RoundToInt(enemyPos.x - (pcount - 1) * MonsterDistance / 2 * Direction);
+		float x = Mathf.RoundToInt(enemyPos.x - (playerMonsterCount - 1) * MonsterDistance / 2 * Direction);
 		var pos = new Vector3(x + index * MonsterDistance * Direction, enemyPos.y + (enemy.Sprite.GetUntrimmedBounds().size.y + enemy.Sprite.GetUntrimmedBounds().size.y % 2) /2 + enemy.FlyingOffset, enemy.transform.position.z - index * .1f);
 		enemy.CombatPos = pos;
 
@@ -1321,7 +1321,7 @@ public class CombatController : MonoBehaviour
 
 		// Select one random enemy
 		Monster chosen = null;
-		// Each enemy's roll is scaled by its chance; a chance of 0 still wins at r = 0 if nothing
+		// Each enemy's roll is scaled by its chance; a chance of 0 still wins at roll = 0 if nothing
 		// scores higher, since the check uses >= against -1.
 		float highestChance = -1f;
 		foreach (var m in Enemies)
@@ -1332,11 +1332,11 @@ public class CombatController : MonoBehaviour
 			if (rare && !PlayerController.Instance.HasCatchedMonster(m))
 				chance *= 2;
 
-			float r = UnityEngine.Random.Range(0f, 1f) * chance;
-			if (r >= highestChance)
+			float roll = UnityEngine.Random.Range(0f, 1f) * chance;
+			if (roll >= highestChance)
 			{
 				chosen = m;
-				highestChance = r;
+				highestChance = roll;
 			}
 		}
 
@@ -1353,7 +1353,7 @@ public class CombatController : MonoBehaviour
 				    chosen.Name == "Blob")
 					chance = 0;
 				// Goal is to allow one extra free slot, and only give it out once (see backendtable, "Loot" row)
-				else if (PlayerController.Instance.Monsters.Active.Count < 3)
+				else if (PlayerController.Instance.Monsters.Active.Count < Constants.ACTIVE_MONSTER_COUNT)
 				{
 					// Can't reward the blob egg to player here!
 					if (chosen.Name != "Blob" || PlayerController.Instance.Monsters.Active.Count == 1)
@@ -1365,10 +1365,10 @@ public class CombatController : MonoBehaviour
 				if (egg != null && !PlayerController.Instance.HasCatchedMonster(egg.Monster.GetComponent<Monster>()))
 					chance *= 2.5f;
 
-				float r = UnityEngine.Random.Range(0f, 1f)*chance;
-				if (r >= highestRareChance)
+				float roll = UnityEngine.Random.Range(0f, 1f)*chance;
+				if (roll >= highestRareChance)
 				{
-					highestRareChance = r;
+					highestRareChance = roll;
 					randItem = bi;
 				}
 			}
@@ -1379,15 +1379,15 @@ public class CombatController : MonoBehaviour
 			foreach (var item in chosen.RewardsCommon)
 			{
 				var bi = item.GetComponent<BaseItem>();
-				float r = UnityEngine.Random.Range(0f, 1f);
+				float roll = UnityEngine.Random.Range(0f, 1f);
 				// An excluded common item scores below every real roll but above the starting -1,
 				// so it is still picked when it is the only option.
 				if (bi == excludeReward) // Don't use same excludeReward
-					r = -.001f;
-				if (r > highestRareChance)
+					roll = -.001f;
+				if (roll > highestRareChance)
 				{
 					randItem = bi;
-					highestRareChance = r;
+					highestRareChance = roll;
 				}
 			}
 		}

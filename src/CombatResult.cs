@@ -161,18 +161,18 @@ public class CombatResult
 
         // 8000 base turn points - minus 1500 (1000 for champions) points per turn
         TurnPoints = 8000;
-        int turnportion = CombatController.Instance.CurrentEncounter.IsChampion ? 1000 : 1500;
-        TurnPoints -= TurnsPlayed * turnportion;
+        int turnCost = CombatController.Instance.CurrentEncounter.IsChampion ? 1000 : 1500;
+        TurnPoints -= TurnsPlayed * turnCost;
         if (MonsterActed > 0)
         {
             // A partly played turn is charged in proportion. With one monster acted and 1500 per
             // turn, the charge is 1500-(2*1500/3) = 500. This uses integer division.
-            TurnPoints -= turnportion - ((3 - MonsterActed) * turnportion / Constants.ACTIVE_MONSTER_COUNT);
+            TurnPoints -= turnCost - ((Constants.ACTIVE_MONSTER_COUNT - MonsterActed) * turnCost / Constants.ACTIVE_MONSTER_COUNT);
         }
 
         // 3500 points at 100% healthiness - 0 points at 0% healthiness
         MonsterHealthinessPercent = Mathf.Pow(MonsterHealthinessPercent, 1.5f);
-        MonsterHealthiness = (int)((float)MonsterHealthinessPercent * 3500);
+        MonsterHealthiness = (int)(MonsterHealthinessPercent * 3500);
 
         // Each DoT tick, active player buff and enemy debuff adds one percent, worth 30 points.
         OverkillDamagePercent += DotDamageCount * 3.0f / 100;

@@ -36,12 +36,12 @@ public class KeeperRank : MonoBehaviour
     /// </summary>
     public EKeeperRank GetKeeperRank()
     {
-        int num = ProgressManager.Instance.ChampionScores.Count;
+        int championsBeaten = ProgressManager.Instance.ChampionScores.Count;
         foreach (EKeeperRank rank in System.Enum.GetValues(typeof(EKeeperRank)))
         {
-            if(num < GetChampionsRequiredForRank(rank))
+            if(championsBeaten < GetChampionsRequiredForRank(rank))
             {
-                // The first rank needs 0, so num is never below it and rank-1 never falls below
+                // The first rank needs 0, so championsBeaten is never below it and rank-1 never falls below
                 // the first rank.
                 return rank-1;
             }

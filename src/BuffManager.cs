@@ -94,12 +94,12 @@ public class BuffManager : UnityEngine.MonoBehaviour
     {
         get
         {
-            int num = 0;
+            int totalStacks = 0;
             for (int i = 0; i < BuffManager.BuffTypeCount; i++)
             {
-                num += GetBuffStacks((BuffManager.BuffType)i);
+                totalStacks += GetBuffStacks((BuffManager.BuffType)i);
             }
-            return num;
+            return totalStacks;
         }
     }
 

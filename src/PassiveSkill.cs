@@ -298,16 +298,16 @@ public class PassiveSkill : BaseSkill
             {
                 // "{0}" becomes the raw value kept in braces, for ReplaceTextHighlights to
                 // process.
-                string codef = "{" + index + "}";
-                if (desc.Contains(codef))
+                string placeholder = "{" + index + "}";
+                if (desc.Contains(placeholder))
                 {
-                    desc = desc.Replace(codef, "{" + field.GetValue(this) + "}");
+                    desc = desc.Replace(placeholder, "{" + field.GetValue(this) + "}");
                 }
                 // "{0%}" shows the value times 100, so 0.25 becomes "{25%}".
-                string codef2 = "{" + index + "%}";
-                if (desc.Contains(codef2))
+                string percentPlaceholder = "{" + index + "%}";
+                if (desc.Contains(percentPlaceholder))
                 {
-                    desc = desc.Replace(codef2, "{" + Convert.ToSingle(field.GetValue(this)) * 100f + "%}");
+                    desc = desc.Replace(percentPlaceholder, "{" + Convert.ToSingle(field.GetValue(this)) * 100f + "%}");
                 }
                 // Index advances only for numeric fields; enums, bools and objects do not use a
                 // slot.

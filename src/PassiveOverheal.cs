@@ -8,9 +8,9 @@ public class PassiveOverheal : PassiveSkill
     {
         // Only healing beyond missing health converts: heal 100 on a target missing 40 gives 60 *
         // 0.3 = 18 before the shield multiplier.
-        int num = Mathf.RoundToInt((float) ((healValue - (target.MaxHealth - target.CurrentHealth)) * ConversionAmount * monster.CurrentStats.GetShieldMultiplicator(monster)));
-        if (CombatController.Instance.CurrentEncounter.IsKeeperBattle) num *= 2;
-        // A full-or-under heal makes num zero or negative, so no shield is added.
-        if (num > 0) target.AddShield(monster, num);
+        int shieldAmount = Mathf.RoundToInt((healValue - (target.MaxHealth - target.CurrentHealth)) * ConversionAmount * monster.CurrentStats.GetShieldMultiplicator(monster));
+        if (CombatController.Instance.CurrentEncounter.IsKeeperBattle) shieldAmount *= 2;
+        // A full-or-under heal makes shieldAmount zero or negative, so no shield is added.
+        if (shieldAmount > 0) target.AddShield(monster, shieldAmount);
     }
 }

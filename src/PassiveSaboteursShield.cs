@@ -11,7 +11,7 @@ public class PassiveSaboteursShield : PassiveSkill
         if (action == null || !IsPreview(action))
         {
             // Defense 40 with Percent 0.5 and shield multiplier 1 gives a shield of 20.
-            var shieldAmount = Mathf.RoundToInt((float)(applier.GetStat(EStat.Defense) * Percent * applier.CurrentStats.GetShieldMultiplicator(applier)));
+            var shieldAmount = Mathf.RoundToInt(applier.GetStat(EStat.Defense) * Percent * applier.CurrentStats.GetShieldMultiplicator(applier));
             applier.AddShield(applier, shieldAmount);
         }
     }

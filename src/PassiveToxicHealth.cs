@@ -31,9 +31,9 @@ public class PassiveToxicHealth : PassiveSkill
         }
         var stacks = 0;
         // Each living poisoned enemy counts once, whatever its poison stack count.
-        foreach (Monster monster2 in CombatController.Instance.GetOppositeMonsters(monster))
+        foreach (Monster enemy in CombatController.Instance.GetOppositeMonsters(monster))
         {
-            if (!monster2.IsDead() && monster2.BuffManager.HasDebuff(BuffManager.DebuffType.Poison))
+            if (!enemy.IsDead() && enemy.BuffManager.HasDebuff(BuffManager.DebuffType.Poison))
             {
                 stacks++;
             }

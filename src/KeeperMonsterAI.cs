@@ -129,18 +129,18 @@ public class KeeperMonsterAI : MonoBehaviour
                 // team. If every ally has zero power, the result is infinite or NaN.
                 float power = GetPower(actionDamage.Type == EDamageType.Physical ? Monster.CurrentStats.attack : Monster.CurrentStats.magic, Monster) / GetStrongestPowerAmongAllies();
 
-                foreach (Monster ally in CombatController.Instance.GetOppositeMonsters(Monster))
+                foreach (Monster enemy in CombatController.Instance.GetOppositeMonsters(Monster))
                 {
-                    if (ally.IsDead()) continue;
+                    if (enemy.IsDead()) continue;
 
-                    float result = damageMultiplicator * ally.SkillManager.GetDamageMultiplier(actionDamage.Element, actionDamage.TypeElement);
+                    float damageRating = damageMultiplicator * enemy.SkillManager.GetDamageMultiplier(actionDamage.Element, actionDamage.TypeElement);
 
                     float debuffBonusRating = 0f;
                     if (actionDebuff != null)
                     {
                         foreach (BuffManager.DebuffType debuff in actionDebuff.Debuffs)
                         {
-                            if (ally.BuffManager.CanApplyDebuff(debuff))
+                            if (enemy.BuffManager.CanApplyDebuff(debuff))
                             {
                                 debuffBonusRating += actionDebuff.ApplyChance * 2;
                             }
@@ -149,27 +149,27 @@ public class KeeperMonsterAI : MonoBehaviour
 
                     // Damage weight grows from first to last (0.5, 2, 3), while the hit-count
                     // bonus shrinks, so heavy hitters act later and multi-hit skills act earlier.
-                    float firstRating = result * 0.5f * power + debuffBonusRating + actionDamage.HitTimings.Count;
-                    float middleRating = result * 2 * power + debuffBonusRating + actionDamage.HitTimings.Count * 0.5f;
-                    float lastRating = result * 3 * power + debuffBonusRating;
+                    float firstRating = damageRating * 0.5f * power + debuffBonusRating + actionDamage.HitTimings.Count;
+                    float middleRating = damageRating * 2 * power + debuffBonusRating + actionDamage.HitTimings.Count * 0.5f;
+                    float lastRating = damageRating * 3 * power + debuffBonusRating;
                     
                     if (firstRating > first.Rating)
                     {
                         first.Rating = firstRating;
-                        first.Target = ally;
+                        first.Target = enemy;
                     }
 
 
                     if (middleRating > middle.Rating)
                     {
                         middle.Rating = middleRating;
-                        middle.Target = ally;
+                        middle.Target = enemy;
                     }
 
                     if (lastRating > last.Rating)
                     {
                         last.Rating = lastRating;
-                        last.Target = ally;
+                        last.Target = enemy;
                     }
                 }
             }
@@ -177,7 +177,7 @@ public class KeeperMonsterAI : MonoBehaviour
             {
                 // Area damage adds up damage and debuff bonus over all living enemies and gets no
                 // target; the manager targets the whole opposing side.
-                float result = 0f;
+                float damageRating = 0f;
 
                 float damageMultiplicator = actionDamage.DamageMultiplicator * actionDamage.HitTimings.Count;
                 float power = GetPower(actionDamage.Type == EDamageType.Physical ? Monster.CurrentStats.attack : Monster.CurrentStats.magic, Monster) / GetStrongestPowerAmongAllies();
@@ -188,7 +188,7 @@ public class KeeperMonsterAI : MonoBehaviour
                 {
                     if (enemy.IsDead()) continue;
 
-                    result += damageMultiplicator * enemy.SkillManager.GetDamageMultiplier(actionDamage.Element, actionDamage.TypeElement);
+                    damageRating += damageMultiplicator * enemy.SkillManager.GetDamageMultiplier(actionDamage.Element, actionDamage.TypeElement);
 
                     if (actionDebuff != null)
                     {
@@ -203,11 +203,11 @@ public class KeeperMonsterAI : MonoBehaviour
                 }
                 // Power is applied once to the sum, which has the same effect as applying it to
                 // each enemy.
-                result *= power;
+                damageRating *= power;
 
-                first.Rating = result * 0.5f + actionDamage.HitTimings.Count * 3 + debuffBonusRating;
-                middle.Rating = result * 2 + actionDamage.HitTimings.Count * 1.5f + debuffBonusRating;
-                last.Rating = result * 3 + debuffBonusRating;
+                first.Rating = damageRating * 0.5f + actionDamage.HitTimings.Count * 3 + debuffBonusRating;
+                middle.Rating = damageRating * 2 + actionDamage.HitTimings.Count * 1.5f + debuffBonusRating;
+                last.Rating = damageRating * 3 + debuffBonusRating;
             }
 
 
@@ -362,8 +362,8 @@ public class KeeperMonsterAI : MonoBehaviour
     private float GetPower(float stat, Monster monster)
     {
         // Expected crit gain, e.g. 0.2 chance * 1.5 crit damage gives a factor of 1.3.
-        float val = (monster.CurrentStats.damageMultiplicator) * (1f + monster.CurrentStats.critChance * monster.CurrentStats.critDamage);
-        return stat * val;
+        float damageFactor = (monster.CurrentStats.damageMultiplicator) * (1f + monster.CurrentStats.critChance * monster.CurrentStats.critDamage);
+        return stat * damageFactor;
     }
 
     private float GetBuffRating(Monster monster, BuffManager.BuffType buffType)

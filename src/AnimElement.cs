@@ -46,15 +46,13 @@ public class AnimElement : MonoBehaviour
 				deactivatedSprites = true;
 			}
 			
-			// Despite the name, this is true while any particle component has not yet played,
-			// which blocks destruction.
-			bool allParticleEffectsInactive = false;
+			bool particleEffectPending = false;
 			AnimElementParticle[] particleEffects = GetComponents<AnimElementParticle>();
 			foreach (AnimElementParticle particleEffect in particleEffects)
 			{
 				if (!particleEffect.PlayedParticleEffect)
 				{
-					allParticleEffectsInactive = true;
+					particleEffectPending = true;
 					break;
 				}
 			}
@@ -70,7 +68,7 @@ public class AnimElement : MonoBehaviour
 				}
 			}
 
-			if (deactivatedSprites && !allParticleEffectsInactive && !hasChildParticles)
+			if (deactivatedSprites && !particleEffectPending && !hasChildParticles)
 			{
 				Destroy(gameObject);
 			}

@@ -133,8 +133,7 @@ public class InventoryMenu : MonoBehaviour
 	protected void OnConfirmHatch()
 	{
 		InventoryItem item = (InventoryItem)MenuList.CurrentSelected.Displayable;
-		Monster m;
-		m = PlayerController.Instance.Monsters.AddMonsterByPrefab(item.Egg.Monster, (EShift)item.Variation);
+		PlayerController.Instance.Monsters.AddMonsterByPrefab(item.Egg.Monster, (EShift)item.Variation);
 		// The suggested name comes from RecentlyAddedMonster, which is the monster just added by
 		// AddMonsterByPrefab.
 		UIController.Instance.NameMenu.Open(Utils.LOCA("Name Monster", ELoca.UI), PlayerController.Instance.Monsters.RecentlyAddedMonster.GetName(), OnConfirmName);

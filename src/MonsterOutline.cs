@@ -25,7 +25,7 @@ public class MonsterOutline : MonoBehaviour
             {
                 GameObject spriteObject = new GameObject("outline" + i);
                 tk2dSprite sprite = spriteObject.AddComponent<tk2dSprite>();
-                tk2dSpriteAnimator animator = spriteObject.AddComponent<tk2dSpriteAnimator>();
+                spriteObject.AddComponent<tk2dSpriteAnimator>();
 
                 sprites.Add(sprite);
                 sprite.transform.SetParent(transform, false);

@@ -1048,16 +1048,16 @@ public class CombatController : MonoBehaviour
 
 	public bool CheckEndCombat()
 	{
-        bool dead = true;
+        bool allEnemiesDead = true;
 		foreach (var monster in Enemies)
 		{
 			if (!monster.IsDead())
 			{
-				dead = false;
+				allEnemiesDead = false;
 				break;
 			}
 		}
-		if (dead)
+		if (allEnemiesDead)
 		{
 			// With every active enemy dead but backups left, the combat goes on: the enemy upkeep
 			// brings the backups in.
@@ -1080,16 +1080,16 @@ public class CombatController : MonoBehaviour
 
 			return true;
 		}
-		bool dead2 = true;
+		bool allPlayerMonstersDead = true;
 		foreach (var monster in PlayerMonsters)
 		{
 			if (!monster.IsDead())
 			{
-				dead2 = false;
+				allPlayerMonstersDead = false;
 				break;
 			}
 		}
-		if (dead2)
+		if (allPlayerMonstersDead)
 		{
 			// With every active player monster dead but backups left, the player upkeep opens
 			// backup selection.

@@ -1194,12 +1194,12 @@ public class Monster : Referenceable, ITargetable, ISelectionViewSelectable, IMe
 		}
 		else if (actionHeal != null && BelongsToPlayer)
 		{
-			ITargetable target2 = this;
+			ITargetable healTarget = this;
 			if (action.TargetType == ETargetType.AllAllies)
 			{
-				target2 = CombatController.Instance.TargetPlayerMonsters;
+				healTarget = CombatController.Instance.TargetPlayerMonsters;
 			}
-			int healAmount = actionHeal.PrecalculateHeal(action, CombatController.Instance.CurrentMonster, target2, this);
+			int healAmount = actionHeal.PrecalculateHeal(action, CombatController.Instance.CurrentMonster, healTarget, this);
 			HealthBar.ShowHealPreview(healAmount);
 		}
 		else

@@ -85,7 +85,7 @@ public class PlayerController : MonoBehaviour
     {
       // Counts as "on ground" for 0.1 s after the last contact below, so a jump or ground
       // acceleration still applies just after walking off a ledge.
-      return (double) this.timeSinceCollisionBelow < 0.100000001490116;
+      return this.timeSinceCollisionBelow < 0.1f;
     }
   }
 
@@ -136,7 +136,7 @@ public class PlayerController : MonoBehaviour
     this.Direction = 1;
     // The hero survives scene loads; the follower made below is a separate object and is not
     // marked here.
-    UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object) this.gameObject);
+    UnityEngine.Object.DontDestroyOnLoad(this.gameObject);
     this.Follower = UnityEngine.Object.Instantiate<GameObject>(this.FollowerClass).GetComponent<PlayerFollower>();
     this.BuffInfo.SetActive(false);
   }
@@ -169,14 +169,14 @@ public class PlayerController : MonoBehaviour
     if (this.InputAllowed() || this.IsForceMovement || cinematicMovement)
     {
       int input = 0;
-      int num2 = 0;
+      int verticalInput = 0;
       this.JumpBuffered -= Time.deltaTime;
       bool jump = false;
-      bool onGround = false;
+      bool jumpHeld = false;
       this.timeSinceCollisionBelow += Time.deltaTime;
       if (this.InputAllowed())
       {
-        if ((double) this.MovementDelayed <= 0.0)
+        if (this.MovementDelayed <= 0f)
         {
           // When both opposite keys are held, the previous frame's direction is kept instead of
           // cancelling out.
@@ -188,81 +188,81 @@ public class PlayerController : MonoBehaviour
             input = 1;
 
           if (InputController.Instance.GetKey(EInputType.Up) && InputController.Instance.GetKey(EInputType.Down))
-            num2 = this.lastVerticalInput;
+            verticalInput = this.lastVerticalInput;
           else if (InputController.Instance.GetKey(EInputType.Down))
-            num2 = -1;
+            verticalInput = -1;
           else if (InputController.Instance.GetKey(EInputType.Up))
-            num2 = 1;
+            verticalInput = 1;
         }
         else
           this.MovementDelayed -= Time.deltaTime;
-        // jump is the press this frame; onGround is whether the button is held, used for the
+        // jump is the press this frame; jumpHeld is whether the button is held, used for the
         // variable-height jump and the buffer.
         jump = InputController.Instance.GetKeyDown(EInputType.Jump);
-        onGround = InputController.Instance.GetKey(EInputType.Jump);
+        jumpHeld = InputController.Instance.GetKey(EInputType.Jump);
       }
       else
       {
         input = this.ForceMovementDirection;
-        onGround = this.jumpDownBeforeTransition;
+        jumpHeld = this.jumpDownBeforeTransition;
       }
       if (input != 0 && input != this.Direction)
         this.Flip();
-      if ((bool) this.Physics.Collisions.below)
+      if (this.Physics.Collisions.below)
         this.timeSinceCollisionBelow = 0.0f;
       // A press buffers the jump for JumpBufferTime, so a press slightly before landing still
       // jumps once the timer is 0 and the button is held.
       if (jump)
         this.JumpBuffered = this.JumpBufferTime;
-      else if (onGround)
+      else if (jumpHeld)
       {
-        if ((double) this.Physics.StartedJumpingTimer == 0.0)
-          jump = (double) this.JumpBuffered >= 0.0;
+        if (this.Physics.StartedJumpingTimer == 0f)
+          jump = this.JumpBuffered >= 0f;
         else
           this.JumpBuffered = 0.0f;
       }
       // During the landing delay no new jump or held jump is passed on.
-      jump &= (double) this.MovementDelayed <= 0.0;
-      onGround &= (double) this.MovementDelayed <= 0.0;
+      jump &= this.MovementDelayed <= 0f;
+      jumpHeld &= this.MovementDelayed <= 0f;
       float deltaTime = Time.deltaTime;
       // Physics runs in steps of at most 0.02 s so large frame times do not skip through
       // collisions. Example: 0.05 s runs as 0.02, 0.02, 0.01.
-      while ((double) deltaTime > 0.0)
+      while (deltaTime > 0f)
       {
-        float num3 = Math.Min(deltaTime, 0.02f);
-        this.Physics.Move(num3, input, num2, jump, onGround);
+        float stepTime = Math.Min(deltaTime, 0.02f);
+        this.Physics.Move(stepTime, input, verticalInput, jump, jumpHeld);
         // Landing is detected only on the first step that touches ground after more than 0.1 s in
         // the air while moving down or standing.
-        if ((bool) this.Physics.Collisions.below && (double) this.Physics.Velocity.y <= 0.0 && ((bool) this.Physics.Collisions.below && !this.OldCollisionBelow))
+        if (this.Physics.Collisions.below && this.Physics.Velocity.y <= 0f && (this.Physics.Collisions.below && !this.OldCollisionBelow))
         {
           PlayerPhysics.CollisionInfo collisions;
-          if ((double) this.Physics.Collisions.velocityOld.y < (double) this.MinVelocityForLandingAnimation)
+          if (this.Physics.Collisions.velocityOld.y < this.MinVelocityForLandingAnimation)
           {
             this.PlayAnimation("landing");
             this.MovementDelayed = this.HitLandingDelay;
             // The heavy effect is offset by half the sprite width, unlike the light effect below,
             // which uses half the height minus 3.
-            UnityEngine.Object.Instantiate<GameObject>(this.LandingHeavyParticleEffect).transform.position = this.transform.position + new Vector3(0.0f, (float) -Mathf.RoundToInt((float) ((double) this.Sprite.GetUntrimmedBounds().size.x / 2.0))) + new Vector3(0.0f, 0.0f, -0.01f);
+            UnityEngine.Object.Instantiate<GameObject>(this.LandingHeavyParticleEffect).transform.position = this.transform.position + new Vector3(0.0f, -Mathf.RoundToInt(this.Sprite.GetUntrimmedBounds().size.x / 2f)) + new Vector3(0.0f, 0.0f, -0.01f);
             // Stopping after a heavy landing keeps the hero in place during the landing delay.
             this.Physics.Velocity = (Vector2) Vector3.zero;
           }
           else
           {
             collisions = this.Physics.Collisions;
-            if ((double) collisions.velocityOld.y < (double) this.MinVelocityForLandingEffects)
-              UnityEngine.Object.Instantiate<GameObject>(this.LandingParticleEffect).transform.position = this.transform.position + new Vector3(0.0f, (float) -Mathf.RoundToInt((float) ((double) this.Sprite.GetUntrimmedBounds().size.y / 2.0 - 3.0))) + new Vector3(0.0f, 0.0f, -0.01f);
+            if (collisions.velocityOld.y < this.MinVelocityForLandingEffects)
+              UnityEngine.Object.Instantiate<GameObject>(this.LandingParticleEffect).transform.position = this.transform.position + new Vector3(0.0f, -Mathf.RoundToInt(this.Sprite.GetUntrimmedBounds().size.y / 2f - 3f)) + new Vector3(0.0f, 0.0f, -0.01f);
           }
           collisions = this.Physics.Collisions;
-          if ((double) collisions.velocityOld.y < (double) this.MinVelocityForLandingSFX)
+          if (collisions.velocityOld.y < this.MinVelocityForLandingSFX)
             GameController.Instance.SFX.PlaySFX(GameController.Instance.SFX.SFXLanding, 1f, 1f);
         }
-        deltaTime -= num3;
+        deltaTime -= stepTime;
         // The press applies only to the first sub-step; later ones get just the held state.
         jump = false;
       }
       this.lastHorizontalInput = input;
-      this.lastVerticalInput = num2;
-      if ((bool) this.Physics.Collisions.below)
+      this.lastVerticalInput = verticalInput;
+      if (this.Physics.Collisions.below)
       {
         // The landing clip must finish before walk or idle may replace it.
         if (!this.Animator.IsPlaying("landing"))
@@ -277,8 +277,8 @@ public class PlayerController : MonoBehaviour
         this.SetButtonTooltip(EInputType.Interact);
       if (this.Animator.CurrentClip != null && !this.Physics.Collisions.below && !this.OldCollisionBelow)
       {
-        bool flag = this.Animator.CurrentClip.name == "startFalling" || this.Animator.CurrentClip.name == "falling";
-        if ((double) this.Physics.Velocity.y < 0.0 && !flag && !this.Physics.IsLifted)
+        bool isFalling = this.Animator.CurrentClip.name == "startFalling" || this.Animator.CurrentClip.name == "falling";
+        if (this.Physics.Velocity.y < 0f && !isFalling && !this.Physics.IsLifted)
           this.PlayAnimation("startFalling");
       }
     }
@@ -293,50 +293,50 @@ public class PlayerController : MonoBehaviour
     {
       Collider2D[] colliders = this.PlayerCollisionCheck();
       bool isTransitioning = false;
-      bool flag1 = InputController.Instance.GetKeyDown(EInputType.Interact);
+      bool interactPressed = InputController.Instance.GetKeyDown(EInputType.Interact);
       // A first pass finds any transition among the overlaps, so that monster contact cannot start
       // combat while the hero stands in a transition.
       for (int i = 0; i < colliders.Length; i++)
       {
-        Collider2D collider2 = colliders[i];
-        if ((UnityEngine.Object) collider2 != (UnityEngine.Object) null)
+        Collider2D transitionCollider = colliders[i];
+        if (transitionCollider != null)
         {
-          Transition component = collider2.gameObject.GetComponent<Transition>();
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+          Transition transition = transitionCollider.gameObject.GetComponent<Transition>();
+          if (transition != null)
             isTransitioning = true;
         }
       }
       for (int i = 0; i < colliders.Length; i++)
       {
         Collider2D collider = colliders[i];
-        if ((UnityEngine.Object) collider != (UnityEngine.Object) null)
+        if (collider != null)
         {
-          Interactable component2 = ((Component) collider).gameObject.GetComponent<Interactable>();
-          if ((UnityEngine.Object) component2 != (UnityEngine.Object) null)
+          Interactable interactable = collider.gameObject.GetComponent<Interactable>();
+          if (interactable != null)
           {
             // With several interactables, the last one found decides the hint and its title.
-            interactActive = component2.CanInteract();
-            component2.PlayerContact();
+            interactActive = interactable.CanInteract();
+            interactable.PlayerContact();
             if (interactActive)
             {
-              interactTitle = component2.GetInteractTitle();
-              if (flag1)
+              interactTitle = interactable.GetInteractTitle();
+              if (interactPressed)
               {
                 this.PlayAnimation("idle");
-                component2.Interact();
-                ScriptOwner otherscript2 = ((Component) component2).GetComponent<ScriptOwner>();
+                interactable.Interact();
+                ScriptOwner scriptOwner = interactable.GetComponent<ScriptOwner>();
                 // Clearing the press stops further interactables and the follower action from also
                 // using it.
-                if (component2.ConsumesInteraction() || (UnityEngine.Object) otherscript2 != (UnityEngine.Object) null && otherscript2.CanInteract())
-                  flag1 = false;
+                if (interactable.ConsumesInteraction() || scriptOwner != null && scriptOwner.CanInteract())
+                  interactPressed = false;
               }
             }
           }
           if (!isTransitioning)
           {
-            Monster component3 = ((Component) collider).gameObject.GetComponent<Monster>();
-            if ((UnityEngine.Object) component3 != (UnityEngine.Object) null && (UnityEngine.Object) component3.Encounter != (UnityEngine.Object) null && component3.Encounter.IsNormalEncounter)
-              component3.Encounter.StartCombat(true, component3);
+            Monster monster = collider.gameObject.GetComponent<Monster>();
+            if (monster != null && monster.Encounter != null && monster.Encounter.IsNormalEncounter)
+              monster.Encounter.StartCombat(true, monster);
           }
         }
       }
@@ -344,7 +344,7 @@ public class PlayerController : MonoBehaviour
       {
         // Transitions are enabled again only once the hero has left every transition area.
         this.ResetTransitions();
-        if (flag1)
+        if (interactPressed)
         {
           if (this.Follower.CanUseAction())
             this.Follower.StartAttackAction();
@@ -367,7 +367,7 @@ public class PlayerController : MonoBehaviour
         SFXController.Instance.PlaySFX(SFXController.Instance.SFXMenuConfirm);
         UIController.Instance.IngameMenu.Map.Open(MapMenu.EOpenType.Standalone);
       }
-      else if ((UnityEngine.Object) this.Follower.NextMonster == (UnityEngine.Object) null && (InputController.Instance.GetKeyDown(EInputType.RightMonster) || InputController.Instance.GetKeyDown(EInputType.LeftMonster)))
+      else if (this.Follower.NextMonster == null && (InputController.Instance.GetKeyDown(EInputType.RightMonster) || InputController.Instance.GetKeyDown(EInputType.LeftMonster)))
       {
         SFXController.Instance.PlaySFX(SFXController.Instance.SFXMenuConfirm);
         UIController.Instance.IngameMenu.MonsterSelector.Open(MonsterSelector.MonsterSelectType.SelectFollower);
@@ -431,14 +431,14 @@ public class PlayerController : MonoBehaviour
   /// </summary>
   public bool HasCatchedMonster(Monster monster)
   {
-    foreach (Monster monster1 in this.Monsters.Active)
+    foreach (Monster ownedMonster in this.Monsters.Active)
     {
-      if (monster1.ID == monster.ID)
+      if (ownedMonster.ID == monster.ID)
         return true;
     }
-    foreach (Monster monster1 in this.Monsters.Inactive)
+    foreach (Monster ownedMonster in this.Monsters.Inactive)
     {
-      if (monster1.ID == monster.ID)
+      if (ownedMonster.ID == monster.ID)
         return true;
     }
     foreach (InventoryItem inventoryItem in this.Inventory.Eggs)
@@ -466,20 +466,20 @@ public class PlayerController : MonoBehaviour
     RopeBridge closestBridge = null;
     // Only bridges within 100 units count, and the overlap search radius is 30.
     float closestDistance = 100f;
-    foreach (Collider2D overlapCircleAll in Physics2D.OverlapCircleAll((Vector2) this.transform.position, 30f, (int) PlayerController.Instance.InteractMask))
+    foreach (Collider2D nearbyCollider in Physics2D.OverlapCircleAll((Vector2) this.transform.position, 30f, (int) PlayerController.Instance.InteractMask))
     {
-      RopeBridge component = ((Component) overlapCircleAll).gameObject.GetComponent<RopeBridge>();
-      if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+      RopeBridge bridge = nearbyCollider.gameObject.GetComponent<RopeBridge>();
+      if (bridge != null)
       {
-        float distance = Vector3.Distance(this.transform.position, component.transform.position);
-        if ((double) distance < (double) closestDistance)
+        float distance = Vector3.Distance(this.transform.position, bridge.transform.position);
+        if (distance < closestDistance)
         {
-          closestBridge = component;
+          closestBridge = bridge;
           closestDistance = distance;
         }
       }
     }
-    if ((UnityEngine.Object) closestBridge != (UnityEngine.Object) null)
+    if (closestBridge != null)
       position = Utils.VectorChangeY(this.transform.position, closestBridge.OriginalPosition.y + 3f);
     saveGameData.Position = position;
     saveGameData.Direction = this.Direction;
@@ -513,7 +513,7 @@ public class PlayerController : MonoBehaviour
 
   public string GetFamiliarName()
   {
-    if ((UnityEngine.Object) this.Monsters.Familiar == (UnityEngine.Object) null)
+    if (this.Monsters.Familiar == null)
       return string.Empty;
     return this.Monsters.Familiar.GetName();
   }

@@ -61,36 +61,36 @@ public class PlayerPhysics : MonoBehaviour
       this.PhysObject.HandleOutsideScreen();
       this.PhysObject.HandleInsideWalls();
     }
-    float horizontalAcceleration = (bool) this.PhysObject.Collisions.below || PlayerController.Instance.OldCollisionBelow ? this.HorizontalAcceleration : this.HorizontalAirAcceleration;
-    float num1 = 0.0f;
-    float num2 = this.MaxHorizontalVelocity;
+    float horizontalAcceleration = this.PhysObject.Collisions.below || PlayerController.Instance.OldCollisionBelow ? this.HorizontalAcceleration : this.HorizontalAirAcceleration;
+    float verticalSwimAcceleration = 0.0f;
+    float maxVelocity = this.MaxHorizontalVelocity;
     // While preparing a scene change, horizontal control only stays for left or right transitions.
     if (!GameStateManager.Instance.State.IsState(GameStateManager.GameStates.PreparingChangeScene) || PlayerController.Instance.TransitionDirection == EDirection.Right || PlayerController.Instance.TransitionDirection == EDirection.Left)
     {
       if (this.IsSwimming)
       {
         horizontalAcceleration = this.SwimmingAcceleration;
-        num1 = this.SwimmingAcceleration;
-        num2 = this.MaxSwimmingVelocity;
+        verticalSwimAcceleration = this.SwimmingAcceleration;
+        maxVelocity = this.MaxSwimmingVelocity;
       }
       // Reversing on the ground drops speed to 0 at once instead of decelerating through it.
-      if ((double) this.velocity.x != 0.0 && (double) horizontalInput != (double) Mathf.Sign(this.velocity.x) && ((double) horizontalInput != 0.0 && (bool) this.PhysObject.Collisions.below))
+      if (this.velocity.x != 0f && (double) horizontalInput != (double) Mathf.Sign(this.velocity.x) && (horizontalInput != 0 && this.PhysObject.Collisions.below))
         this.velocity.x = 0.0f;
-      float num3 = this.PhysObject.Collisions.below ? this.HorizontalDeceleration : this.HorizontalAirDeceleration;
+      float deceleration = this.PhysObject.Collisions.below ? this.HorizontalDeceleration : this.HorizontalAirDeceleration;
       if (horizontalInput == -1)
       {
-        this.velocity.x = Mathf.Max(this.velocity.x - horizontalAcceleration * deltaTime, -num2);
+        this.velocity.x = Mathf.Max(this.velocity.x - horizontalAcceleration * deltaTime, -maxVelocity);
       }
       else if (horizontalInput == 1)
       {
-        this.velocity.x = Mathf.Min(this.velocity.x + horizontalAcceleration * deltaTime, num2);
+        this.velocity.x = Mathf.Min(this.velocity.x + horizontalAcceleration * deltaTime, maxVelocity);
       }
       else
       {
-        if ((double) this.velocity.x > 0.0)
-          this.velocity.x = Mathf.Max(0.0f, this.velocity.x - num3 * deltaTime);
-        if ((double) this.velocity.x < 0.0)
-          this.velocity.x = Mathf.Min(0.0f, this.velocity.x + num3 * deltaTime);
+        if (this.velocity.x > 0f)
+          this.velocity.x = Mathf.Max(0.0f, this.velocity.x - deceleration * deltaTime);
+        if (this.velocity.x < 0f)
+          this.velocity.x = Mathf.Min(0.0f, this.velocity.x + deceleration * deltaTime);
       }
     }
     if (this.IsSwimming)
@@ -107,22 +107,22 @@ public class PlayerPhysics : MonoBehaviour
         // With no input at all the hero sinks at a third of the acceleration, down to half the
         // maximum speed.
         if (verticalInput == -1)
-          this.VerticalSwimVelocity = Mathf.Max(this.VerticalSwimVelocity - num1 * deltaTime, -num2);
+          this.VerticalSwimVelocity = Mathf.Max(this.VerticalSwimVelocity - verticalSwimAcceleration * deltaTime, -maxVelocity);
         else if (verticalInput == 1)
-          this.VerticalSwimVelocity = Mathf.Min(this.VerticalSwimVelocity + num1 * deltaTime, num2);
+          this.VerticalSwimVelocity = Mathf.Min(this.VerticalSwimVelocity + verticalSwimAcceleration * deltaTime, maxVelocity);
         else if (horizontalInput == 0)
-          this.VerticalSwimVelocity = Mathf.Max(this.VerticalSwimVelocity - num1 / 3f * deltaTime, (float) (-(double) num2 / 2.0));
-        else if ((double) this.velocity.y > 0.0)
+          this.VerticalSwimVelocity = Mathf.Max(this.VerticalSwimVelocity - verticalSwimAcceleration / 3f * deltaTime, -maxVelocity / 2f);
+        else if (this.velocity.y > 0f)
           this.VerticalSwimVelocity = Mathf.Max(0.0f, this.VerticalSwimVelocity - this.SwimDeceleration * deltaTime);
-        else if ((double) this.velocity.y < 0.0)
+        else if (this.velocity.y < 0f)
           this.VerticalSwimVelocity = Mathf.Min(0.0f, this.VerticalSwimVelocity + this.SwimDeceleration * deltaTime);
         // Uses Time.deltaTime rather than the sub-step, so the bob advances once per sub-step by a
         // whole frame.
         this.dTimeAcc += Time.deltaTime;
-        float num3 = Mathf.Sin(this.dTimeAcc * 4f) * this.SwimWaveVelocity;
-        this.velocity.y = this.VerticalSwimVelocity + num3;
+        float swimWave = Mathf.Sin(this.dTimeAcc * 4f) * this.SwimWaveVelocity;
+        this.velocity.y = this.VerticalSwimVelocity + swimWave;
         // Outside the water or less than half in, the hero cannot rise.
-        if ((UnityEngine.Object) PlayerController.Instance.CurrentWater == (UnityEngine.Object) null || !PlayerController.Instance.CurrentWater.IsPlayerHalfInWater())
+        if (PlayerController.Instance.CurrentWater == null || !PlayerController.Instance.CurrentWater.IsPlayerHalfInWater())
           this.velocity.y = Mathf.Min(this.velocity.y, 0.0f);
       }
     }
@@ -132,21 +132,21 @@ public class PlayerPhysics : MonoBehaviour
         this.velocity.y = Mathf.Max(this.velocity.y - this.Gravity * deltaTime, -this.MaxFallingSpeed);
       // The coyote window applies only while not moving up, so a rising hero cannot jump again
       // from it.
-      if (jumpDown && (PhysObject.Collisions.below || PlayerController.Instance.OldCollisionBelow && (double) velocity.y <= 0.0))
+      if (jumpDown && (PhysObject.Collisions.below || PlayerController.Instance.OldCollisionBelow && velocity.y <= 0f))
       {
           this.velocity.y = this.JumpKickAcceleration;
           this.StartedJumpingTimer = 0.001f;
           PlayerController.Instance.Animator.Play("jump");
       }
-      else if (jumpContinuous && (double) this.StartedJumpingTimer > 0.0)
+      else if (jumpContinuous && this.StartedJumpingTimer > 0f)
       {
         float jumpAcceleration = this.JumpAcceleration;
         // Extra lift is limited to JumpApplyTime seconds in total; releasing the button or hitting
         // a ceiling ends it.
-        float num3 = Mathf.Min(deltaTime, this.JumpApplyTime - this.StartedJumpingTimer);
-        this.velocity.y += jumpAcceleration * num3;
-        this.StartedJumpingTimer += num3;
-        if ((double) this.StartedJumpingTimer >= (double) this.JumpApplyTime)
+        float jumpStep = Mathf.Min(deltaTime, this.JumpApplyTime - this.StartedJumpingTimer);
+        this.velocity.y += jumpAcceleration * jumpStep;
+        this.StartedJumpingTimer += jumpStep;
+        if (this.StartedJumpingTimer >= this.JumpApplyTime)
           this.StartedJumpingTimer = 0.0f;
       }
       else if (jumpDown && PlayerController.Instance.Inventory.HasUniqueItem(EUniqueItemId.DoubleJumpBoots) && !this.DidDoubleJump)
@@ -166,16 +166,16 @@ public class PlayerPhysics : MonoBehaviour
     this.PhysObject.UpdateRaycastOrigins();
     this.PhysObject.ResetCollisions();
     this.PhysObject.Move(ref this.velocity, deltaTime);
-    if ((bool) this.Collisions.below || (bool) this.Collisions.above)
+    if (this.Collisions.below || this.Collisions.above)
       this.VerticalSwimVelocity = 0.0f;
-    if ((bool) this.PhysObject.Collisions.above)
+    if (this.PhysObject.Collisions.above)
       this.StartedJumpingTimer = 0.0f;
     if (PlayerController.Instance.Minimap.CurrentEntry != null && !PlayerController.Instance.IsChangingScenesAnimation)
       this.PhysObject.RealPosition = Utils.VectorChangeX(this.PhysObject.RealPosition, Mathf.Clamp(this.PhysObject.RealPosition.x, 0.0f, PlayerController.Instance.Minimap.CurrentEntry.MapData.Size.x * 30f * 16f - 16f));
     // RealPosition keeps sub-pixel precision; only the rendered transform is rounded to whole
     // pixels.
-    Vector3 vector3 = new Vector3((float) Mathf.RoundToInt(this.PhysObject.RealPosition.x), (float) Mathf.RoundToInt(this.PhysObject.RealPosition.y), this.PhysObject.RealPosition.z);
-    this.transform.position = vector3;
+    Vector3 roundedPosition = new Vector3((float) Mathf.RoundToInt(this.PhysObject.RealPosition.x), (float) Mathf.RoundToInt(this.PhysObject.RealPosition.y), this.PhysObject.RealPosition.z);
+    this.transform.position = roundedPosition;
   }
 
   public void SaveGame(SaveGameData saveGameData)
@@ -193,7 +193,7 @@ public class PlayerPhysics : MonoBehaviour
   public void SetPlayerOnGround(Vector3 position)
   {
     RaycastHit2D underPosition = Utils.CheckForGround(position, 0.0f, 256f);
-    if ((UnityEngine.Object) null != (UnityEngine.Object) underPosition.collider)
+    if (null != underPosition.collider)
       position = new Vector3(underPosition.point.x, underPosition.point.y + PlayerController.Instance.Physics.PhysObject.Collider.size.y / 2f - PlayerController.Instance.Physics.PhysObject.Collider.offset.y, 0.0f);
     this.SetPlayerPosition(position);
   }
@@ -205,7 +205,7 @@ public class PlayerPhysics : MonoBehaviour
     this.PhysObject.SetPosition(position);
     if (!resetVelocity)
       return;
-    this.Velocity = (Vector2) Vector2.zero;
+    this.Velocity = Vector2.zero;
   }
 
   [Serializable]

@@ -245,7 +245,7 @@ public class RotationTween : MonoBehaviour
 
     }
 
-    public static void EndTween(GameObject gameObject, bool resetScale = false)
+    public static void EndTween(GameObject gameObject, bool resetRotation = false)
     {
         RotationTween component = gameObject.GetComponent<RotationTween>();
         // Returns without doing anything when the component is missing or already disabled. The
@@ -255,7 +255,7 @@ public class RotationTween : MonoBehaviour
             return;
         }
 
-        component.EndTween(resetScale);
+        component.EndTween(resetRotation);
         
     }
 

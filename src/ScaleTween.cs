@@ -86,7 +86,7 @@ public class ScaleTween : MonoBehaviour
         this.dTimeAcc = 0.0f;
         // The start scale is applied only when there is no delay. Otherwise Update applies it when
         // the delay runs out. A negative delay applies neither.
-        if ((double)tween.delay == 0.0)
+        if (tween.delay == 0.0f)
         {
             this.transform.localScale = tween.startScale;
             this.currentDelay = 0.0f;
@@ -160,7 +160,7 @@ public class ScaleTween : MonoBehaviour
                 case ScaleTween.Type.Linear:
                     // Vector3.Lerp clamps t, so the final frame lands exactly on the end scale.
                     this.transform.localScale = Vector3.Lerp(this.currentTween.startScale, this.currentTween.endScale, this.dTimeAcc / this.currentTween.duration);
-                    if ((double)this.dTimeAcc >= (double)this.currentTween.duration)
+                    if (this.dTimeAcc >= this.currentTween.duration)
                     {
                         this.EndTween(false);
                         break;
@@ -171,7 +171,7 @@ public class ScaleTween : MonoBehaviour
                     // halfway to the end scale, at 0.5 it is at the end scale, and at 1 it is back
                     // at the start scale.
                     float dt1 = this.dTimeAcc / this.currentTween.duration;
-                    if ((double)dt1 < 0.5)
+                    if (dt1 < 0.5f)
                     {
                         this.transform.localScale = Vector3.Lerp(this.currentTween.startScale, this.currentTween.endScale, dt1 * 2f);
                     }
@@ -180,7 +180,7 @@ public class ScaleTween : MonoBehaviour
                         this.transform.localScale = Vector3.Lerp(this.currentTween.endScale, this.currentTween.startScale, (dt1 - 0.5f) * 2f);
                     }
 
-                    if ((double)this.dTimeAcc >= (double)this.currentTween.duration)
+                    if (this.dTimeAcc >= this.currentTween.duration)
                     {
                         this.EndTween(false);
                         break;
@@ -198,7 +198,7 @@ public class ScaleTween : MonoBehaviour
                     // of its range.
                     float dt3 = Mathf.Pow(this.dTimeAcc / this.currentTween.duration, 2f);
                     this.transform.localScale = Vector3.Lerp(this.currentTween.startScale, this.currentTween.endScale, dt3);
-                    if ((double)this.dTimeAcc >= (double)this.currentTween.duration)
+                    if (this.dTimeAcc >= this.currentTween.duration)
                     {
                         this.EndTween(false);
                         break;
@@ -209,7 +209,7 @@ public class ScaleTween : MonoBehaviour
                     // 0.875 of its range.
                     float dt4 = 1f - Mathf.Pow(1.0f - this.dTimeAcc / this.currentTween.duration, 3f);
                     this.transform.localScale = Vector3.Lerp(this.currentTween.startScale, this.currentTween.endScale, dt4);
-                    if ((double)this.dTimeAcc >= (double)this.currentTween.duration)
+                    if (this.dTimeAcc >= this.currentTween.duration)
                     {
                         this.EndTween(false);
                         break;
@@ -228,7 +228,7 @@ public class ScaleTween : MonoBehaviour
         float delay = 0.0f)
     {
         ScaleTween tween = gameObject.GetComponent<ScaleTween>();
-        if (tween == (UnityEngine.Object)null)
+        if (tween == null)
         {
             tween = gameObject.AddComponent<ScaleTween>();
 
@@ -247,7 +247,7 @@ public class ScaleTween : MonoBehaviour
     {
 
         ScaleTween tween = gameObject.GetComponent<ScaleTween>();
-        if (tween == (UnityEngine.Object)null)
+        if (tween == null)
         {
             tween = gameObject.AddComponent<ScaleTween>();
             
@@ -260,7 +260,7 @@ public class ScaleTween : MonoBehaviour
     {
         ScaleTween component = gameObject.GetComponent<ScaleTween>();
         // Returns without doing anything when the component is missing or already disabled.
-        if (!(component != (UnityEngine.Object)null) || !component.enabled)
+        if (!(component != null) || !component.enabled)
         {
             return;
         }

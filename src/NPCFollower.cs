@@ -63,18 +63,18 @@ public class NPCFollower : MonoBehaviour
 			return;
 		}
 		dTimeAcc += Time.deltaTime;
-		float num = Vector3.Distance(lastPosition, FollowingTarget.transform.position);
+		float targetDistance = Vector3.Distance(lastPosition, FollowingTarget.transform.position);
 		if (State == FollowerState.Following)
 		{
 			// Speed scales linearly with the gap from lastPosition: at 32 units it is 100, at 80
 			// it is 170, at 56 it is 135; above 80 it keeps rising, and below 32 it drops toward
 			// zero but never goes negative.
-			targetSpeed = Mathf.Max(0f, SpeedDistanceScaling.Min + (SpeedDistanceScaling.Max - SpeedDistanceScaling.Min) * (num - TargetDistanceRange.Min) / (TargetDistanceRange.Max - TargetDistanceRange.Min));
+			targetSpeed = Mathf.Max(0f, SpeedDistanceScaling.Min + (SpeedDistanceScaling.Max - SpeedDistanceScaling.Min) * (targetDistance - TargetDistanceRange.Min) / (TargetDistanceRange.Max - TargetDistanceRange.Min));
 			// Moves currentSpeed toward targetSpeed by at most Acceleration per second without
 			// overshooting, e.g. at 750 and 0.02s a step is at most 15.
 			currentSpeed += Mathf.Sign(targetSpeed - currentSpeed) * Mathf.Min(Mathf.Abs(targetSpeed - currentSpeed), Acceleration * Time.deltaTime);
 			ProgressGroundMovement();
-			if (num < TargetDistanceRange.Min)
+			if (targetDistance < TargetDistanceRange.Min)
 			{
 				State = FollowerState.Idle;
 				PlayAnimation("idle");
@@ -91,7 +91,7 @@ public class NPCFollower : MonoBehaviour
 			// Re-applies the position each frame so the flying wave offset and sprite height stay
 			// current while idle.
 			SetPosition(lastPosition);
-			if (num > TargetDistanceRange.Min + 30f)
+			if (targetDistance > TargetDistanceRange.Min + 30f)
 			{
 				notFollowingTime += Time.deltaTime;
 			}
@@ -101,7 +101,7 @@ public class NPCFollower : MonoBehaviour
 			}
 			// Starts following when far beyond the range, or after 0.5s lingering more than 30
 			// units past the minimum.
-			if (num > TargetDistanceRange.Max || notFollowingTime > 0.5f)
+			if (targetDistance > TargetDistanceRange.Max || notFollowingTime > 0.5f)
 			{
 				StartFollowing();
 				currentSpeed = 0f;
@@ -119,26 +119,25 @@ public class NPCFollower : MonoBehaviour
 		if (isVisible)
 		{
 			Clear();
-			Vector3 vector = FollowingTarget.transform.position + Vector3.down * Mathf.RoundToInt(FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2f);
+			Vector3 targetFeet = FollowingTarget.transform.position + Vector3.down * Mathf.RoundToInt(FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2f);
 			// Tries to spawn 32 units behind the target's facing, using that ground point only if
 			// it is within 10 units of the target's feet height.
-			Vector3 vector2 = vector + Vector3.left * FollowingTarget.transform.localScale.x * 32f;
-			RaycastHit2D raycastHit2D = Utils.CheckForGround(vector2);
-			if ((bool)raycastHit2D && Mathf.Abs(raycastHit2D.point.y - vector.y) < 10f)
+			Vector3 spawnPosition = targetFeet + Vector3.left * FollowingTarget.transform.localScale.x * 32f;
+			RaycastHit2D groundHit = Utils.CheckForGround(spawnPosition);
+			if ((bool)groundHit && Mathf.Abs(groundHit.point.y - targetFeet.y) < 10f)
 			{
-				SetPosition(new Vector3(raycastHit2D.point.x, raycastHit2D.point.y, vector2.z));
+				SetPosition(new Vector3(groundHit.point.x, groundHit.point.y, spawnPosition.z));
 			}
 			else
 			{
-				SetPosition(vector);
+				SetPosition(targetFeet);
 			}
-			SetDirection(Mathf.Sign(vector.x - base.transform.position.x));
+			SetDirection(Mathf.Sign(targetFeet.x - base.transform.position.x));
 			PlayAnimation("idle");
 			ColorTween.StartTween(base.gameObject, GameDefines.GrayZeroA, GameDefines.Gray, 0.2f);
 			if (visuals != null)
 			{
-				System.Collections.Generic.List<ParticleSystem> particleEffects = visuals.ParticleEffects;
-				foreach (ParticleSystem particleSystem in particleEffects)
+				foreach (ParticleSystem particleSystem in visuals.ParticleEffects)
 				{
 					particleSystem.Play();
 				}
@@ -161,14 +160,13 @@ public class NPCFollower : MonoBehaviour
 		}
 		if (visuals != null)
 		{
-			System.Collections.Generic.List<ParticleSystem> particleEffects2 = visuals.ParticleEffects;
-			foreach (ParticleSystem particleSystem2 in particleEffects2)
+			foreach (ParticleSystem particleSystem in visuals.ParticleEffects)
 			{
-				particleSystem2.Stop();
+				particleSystem.Stop();
 				if (!fadeout)
 				{
 					// An instant hide also clears live particles; a fade lets them die out.
-					particleSystem2.Clear();
+					particleSystem.Clear();
 				}
 			}
 		}
@@ -197,23 +195,23 @@ public class NPCFollower : MonoBehaviour
 
 	private void ProgressGroundMovement()
 	{
-		Vector3 vector = FollowingTarget.transform.position + Vector3.down * Mathf.RoundToInt(FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2f);
-		float b = Mathf.Sign(vector.x - base.transform.position.x);
-		float num2 = currentSpeed * Time.deltaTime;
-		Vector3 vector2 = lastPosition + Vector3.right * num2 * b;
-		RaycastHit2D raycastHit2D = Utils.CheckForGround(vector2 + Vector3.right * FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.x / 2f);
-		RaycastHit2D raycastHit2D2 = Utils.CheckForGround(vector2 - Vector3.right * FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.x / 2f);
-		float y = vector2.y;
+		Vector3 targetFeet = FollowingTarget.transform.position + Vector3.down * Mathf.RoundToInt(FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.y / 2f);
+		float targetDirection = Mathf.Sign(targetFeet.x - base.transform.position.x);
+		float step = currentSpeed * Time.deltaTime;
+		Vector3 nextPosition = lastPosition + Vector3.right * step * targetDirection;
+		RaycastHit2D rightGroundHit = Utils.CheckForGround(nextPosition + Vector3.right * FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.x / 2f);
+		RaycastHit2D leftGroundHit = Utils.CheckForGround(nextPosition - Vector3.right * FollowingTarget.GetComponent<tk2dBaseSprite>().GetUntrimmedBounds().size.x / 2f);
+		float y = nextPosition.y;
 		// Both ground probes hitting takes the higher point; one hit takes that point; none keeps
 		// the current height.
-		y = ((!raycastHit2D || !raycastHit2D2) ? ((!raycastHit2D) ? ((!raycastHit2D2) ? vector2.y : raycastHit2D2.point.y) : raycastHit2D.point.y) : Mathf.Max(raycastHit2D.point.y, raycastHit2D2.point.y));
-		float num3 = y - vector2.y;
+		y = ((!rightGroundHit || !leftGroundHit) ? ((!rightGroundHit) ? ((!leftGroundHit) ? nextPosition.y : leftGroundHit.point.y) : rightGroundHit.point.y) : Mathf.Max(rightGroundHit.point.y, leftGroundHit.point.y));
+		float heightDifference = y - nextPosition.y;
 		// Vertical correction is capped at SpeedDistanceScaling.Max per second, so steps and drops
 		// are eased rather than snapped.
-		vector2.y += Mathf.Sign(num3) * Mathf.Min(Mathf.Abs(num3), SpeedDistanceScaling.Max * Time.deltaTime);
-		float num4 = Mathf.Sign(vector2.x - lastPosition.x);
-		SetDirection(num4);
-		SetPosition(vector2);
+		nextPosition.y += Mathf.Sign(heightDifference) * Mathf.Min(Mathf.Abs(heightDifference), SpeedDistanceScaling.Max * Time.deltaTime);
+		float moveDirection = Mathf.Sign(nextPosition.x - lastPosition.x);
+		SetDirection(moveDirection);
+		SetPosition(nextPosition);
 	}
 
 	public void SetPosition(Vector3 position, float jumpOffset = 0f)
@@ -245,8 +243,8 @@ public class NPCFollower : MonoBehaviour
 		if (monster.FlyingOffset > 0f)
 		{
 			// Bobs between 0 and 14 units above FlyingOffset.
-			float num = ((!monster.FlyingWaveMovement) ? 0f : (Mathf.Sin(dTimeAcc * 2f) * 7f + 7f));
-			return Mathf.RoundToInt(monster.FlyingOffset + num);
+			float waveOffset = ((!monster.FlyingWaveMovement) ? 0f : (Mathf.Sin(dTimeAcc * 2f) * 7f + 7f));
+			return Mathf.RoundToInt(monster.FlyingOffset + waveOffset);
 		}
 		return 0;
 	}

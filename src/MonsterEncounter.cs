@@ -149,13 +149,13 @@ public class MonsterEncounter : Interactable
 		}
 		// The player side stands half the contrahents distance opposite the enemies; combat starts
 		// only if ground is found under both positions, otherwise nothing happens.
-		Vector3 vector = base.transform.position + Vector3.left * ContrahentsDistance / 2f * CombatController.Instance.Direction;
-		RaycastHit2D raycastHit2D = Utils.CheckForGround(vector, 0f, 256f);
-		RaycastHit2D raycastHit2D2 = Utils.CheckForGround(GetEnemyPos(contactedMonster), 0f, 256f);
-		if (raycastHit2D.collider != null && raycastHit2D2.collider != null)
+		Vector3 playerPosition = base.transform.position + Vector3.left * ContrahentsDistance / 2f * CombatController.Instance.Direction;
+		RaycastHit2D playerGroundHit = Utils.CheckForGround(playerPosition, 0f, 256f);
+		RaycastHit2D enemyGroundHit = Utils.CheckForGround(GetEnemyPos(contactedMonster), 0f, 256f);
+		if (playerGroundHit.collider != null && enemyGroundHit.collider != null)
 		{
-			vector.y = raycastHit2D.point.y;
-			CombatController.Instance.StartCombat(vector, GetEnemyPos(contactedMonster), DeterminedEnemies, this, isNormalEncounter);
+			playerPosition.y = playerGroundHit.point.y;
+			CombatController.Instance.StartCombat(playerPosition, GetEnemyPos(contactedMonster), DeterminedEnemies, this, isNormalEncounter);
 		}
 	}
 
@@ -243,14 +243,13 @@ public class MonsterEncounter : Interactable
 			return;
 		}
 		Monster monster = null;
-		GameObject[] monster2 = PredefinedMonsters.Monster;
-		foreach (GameObject gameObject in monster2)
+		foreach (GameObject predefinedMonster in PredefinedMonsters.Monster)
 		{
 			// The last predefined monster with a champion passive is used to tell whether this
 			// champion was already killed.
-			if (gameObject.GetComponent<Monster>().GetComponent<SkillManager>().GetChampionPassive() != null)
+			if (predefinedMonster.GetComponent<Monster>().GetComponent<SkillManager>().GetChampionPassive() != null)
 			{
-				monster = gameObject.GetComponent<Monster>();
+				monster = predefinedMonster.GetComponent<Monster>();
 			}
 		}
 		if (EncounterType == EEncounterType.Champion && monster != null && ProgressManager.Instance.WasChampionKilled(monster))
@@ -271,14 +270,14 @@ public class MonsterEncounter : Interactable
 			SpawnEnemies();
 			if (IsVariableLevelEncounter && PlayerController.Instance.Minimap.CurrentEntry.EncounterLevel == 0)
 			{
-				int num = 0;
+				int spawnExp = 0;
 				foreach (Monster determinedEnemy in DeterminedEnemies)
 				{
 					// Each enemy adds its exp reward times 1.1 rounded to spawn exp, e.g. 45 gives
 					// 50; done only when this encounter is the one setting the area level.
-					num += Mathf.RoundToInt(determinedEnemy.GetExpReward() * 1.1f);
+					spawnExp += Mathf.RoundToInt(determinedEnemy.GetExpReward() * 1.1f);
 				}
-				PlayerController.Instance.AddSpawnExp(num);
+				PlayerController.Instance.AddSpawnExp(spawnExp);
 			}
 		}
 	}
@@ -303,9 +302,9 @@ public class MonsterEncounter : Interactable
 			{
 				return (int)Mathf.Sign(PlayerController.Instance.Physics.Velocity.x);
 			}
-			int num = (int)Mathf.Sign(contactedMonster.transform.position.x - PlayerController.Instance.transform.position.x);
+			int direction = (int)Mathf.Sign(contactedMonster.transform.position.x - PlayerController.Instance.transform.position.x);
 			// Player standing still exactly above the monster defaults to direction 1.
-			return (num != 0) ? num : 1;
+			return (direction != 0) ? direction : 1;
 		}
 		// This path can return 0 when x positions are equal.
 		return (int)Mathf.Sign(base.transform.position.x - PlayerController.Instance.transform.position.x);
@@ -313,13 +312,13 @@ public class MonsterEncounter : Interactable
 
 	private Vector3 GetEnemyPos(Monster contactedMonster = null)
 	{
-		Vector3 vector = base.transform.position + Vector3.right * ContrahentsDistance / 2f * GetDirection(contactedMonster);
-		RaycastHit2D raycastHit2D = Utils.CheckForGround(vector, 0f, 256f);
-		if (raycastHit2D.collider != null)
+		Vector3 enemyPosition = base.transform.position + Vector3.right * ContrahentsDistance / 2f * GetDirection(contactedMonster);
+		RaycastHit2D groundHit = Utils.CheckForGround(enemyPosition, 0f, 256f);
+		if (groundHit.collider != null)
 		{
-			vector.y = raycastHit2D.point.y;
+			enemyPosition.y = groundHit.point.y;
 		}
-		return vector;
+		return enemyPosition;
 	}
 
 	public MonsterEncounter.EncounterConfig DetermineEnemy()

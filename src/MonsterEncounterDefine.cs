@@ -32,19 +32,19 @@ public class MonsterEncounterDefine : MonoBehaviour
 	/// </summary>
 	public MonsterEncounter.EncounterConfig GetRandomConfig()
 	{
-		float num = 0f;
+		float totalWeight = 0f;
 		foreach (MonsterEncounter.EncounterConfig encounterDefinition in EncounterDefinitions)
 		{
-			num += encounterDefinition.weight;
+			totalWeight += encounterDefinition.weight;
 		}
-		float num2 = Random.Range(0f, num);
-		float num3 = 0f;
-		foreach (MonsterEncounter.EncounterConfig encounterDefinition2 in EncounterDefinitions)
+		float roll = Random.Range(0f, totalWeight);
+		float weightSum = 0f;
+		foreach (MonsterEncounter.EncounterConfig encounterDefinition in EncounterDefinitions)
 		{
-			num3 += encounterDefinition2.weight;
-			if (num2 < num3)
+			weightSum += encounterDefinition.weight;
+			if (roll < weightSum)
 			{
-				return encounterDefinition2;
+				return encounterDefinition;
 			}
 		}
 		// Reached when the total weight is zero, since the roll is then 0 and never below a sum of

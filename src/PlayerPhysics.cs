@@ -74,7 +74,7 @@ public class PlayerPhysics : MonoBehaviour
         maxVelocity = this.MaxSwimmingVelocity;
       }
       // Reversing on the ground drops speed to 0 at once instead of decelerating through it.
-      if (this.velocity.x != 0f && (double) horizontalInput != (double) Mathf.Sign(this.velocity.x) && (horizontalInput != 0 && this.PhysObject.Collisions.below))
+      if (this.velocity.x != 0f && horizontalInput != Mathf.Sign(this.velocity.x) && (horizontalInput != 0 && this.PhysObject.Collisions.below))
         this.velocity.x = 0.0f;
       float deceleration = this.PhysObject.Collisions.below ? this.HorizontalDeceleration : this.HorizontalAirDeceleration;
       if (horizontalInput == -1)

@@ -381,10 +381,10 @@ public class PlayerController : MonoBehaviour
 
   public Collider2D[] PlayerCollisionCheck()
   {
-    BoxCollider2D component = this.GetComponent<BoxCollider2D>();
+    BoxCollider2D box = this.GetComponent<BoxCollider2D>();
     // Overlaps are tested with the box collider's size and offset, without rotation, against
     // interactMask.
-    return Physics2D.OverlapBoxAll((Vector2) (this.transform.position + new Vector3(component.offset.x, component.offset.y, 0.0f)), component.size, 0.0f, (int) this.interactMask);
+    return Physics2D.OverlapBoxAll((Vector2) (this.transform.position + new Vector3(box.offset.x, box.offset.y, 0.0f)), box.size, 0.0f, (int) this.interactMask);
   }
 
   private void ResetTransitions()

@@ -518,8 +518,8 @@ public class SkillMenu : MonoBehaviour
 
 	private SkillTreeView CreateNewSkillTreeView(int tier)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(SkillBackgroundPrefab);
-		gameObject.transform.SetParent(SkillTreeRoot.transform, worldPositionStays: false);
+		GameObject treeViewObject = UnityEngine.Object.Instantiate(SkillBackgroundPrefab);
+		treeViewObject.transform.SetParent(SkillTreeRoot.transform, worldPositionStays: false);
 		// Tier 0 is at y = 45 and each later tier is 30 lower, down to tier 4 at y = -75. Tier 0
 		// gets an extra 3 down.
 		Vector3 localPosition = new Vector3(0f, (3 - tier) * 30 - 45, -0.1f);
@@ -527,8 +527,8 @@ public class SkillMenu : MonoBehaviour
 		{
 			localPosition.y -= 3f;
 		}
-		gameObject.transform.localPosition = localPosition;
-		return gameObject.GetComponent<SkillTreeView>();
+		treeViewObject.transform.localPosition = localPosition;
+		return treeViewObject.GetComponent<SkillTreeView>();
 	}
 
 	private void SelectSkill(ISelectionViewSelectable skill, bool animate = true)

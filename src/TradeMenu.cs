@@ -60,10 +60,10 @@ public class TradeMenu : MonoBehaviour
 				{
 					foreach (GameObject current in components[i].TradeItems)
 					{
-						BaseItem component = current.GetComponent<BaseItem>();
-						MenuListItem menuListItem = this.MenuList.AddDisplayable(component, -1, -1);
+						BaseItem tradeItem = current.GetComponent<BaseItem>();
+						MenuListItem menuListItem = this.MenuList.AddDisplayable(tradeItem, -1, -1);
 						// An item is disabled when the player cannot afford even one of it.
-						menuListItem.SetDisabled(component.Price > PlayerController.Instance.Gold);
+						menuListItem.SetDisabled(tradeItem.Price > PlayerController.Instance.Gold);
 					}
 				}
 			}

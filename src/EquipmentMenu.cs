@@ -98,7 +98,7 @@ public class EquipmentMenu : MonoBehaviour
 		bool hasAllAccesories = monster.Equipment.GetAccessorieSlotCount() > 3;
 		InventoryItems[(int)EquipmentManager.EquipmentSlot.Accessorie4].IsSelectable = hasAllAccesories;
 		InventoryItems[(int)EquipmentManager.EquipmentSlot.Accessorie4].gameObject.SetActive(hasAllAccesories);
-		// Without the third accessory slot, the unequip button moves up 18 units to fill the
+		// Without the fourth accessory slot, the unequip button moves up 18 units to fill the
 		// space.
 		UnequipButton.transform.localPosition = hasAllAccesories ? originalUnequipPos : originalUnequipPos + new Vector3(0, 18);
 

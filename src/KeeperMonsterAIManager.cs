@@ -88,9 +88,9 @@ public class KeeperMonsterAIManager : AbstractMonsterAIManager
                 target = GameController.Instance.Combat.TargetEnemies;
                 break;
             default:
-                // Single-target actions rely on the Target set in RateAction. A rated action with
-                // no target (rating 0) reaches here with a null Target.
-                target = action.Target.TryToTarget(NextActingMonster.Monster);
+                // Single-target actions rely on the Target set in RateAction. A slot rated with no
+                // target (only the mana term) falls back to the acting monster, an ally.
+                target = action.Target != null ? action.Target.TryToTarget(NextActingMonster.Monster) : NextActingMonster.Monster;
                 break;
         }
 

@@ -179,8 +179,8 @@ public class MonsterEncounter : Interactable
 			}
 		}
 		// The first variable-level encounter in an area fixes that area's level from its first
-		// enemy; this needs DeterminedEnemies to be set.
-		if (AutoStart && IsVariableLevelEncounter && PlayerController.Instance.Minimap.CurrentEntry.EncounterLevel == 0)
+		// enemy; a solved encounter has none and leaves the level to the others.
+		if (AutoStart && IsVariableLevelEncounter && DeterminedEnemies != null && PlayerController.Instance.Minimap.CurrentEntry.EncounterLevel == 0)
 		{
 			PlayerController.Instance.Minimap.CurrentEntry.EncounterLevel = DeterminedEnemies[0].Level;
 		}
